@@ -1,0 +1,12 @@
+using AppScripts.Characters;
+using Photon.Pun;
+
+namespace Characters
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    public class CharactersMain
+    {
+    }
+}

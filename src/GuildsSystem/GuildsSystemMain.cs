@@ -1,0 +1,665 @@
+using System;
+using System.Text.RegularExpressions;
+using AppSettings;
+using GuildsSystem.Classes;
+using GuildsSystem.UI;
+using SystemMessage;
+using UnityEngine;
+using Server;
+using Characters;
+
+
+namespace GuildsSystem
+{
+
+    /// <summary>
+    /// Static entry point for the guild feature: each request method throttles itself with a
+    /// timestamp kept in SystemInfo, and each response handler parses the server JSON, updates the
+    /// local cache and refreshes the matching UI section.
+    /// </summary>
+    public class GuildsSystemMain
+    {
+        /// <summary>
+        /// Cached guild state, persisted to PlayerPrefs as JSON; null until LoadSystemInfo runs,
+        /// and every public method loads it on demand.
+        /// </summary>
+        public static GuildsSystem.Classes.GuildSystemInfo SystemInfo = null;
+        //UI
+        public static FindGuild FindGuildSection;
+        public static GuildsRanking GuildsRankingSection;
+        public static GuildMembers GuildMembersSection;
+        public static GuildMembersRequests MembersRequestSection;
+        public static GuildImprove GuildImproveSection;
+        public static GuildCreatNew CreateGuildSection;
+        public static GuildSettings GuildSettingsUI;
+        public static GuildsUIMain UIMain;
+
+        //LOAD Info
+        public static void LoadSystemInfo()
+        {
+            // Loads at most once per session; later calls keep the in-memory copy even if
+            // PlayerPrefs changed.
+            if (SystemInfo != null) return;
+
+            if ( PlayerPrefsLoader.HasKey("GuildSystemInfo"))
+            {
+                SystemInfo = JsonUtility.FromJson<GuildsSystem.Classes.GuildSystemInfo>(PlayerPrefsLoader.GetString("GuildSystemInfo"));
+            }
+            else
+            {
+                // Nothing stored yet, so start from a fresh default object.
+                SystemInfo = new GuildsSystem.Classes.GuildSystemInfo();
+            }
+        }
+
+        public static void SaveSystemInfo()
+        {
+            // Nothing to save before the first load.
+            if (SystemInfo == null) return;
+
+            PlayerPrefsLoader.SetString("GuildSystemInfo", JsonUtility.ToJson(SystemInfo));
+        }
+
+        //Functions
+        public static void GuildInfoRequest()
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            // All cooldown timestamps are stored in UTC with the global date format and parsed
+            // back with the invariant culture, so the round trip does not depend on device locale.
+            System.DateTime DT = System.DateTime.UtcNow;
+            // Defaulting Last to 15 seconds ago makes the first request pass the cooldown check
+            // when no timestamp has been stored yet.
+            System.DateTime Last = DT.AddSeconds(-15);
+            // "0" is the stored marker for a request that has never been sent.
+            if (SystemInfo.LastInfoRequest != "0")
+            {
+                Last = DateTime.ParseExact(SystemInfo.LastInfoRequest, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            // Within 15 seconds of the last request the cached guild is shown instead of asking
+            // the server again.
+            if (DT.Subtract(Last).TotalSeconds >= 15)
+            {
+                MainInfoRequest MIR = new MainInfoRequest();
+                MIR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                Server.Request.Instance.Json("getguild", JsonUtility.ToJson(MIR), GuildInfoResponse);
+                // The timestamp is written when the request is sent, so a failed or unanswered
+                // request still blocks retries for the cooldown.
+                SystemInfo.LastInfoRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            }
+            else
+            {
+                GuildsSystemMain.UIMain.LoadGuildInfo();
+            }
+        }
+
+        public static void GuildInfoResponse(string s)
+        {
+            if (s != "error")
+            {
+                if (SystemInfo == null) LoadSystemInfo();
+
+                GuildSystemInfo.CurrentGuildInfo cg = JsonUtility.FromJson<GuildSystemInfo.CurrentGuildInfo>(s);
+                // Codes 0 and 3 both replace the cached guild; 3 is treated as a valid guild that
+                // needs actions.
+                if (cg.ResponseCode == 0 || cg.ResponseCode == 3) // Normal or need-actions response
+                {
+                    SystemInfo.CurrentGuild = cg;
+                    SaveSystemInfo();
+                    GuildsSystemMain.UIMain.LoadGuildInfo();
+                }
+                else
+                if (cg.ResponseCode == 5) { GuildMembersRequest(true, false); } else
+                {
+                    // Any other code shows the generic error with the code appended, and the
+                    // cached guild is left unchanged.
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + cg.ResponseCode, null);
+                }
+            }
+            else
+            {
+                // The literal "error" is the transport failure marker passed to callbacks.
+                SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"], null);
+            }
+
+        }
+
+        public static void FindGuildRequest(string r)
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            System.DateTime DT = System.DateTime.UtcNow;
+            System.DateTime Last = DT.AddSeconds(-3);
+            if (SystemInfo.LastFindRequest != "0")
+            {
+                Last = DateTime.ParseExact(SystemInfo.LastFindRequest, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            // Search is throttled to one request per 3 seconds; a throttled search passes null to
+            // the find section.
+            if (DT.Subtract(Last).TotalSeconds >= 3)
+            {
+                FindGuildRequest FGR = new FindGuildRequest();
+                FGR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                FGR.name = r;
+                Server.Request.Instance.Json("findguild", JsonUtility.ToJson(FGR), FindGuildResponse);
+
+                SystemInfo.LastFindRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            }
+            else
+            {
+                FindGuildSection.LoadGuild(null);
+            }
+        }
+
+        public static void FindGuildResponse(string s)
+        {
+            if (s != "error")
+            {
+                FindGuildResponse FGR = JsonUtility.FromJson<FindGuildResponse>(s);
+                if (FGR.ResponseCode == 0)
+                {
+                    FindGuildSection.LoadGuild(FGR);
+                }
+                else
+                {
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + FGR.ResponseCode, null);
+                }
+            }
+            else
+            {
+                SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"], null);
+            }
+        }
+
+        public static void GuildsRankingRequest(int page)
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            System.DateTime DT = System.DateTime.UtcNow;
+            System.DateTime Last = DT.AddSeconds(-3);
+            if (SystemInfo.LastGuildsRankingRequest != "0")
+            {
+                Last = DateTime.ParseExact(SystemInfo.LastGuildsRankingRequest, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            if (DT.Subtract(Last).TotalSeconds >= 3)
+            {
+                GuildsRankingRequest GRR = new GuildsRankingRequest();
+                GRR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                // The app version goes with the request.
+                GRR.Version = Application.version;
+                GRR.Page = page;
+                Server.Request.Instance.Json("guildsranking", JsonUtility.ToJson(GRR), GuildsRankingResponse);
+
+                SystemInfo.LastGuildsRankingRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            }
+            else
+            {
+                // While throttled, the last cached ranking page is shown, whatever page was asked
+                // for.
+                GuildsRankingSection.LoadGuild(SystemInfo.GuildsRanking);
+            }
+        }
+
+        public static void GuildsRankingResponse(string s)
+        {
+            if (s != "error")
+            {
+                GuildsRankingResponse GRR = JsonUtility.FromJson<GuildsRankingResponse>(s);
+                // This save runs before the new ranking is stored, so the ranking written here is
+                // the previous one; the new page is kept only in memory until a later save.
+                SaveSystemInfo();
+                if (GRR.ResponseCode == 0)
+                {
+                    SystemInfo.GuildsRanking = GRR;
+                    // The cooldown restarts from the response time rather than the send time.
+                    SystemInfo.LastGuildsRankingRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    GuildsRankingSection.LoadGuild(SystemInfo.GuildsRanking);
+                }
+                else
+                {
+                    // On a server error the ranking list is cleared.
+                    GuildsRankingSection.LoadGuild(null);
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + GRR.ResponseCode, null);
+                }
+            }
+            else
+            {
+                SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"], null);
+            }
+        }
+
+        /// <summary>
+        /// One method serves two lists: with request false it fetches members, with request true it
+        /// fetches join requests; each has its own 5 second timestamp. force skips the cooldown.
+        /// </summary>
+        public static void GuildMembersRequest(bool force = false, bool request = false)
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            System.DateTime DT = System.DateTime.UtcNow;
+            System.DateTime Last = DT.AddSeconds(-5);
+            string LastMemReq = SystemInfo.LastMembersRequest;
+            if (request) LastMemReq = SystemInfo.LastMembersReq;
+            if (LastMemReq != "0")
+            {
+                Last = DateTime.ParseExact(LastMemReq, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            if (DT.Subtract(Last).TotalSeconds >= 5 || force)
+            {
+                GuildMembersRequest GRR = new GuildMembersRequest();
+                GRR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                GRR.Version = Application.version;
+
+                if (!request)
+                {
+                    // The page number is read from the UI section, so that section must be set
+                    // before this call.
+                    GRR.page = GuildMembersSection.page;
+                    Server.Request.Instance.Json("guildmembers", JsonUtility.ToJson(GRR), GuildMembersResponse);
+                    SystemInfo.LastMembersRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                }
+                else
+                {
+                    GRR.page = MembersRequestSection.page;
+                    Server.Request.Instance.Json("guildmembersrequests", JsonUtility.ToJson(GRR), GuildMembersReqResponse);
+                    SystemInfo.LastMembersReq = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                }
+            }
+            else
+            {
+                // While throttled only the cached member list is reloaded, even when the join
+                // request list was asked for.
+                GuildMembersSection.LoadMembers(SystemInfo.GuildMembers);
+            }
+        }
+
+        public static void GuildMembersResponse(string s)
+        {
+            if (s != "error")
+            {
+                GuildMembersResponse GMR = JsonUtility.FromJson<GuildMembersResponse>(s);
+                // Saved before the new member list is cached, so the stored copy lags one response
+                // behind until a later save.
+                SaveSystemInfo();
+                if (GMR.ResponseCode == 0)
+                {
+                    SystemInfo.GuildMembers = GMR;
+                    SystemInfo.LastMembersRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    GuildMembersSection.LoadMembers(SystemInfo.GuildMembers);
+                }
+                else
+                {
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + GMR.ResponseCode, null);
+                }
+            }
+            else
+            {
+                SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"], null);
+            }
+        }
+
+        public static void GuildMembersReqResponse(string s)
+        {
+            if (s != "error")
+            {
+                // Join requests share the member response shape but are never cached; they go
+                // straight to the UI.
+                GuildMembersResponse GMR = JsonUtility.FromJson<GuildMembersResponse>(s);
+                SaveSystemInfo();
+                if (GMR.ResponseCode == 0)
+                {
+                    SystemInfo.LastMembersReq = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    MembersRequestSection.LoadMembers(GMR);
+                }
+                else
+                {
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + GMR.ResponseCode, null);
+                }
+            }
+            else
+            {
+                SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"], null);
+            }
+        }
+
+        public static void ImproveDataRequest()
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            System.DateTime DT = System.DateTime.UtcNow;
+            // Defaulting Last to 15 minutes ago only guarantees the first request passes; the
+            // cooldown itself is 15 seconds.
+            System.DateTime Last = DT.AddMinutes(-15);
+            if (SystemInfo.LastImproveDataRequest != "0")
+            {
+                Last = DateTime.ParseExact(SystemInfo.LastImproveDataRequest, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            if (DT.Subtract(Last).TotalSeconds >= 15)
+            {
+                GuildImproveDataRequest GRR = new GuildImproveDataRequest();
+                GRR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                Server.Request.Instance.Json("guildimprovedata", JsonUtility.ToJson(GRR), ImproveDataResponse);
+
+                SystemInfo.LastImproveDataRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            }
+            else
+            {
+                GuildImproveSection.LoadData(SystemInfo.GuildImproveData);
+            }
+        }
+
+        public static void ImproveDataResponse(string s)
+        {
+            if (s != "error")
+            {
+                // The response is cached even when its code is an error.
+                SystemInfo.GuildImproveData = JsonUtility.FromJson<GuildImproveDataResponse>(s);
+                SystemInfo.LastImproveDataRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SaveSystemInfo();
+                if (SystemInfo.GuildImproveData.ResponseCode == 0)
+                {
+                    GuildImproveSection.LoadData(SystemInfo.GuildImproveData);
+                }
+                else
+                {
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + SystemInfo.GuildImproveData.ResponseCode, null);
+                }
+            }
+            else
+            {
+                SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"], null);
+            }
+        }
+
+        public static void SendCoinsForGuild(int Coins)
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            System.DateTime DT = System.DateTime.UtcNow;
+            System.DateTime Last = DT.AddSeconds(-15);
+            if (SystemInfo.LastCoinsGuildSend != "0")
+            {
+                Last = DateTime.ParseExact(SystemInfo.LastCoinsGuildSend, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            if (DT.Subtract(Last).TotalSeconds >= 15)
+            {
+                GuildCoinsSendRequest GCSR = new GuildCoinsSendRequest();
+                GCSR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                // The value given is multiplied by 100 before sending: 5 becomes 500 coins.
+                GCSR.Coins = Coins * 100;
+                Server.Request.Instance.Json("guildsendcoins", JsonUtility.ToJson(GCSR), SendCoinsForGuildResponse);
+
+                SystemInfo.LastCoinsGuildSend = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            }
+        }
+
+        public static void SendCoinsForGuildResponse(string s)
+        {
+
+            if (s != "error")
+            {
+                GuildCoinsSendResponse GMR = JsonUtility.FromJson<GuildCoinsSendResponse>(s);
+                SystemInfo.LastCoinsGuildSend = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                // Refreshing the improve-data timestamp keeps the cached data, updated below, from
+                // being overwritten by a fetch for the next 15 seconds.
+                SystemInfo.LastImproveDataRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SaveSystemInfo();
+
+                if (GMR.ResponseCode == 0) // Normal response
+                {
+                    SystemInfo.GuildImproveData.CurrentCoins = GMR.CurrentCoins;
+                    SystemInfo.GuildImproveData.NextCoins = GMR.NextCoins;
+                    // The player's coins are reduced by the amount the server reports as sent, not
+                    // by the amount requested.
+                    CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GMR.SentCoins;
+                    // Clamped so the local balance never shows below zero.
+                    if (CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins <= 0) CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins = 0;
+                    CharactersStorage.SaveLocalCharParameters(false);
+                    // A donation can raise the guild level; the guild header is then redrawn with
+                    // the new level.
+                    if (GMR.Level != SystemInfo.CurrentGuild.GuildLevel)
+                    {
+                        SystemInfo.CurrentGuild.GuildLevel = GMR.Level;
+                        SaveSystemInfo();
+                        GuildsSystemMain.UIMain.LoadGuildInfo();
+                    }
+                    GuildImproveSection.LoadData(SystemInfo.GuildImproveData);
+                }
+                else
+                {
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + GMR.ResponseCode, null);
+                }
+            }
+            else
+            {
+                SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"], null);
+            }
+        }
+
+        public static void JoinGuildRequest(int GuildID)
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            System.DateTime DT = System.DateTime.UtcNow;
+            System.DateTime Last = DT.AddSeconds(-15);
+            if (SystemInfo.LastJoinGuildRequest != "0")
+            {
+                Last = DateTime.ParseExact(SystemInfo.LastJoinGuildRequest, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            if (DT.Subtract(Last).TotalSeconds >= 15)
+            {
+                GuildJoinRequest GMR = new GuildJoinRequest();
+                GMR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                GMR.GuildID = GuildID;
+                // The join reply is handled as a guild info reply, so the guild the player joins
+                // is cached the same way.
+                Server.Request.Instance.Json("guildjoin", JsonUtility.ToJson(GMR), GuildInfoResponse);
+
+                SystemInfo.LastJoinGuildRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            }
+
+        }
+
+        public static void VoteForKickRequest(int MemberID, int Value)
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            System.DateTime DT = System.DateTime.UtcNow;
+            System.DateTime Last = DT.AddSeconds(-15);
+            if (SystemInfo.LastMemberKickVoteRequest != "0")
+            {
+                Last = DateTime.ParseExact(SystemInfo.LastMemberKickVoteRequest, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            if (DT.Subtract(Last).TotalSeconds >= 15)
+            {
+                GuildMemberKickRequest GMR = new GuildMemberKickRequest();
+                GMR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                GMR.Member = MemberID;
+                GMR.Value = Value;
+                // The vote reply carries the updated member list.
+                Server.Request.Instance.Json("guildkickvote", JsonUtility.ToJson(GMR), GuildMembersResponse);
+
+                SystemInfo.LastMemberKickVoteRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            }
+
+        }
+
+        public static void LeaveGuildRequest()
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            // Only possible while the cached guild is in the normal state (code 0).
+            if (SystemInfo.CurrentGuild.ResponseCode != 0) return;
+
+
+            GuildLeaveRequest GMR = new GuildLeaveRequest();
+            GMR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+            GMR.UserID = CharactersStorage.Instance.PlayerCharParams.AccID;
+
+            Server.Request.Instance.Json("guildleave", JsonUtility.ToJson(GMR), GuildInfoResponse);
+        }
+
+        /// <summary>
+        /// Kicking reuses the leave endpoint and payload with another user's ID.
+        /// </summary>
+        public static void KickUserRequest(int User)
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            if (SystemInfo.CurrentGuild.ResponseCode != 0) return;
+
+            GuildLeaveRequest GMR = new GuildLeaveRequest();
+            GMR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+            GMR.UserID = User;
+
+            Server.Request.Instance.Json("guildleave", JsonUtility.ToJson(GMR), GuildInfoResponse);
+
+
+        }
+
+        public static void CreateGuildRequest()
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            // Creation is blocked while the player already has a normal guild; a logo and a name
+            // of at least 3 characters are also required.
+            if (SystemInfo.CurrentGuild.ResponseCode == 0) return;
+            if (CreateGuildSection.CurrentRecipe == null) return;
+            if (CreateGuildSection.NameInput.text.Length < 3) return;
+
+                GuildCreateRequest GCR = new GuildCreateRequest();
+                GCR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+
+
+                // Removes anything shaped like a tag, so Unity rich text markup cannot reach the
+                // guild name or description.
+                string name = Regex.Replace(CreateGuildSection.NameInput.text, "<.*?>", String.Empty);
+            string desc = Regex.Replace(CreateGuildSection.DescInput.text, "<.*?>", String.Empty);
+
+            GCR.name = name;
+                GCR.desc = desc;
+                GCR.logo = CreateGuildSection.CurrentRecipe;
+
+
+                Server.Request.Instance.Json("guildcreate", JsonUtility.ToJson(GCR), CreateGuildResponse);
+
+
+        }
+        
+        public static void CreateGuildResponse(string s)
+        {
+            if (s != "error")
+            {
+                if (SystemInfo == null) LoadSystemInfo();
+
+                GuildSystemInfo.CurrentGuildInfo cg = JsonUtility.FromJson<GuildSystemInfo.CurrentGuildInfo>(s);
+                if (cg.ResponseCode == 0)
+                {
+                    // The creation cost is taken locally on success, with no clamp at zero.
+                    CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GuildCreatNew.CreateCost;
+                    SystemInfo.CurrentGuild = cg;
+                    SaveSystemInfo();
+                    GuildsSystemMain.UIMain.LoadGuildInfo();
+                }
+                else
+                if (cg.ResponseCode == 3) { CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GuildCreatNew.CreateCost; SystemInfo.CurrentGuild = cg; SaveSystemInfo(); GuildsSystemMain.UIMain.LoadGuildInfo(); } else
+                {
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + cg.ResponseCode, null);
+                }
+            }
+            else
+            {
+                SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"], null);
+            }
+
+        }
+
+
+        public static void SaveGuildSettingsRequest()
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            System.DateTime DT = System.DateTime.UtcNow;
+            System.DateTime Last = DT.AddSeconds(-15);
+            if (SystemInfo.LastSaveSettings != "0")
+            {
+                Last = DateTime.ParseExact(SystemInfo.LastSaveSettings, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            if (DT.Subtract(Last).TotalSeconds >= 15)
+            {
+                // The cooldown is checked before these permission checks, and the timestamp is
+                // updated only after they pass.
+                if (SystemInfo.CurrentGuild.ResponseCode != 0) return;
+                if (SystemInfo.CurrentGuild.Settings == false) return;
+                GuildSaveSettingsRequest GSSR = new GuildSaveSettingsRequest();
+                GSSR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                GSSR.Version = Application.version;
+                // Open joining sends 0 and request-only sends 1; with neither toggle on, Join
+                // keeps its default.
+                if(GuildSettingsUI.JoiningOpen.isOn)
+                {
+                    GSSR.Join = 0;
+                }
+                else
+                if (GuildSettingsUI.JoiningRequest.isOn)
+                    {
+                        GSSR.Join = 1;
+                }
+                string desc = Regex.Replace(GuildSettingsUI.DescInput.text, "<.*?>", String.Empty);
+                GSSR.Desc = desc;
+
+                SystemInfo.LastSaveSettings = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                // The description is updated locally before the server answers and stays even if
+                // the save fails.
+                SystemInfo.CurrentGuild.Desc = desc;
+                Server.Request.Instance.Json("guildsavesettings", JsonUtility.ToJson(GSSR), SaveGuildSettingsResponse);
+            }
+        }
+
+        public static void SaveGuildSettingsResponse(string s)
+        {
+
+
+            if (s != "error")
+            {
+                if (SystemInfo == null) LoadSystemInfo();
+
+                GuildSaveSettingsResponse cg = JsonUtility.FromJson<GuildSaveSettingsResponse>(s);
+
+                if (cg.ResponseCode == 0)
+                {
+                    SystemInfo.CurrentGuild.Joining = cg.Join;
+                    SaveSystemInfo();
+                    GuildSettingsUI.LoadUI();
+                }
+                else
+                {
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + cg.ResponseCode, null);
+                }
+            }
+            else
+            {
+                SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"], null);
+            }
+
+        }
+
+        /// <summary>
+        /// Returns true only when a request was sent. Shares the LastSaveSettings timestamp with
+        /// saving settings, so either action blocks the other for 15 seconds.
+        /// </summary>
+        public static bool AcceptToGuildRequest( bool state, int User)
+        {
+            if (SystemInfo == null) LoadSystemInfo();
+            if (SystemInfo.CurrentGuild.ResponseCode != 0) return false;
+            if (SystemInfo.CurrentGuild.Settings == false) return false;
+            System.DateTime DT = System.DateTime.UtcNow;
+            System.DateTime Last = DT.AddSeconds(-15);
+            if (SystemInfo.LastSaveSettings != "0")
+            {
+                Last = DateTime.ParseExact(SystemInfo.LastSaveSettings, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            if (DT.Subtract(Last).TotalSeconds >= 15)
+            {
+                GuildAcceptMemberRequest GSSR = new GuildAcceptMemberRequest();
+                GSSR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                GSSR.User = User;
+                GSSR.State = state;
+                SystemInfo.LastSaveSettings = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                // No callback is passed, so the reply is not processed here.
+                Server.Request.Instance.Json("guildacceptmemberreq", JsonUtility.ToJson(GSSR), null);
+                return true;
+            }
+            return false;
+        }
+
+    }
+}

@@ -1,0 +1,68 @@
+using UnityEngine;
+
+namespace HelpersScript
+{
+    public class NumToText
+    {
+        public NumToText()
+        {
+
+        }
+
+        /// <summary>
+        /// Values below more are returned in full; above that a value is cut down to a whole number
+        /// with a suffix, e.g. 1,500,000 becomes "1M" and 25,600 becomes "25K".
+        /// </summary>
+        public static string NumberToTextConversion(long i, long more = 10000)
+        {
+            string str = "0";
+
+            if (i < more)
+            {
+                str = i.ToString();
+                return str;
+            }
+
+            if (i >= 1000000000000000000)
+            {
+                str = (i / 1000000000000000000).ToString() + "Q";
+                return str;
+            }
+
+            if (i >= 1000000000000000)
+            {
+                str = (i / 1000000000000000).ToString() + "q";
+                return str;
+            }
+
+            if (i >= 1000000000000)
+            {
+                str = (i / 1000000000000).ToString() + "T";
+                return str;
+            }
+
+            if (i >= 1000000000)
+            {
+                str = (i / 1000000000).ToString() + "B";
+                return str;
+            }
+
+            if (i >= 1000000)
+            {
+                str = (i / 1000000).ToString() + "M";
+                return str;
+            }
+
+            // When more is below 10000, values from more up to 9999 skip every branch and are
+            // printed in full below.
+            if (i >= 10000)
+            {
+                str = (i / 1000).ToString() + "K";
+                return str;
+            }
+
+            str = i.ToString();
+            return str;
+        }
+    }
+}

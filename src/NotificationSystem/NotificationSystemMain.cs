@@ -1,0 +1,243 @@
+/*
+ * Schedules local Android notifications whenever SetNotifications is called. It always cancels
+ * every pending notification first, so repeated calls replace the schedule rather than adding to
+ * it. It then stops if the player has turned notifications off. Otherwise it adds three reminders
+ * tied to the active scene, plus one for the next bonus video cycle. Each reminder's first delay
+ * comes from a timestamp saved in player prefs, and every notification uses the player's sound and
+ * vibration settings.
+ */
+using Assets.SimpleAndroidNotifications;
+using Game00;
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace NotificationSystem {
+    public class NotificationSystemMain {
+
+        public static void SetNotifications() {
+            Assets.SimpleAndroidNotifications.NotificationManager.CancelAll();
+            // Since CancelAll has already run, turning notifications off leaves nothing pending.
+            if (LocalOptions.LocalOptionsMain.LocalSettings.NotificationsToggle == false) {
+                return;
+            }
+            // Only build index 2 gets the in-city set and only build index 3 gets the road set; in
+            // every other scene only the bonus video notification is scheduled.
+            if (SceneManager.GetActiveScene().buildIndex == 2) {
+                SetInCityNotifications();
+            }
+            if (SceneManager.GetActiveScene().buildIndex == 3) {
+                SetRoadNotifications();
+            }
+            SetNewBonusViewsNotifi();
+        }
+
+        /// <summary>
+        /// Schedules three reminders with delays in minutes: the first defaults to 360 (6 h) and
+        /// the others are fixed at 720 (12 h) and 1440 (24 h).
+        /// </summary>
+        static void SetInCityNotifications() {
+
+            DateTime FirstCheck = DateTime.Now;
+
+            int TimeToNotfi = 360;
+            int TimeToNotfi2 = 720;
+            int TimeToNotfi3 = 1440;
+
+            // When a timestamp is saved, the first delay becomes the absolute number of minutes
+            // between now and that timestamp plus 4 hours. For example, a value saved 3 h ago
+            // gives 60, and one saved 5 h ago also gives 60. If the difference is exactly zero,
+            // the default of 360 remains.
+            if (AppSettings.PlayerPrefsLoader.HasKey("TmpAchivesCycle")) {
+                DateTime LastSpin = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("TmpAchivesCycle"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+                DateTime CurrentSpin = LastSpin.AddHours(4);
+                TimeSpan CurrentSpinCoolDown = DateTime.UtcNow.Subtract(CurrentSpin);
+                if (CurrentSpinCoolDown.TotalMinutes > 0) {
+                    // Convert.ToInt32 rounds the fractional minutes to the nearest whole number.
+                    TimeToNotfi = Convert.ToInt32(CurrentSpinCoolDown.TotalMinutes);
+                } else if (CurrentSpinCoolDown.TotalMinutes < 0) {
+                    TimeToNotfi = Convert.ToInt32(-CurrentSpinCoolDown.TotalMinutes);
+                }
+            }
+
+            // Each notification gets a random Id in 0 to int.MaxValue - 1, so the three reminders
+            // are scheduled separately rather than sharing one Id.
+            var notificationParams = new NotificationParams {
+                Id = UnityEngine.Random.Range(0, int.MaxValue),
+                Delay = TimeSpan.FromMinutes(TimeToNotfi),
+                Title = TranslationEngine.Instance.Trans["Notifi_Title#1"],
+                Message = TranslationEngine.Instance.Trans["Notifi_InCity#2"],
+                Ticker = Application.productName,
+                Sound = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsSound,
+                Vibrate = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsVibration,
+                Light = true,
+                SmallIcon = NotificationIcon.Bell,
+                SmallIconColor = new Color(0, 0.5f, 0),
+                LargeIcon = "app_icon"
+            };
+            Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(notificationParams);
+
+            var notificationParams2 = new NotificationParams {
+                Id = UnityEngine.Random.Range(0, int.MaxValue),
+                Delay = TimeSpan.FromMinutes(TimeToNotfi2),
+                Title = TranslationEngine.Instance.Trans["Notifi_Title#1"],
+                Message = TranslationEngine.Instance.Trans["Notifi_InCity#3"],
+                Ticker = Application.productName,
+                Sound = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsSound,
+                Vibrate = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsVibration,
+                Light = true,
+                SmallIcon = NotificationIcon.Bell,
+                SmallIconColor = new Color(0, 0.5f, 0),
+                LargeIcon = "app_icon"
+            };
+            Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(notificationParams2);
+
+            var notificationParams3 = new NotificationParams {
+                Id = UnityEngine.Random.Range(0, int.MaxValue),
+                Delay = TimeSpan.FromMinutes(TimeToNotfi3),
+                Title = TranslationEngine.Instance.Trans["Notifi_Title#1"],
+                Message = TranslationEngine.Instance.Trans["Notifi_InCity#4"],
+                Ticker = Application.productName,
+                Sound = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsSound,
+                Vibrate = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsVibration,
+                Light = true,
+                SmallIcon = NotificationIcon.Bell,
+                SmallIconColor = new Color(0, 0.5f, 0),
+                LargeIcon = "app_icon"
+            };
+            Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(notificationParams3);
+
+        }
+
+        /// <summary>
+        /// Uses the same delay rules as SetInCityNotifications: the first delay comes from the
+        /// saved timestamp plus 4 hours, then 720 and 1440 minutes, but with the road message keys.
+        /// </summary>
+        static void SetRoadNotifications() {
+
+            DateTime FirstCheck = DateTime.Now;
+
+            int TimeToNotfi = 360;
+            int TimeToNotfi2 = 720;
+            int TimeToNotfi3 = 1440;
+
+            if (AppSettings.PlayerPrefsLoader.HasKey("TmpAchivesCycle")) {
+                DateTime LastSpin = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("TmpAchivesCycle"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+                DateTime CurrentSpin = LastSpin.AddHours(4);
+                TimeSpan CurrentSpinCoolDown = DateTime.UtcNow.Subtract(CurrentSpin);
+                if (CurrentSpinCoolDown.TotalMinutes > 0) {
+                    TimeToNotfi = Convert.ToInt32(CurrentSpinCoolDown.TotalMinutes);
+                } else if (CurrentSpinCoolDown.TotalMinutes < 0) {
+                    TimeToNotfi = Convert.ToInt32(-CurrentSpinCoolDown.TotalMinutes);
+                }
+            }
+
+            var notificationParams = new NotificationParams {
+                Id = UnityEngine.Random.Range(0, int.MaxValue),
+                Delay = TimeSpan.FromMinutes(TimeToNotfi),
+                Title = TranslationEngine.Instance.Trans["Notifi_Title#1"],
+                Message = TranslationEngine.Instance.Trans["Notifi_Road#2"],
+                Ticker = Application.productName,
+                Sound = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsSound,
+                Vibrate = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsVibration,
+                Light = true,
+                SmallIcon = NotificationIcon.Bell,
+                SmallIconColor = new Color(0, 0.5f, 0),
+                LargeIcon = "app_icon"
+            };
+            Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(notificationParams);
+
+            var notificationParams2 = new NotificationParams {
+                Id = UnityEngine.Random.Range(0, int.MaxValue),
+                Delay = TimeSpan.FromMinutes(TimeToNotfi2),
+                Title = TranslationEngine.Instance.Trans["Notifi_Title#1"],
+                Message = TranslationEngine.Instance.Trans["Notifi_Road#3"],
+                Ticker = Application.productName,
+                Sound = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsSound,
+                Vibrate = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsVibration,
+                Light = true,
+                SmallIcon = NotificationIcon.Bell,
+                SmallIconColor = new Color(0, 0.5f, 0),
+                LargeIcon = "app_icon"
+            };
+            Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(notificationParams2);
+
+            var notificationParams3 = new NotificationParams {
+                Id = UnityEngine.Random.Range(0, int.MaxValue),
+                Delay = TimeSpan.FromMinutes(TimeToNotfi3),
+                Title = TranslationEngine.Instance.Trans["Notifi_Title#1"],
+                Message = TranslationEngine.Instance.Trans["Notifi_Road#4"],
+                Ticker = Application.productName,
+                Sound = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsSound,
+                Vibrate = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsVibration,
+                Light = true,
+                SmallIcon = NotificationIcon.Bell,
+                SmallIconColor = new Color(0, 0.5f, 0),
+                LargeIcon = "app_icon"
+            };
+            Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(notificationParams3);
+
+        }
+
+        /// <summary>
+        /// Public and callable on its own, so it checks the notification toggle itself and clears
+        /// everything pending when notifications are off.
+        /// </summary>
+        public static void SetNewBonusViewsNotifi() {
+
+            if (LocalOptions.LocalOptionsMain.LocalSettings.NotificationsToggle == false) {
+                Assets.SimpleAndroidNotifications.NotificationManager.CancelAll();
+                return;
+            }
+
+            // Loads the ad data on demand so that StartCycle can be read here before anything else
+            // has loaded it.
+            if (ADS.ADSMain.ADSData == null) {
+                ADS.ADSMain.LoadADSData();
+            }
+
+            DateTime ParsedDate = DateTime.ParseExact(ADS.ADSMain.ADSData.StartCycle, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+            // A bonus cycle lasts one hour from its saved start time.
+            DateTime NextCycle = ParsedDate.AddHours(1);
+
+            DateTime Now = DateTime.Now;
+
+            TimeSpan time = NextCycle.Subtract(Now);
+
+            // TotalSeconds holds a number of minutes, and it is passed to TimeSpan.FromMinutes
+            // below.
+            double TotalSeconds = time.TotalMinutes;
+
+
+
+            // A cycle that has already ended gives a negative span, which is flipped to its
+            // absolute value. A cycle started 20 min ago gives 40, and one started 90 min ago
+            // gives -30, which becomes 30.
+            if (TotalSeconds < 0) {
+                //логика отрицательная
+                TotalSeconds = -TotalSeconds;
+            }
+
+
+
+            // Uses the Event icon instead of Bell, unlike the scene reminders.
+            var notificationParams3 = new NotificationParams {
+                Id = UnityEngine.Random.Range(0, int.MaxValue),
+                Delay = TimeSpan.FromMinutes(TotalSeconds),
+                Title = TranslationEngine.Instance.Trans["Notifi_Title#1"],
+                Message = TranslationEngine.Instance.Trans["Notifi_NewBonusVideo#1"],
+                Ticker = Application.productName,
+                Sound = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsSound,
+                Vibrate = LocalOptions.LocalOptionsMain.LocalSettings.NotificationsVibration,
+                Light = true,
+                SmallIcon = NotificationIcon.Event,
+                SmallIconColor = new Color(0, 0.5f, 0),
+                LargeIcon = "app_icon"
+            };
+            Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(notificationParams3);
+        }
+
+
+    }
+}

@@ -7,10 +7,8 @@ using Characters.Generator;
 using Characters.Generator.Classes;
 using Characters.Parameters;
 using ClickerSystem;
-using ClickerSystem.Classes;
 using NotificationSystem;
 using ResourcesLoader;
-using UI.EventMessage;
 using UnityEngine;
 
 public class GameSceneScript : MonoBehaviour

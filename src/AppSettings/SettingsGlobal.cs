@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Characters.Parameters;
 using UnityEngine;
-using VKAds.Scripts;
 
 namespace AppSettings
 {

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Audio;
 using AppSettings;
-using TelmeRa.LocalizationModule;
 using Arena.UI;
 using ADS;
-using AlchemySystem;
-using ArenaSystem;
 using AppMetricaStratum;
 
 namespace Arena

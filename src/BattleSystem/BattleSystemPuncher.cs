@@ -1,7 +1,5 @@
 using UnityEngine;
-using Characters.Inventory;
 using Characters.Parameters;
-using Characters.Skills;
 
 namespace BattleSystem
 {

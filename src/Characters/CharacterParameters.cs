@@ -1,8 +1,5 @@
 using Characters.Calculations;
 using Characters.Parameters;
-using Helpers.API.GetStats;
-using UI.InventoryScene.Canvases;
-using UI.InventoryScene.Showers;
 using UnityEngine;
 
 namespace Characters

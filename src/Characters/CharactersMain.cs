@@ -1,6 +1,3 @@
-using AppScripts.Characters;
-using Photon.Pun;
-
 namespace Characters
 {
     /// <summary>

@@ -1,10 +1,8 @@
 using AchievementsSystem.Classes;
 using Characters.Actions;
 using Characters.Enemy;
-using Characters.Enemy.Bosses;
 using ChatSystem;
 using ChatSystem.UI;
-using GleyTimedActions;
 using System;
 using System.Collections.Generic;
 using TowerSystem.Classes;

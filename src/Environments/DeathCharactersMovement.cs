@@ -20,7 +20,7 @@ namespace Environments
 		private void Update()
 		{
 			// Bodies only move while the character state is 0 or Strafing.
-			if (EventBehaviorMain.CurrentCharacterState != 0 && EventBehaviorMain.CurrentCharacterState != CharacterState.Strafing)
+			if (EventBehaviorMain.CurrentCharacterState != 0 && EventBehaviorMain.CurrentCharacterState != EventBehaviorMain.CharacterState.Strafing)
 			{
 				return;
 			}

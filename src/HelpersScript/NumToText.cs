@@ -10,6 +10,14 @@ namespace HelpersScript
         }
 
         /// <summary>
+        /// Named values for NumberToTextConversion's more argument.
+        /// </summary>
+        public class NumConversion
+        {
+            public const long K = 1000;
+        }
+
+        /// <summary>
         /// Values below more are returned in full; above that a value is cut down to a whole number
         /// with a suffix, e.g. 1,500,000 becomes "1M" and 25,600 becomes "25K".
         /// </summary>

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Characters;
-using Characters.Parameters.ParametersClass.Parameters;
+using static Characters.Parameters.ParametersClass.Parameters;
 using InventorySystem.Classes;
 using InventorySystem.UI;
 using UnityEngine.SceneManagement;

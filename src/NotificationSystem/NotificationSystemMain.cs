@@ -7,7 +7,6 @@
  * vibration settings.
  */
 using Assets.SimpleAndroidNotifications;
-using Game00;
 using System;
 using System.Globalization;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using ADS.Classes;
 using AppSettings;
 using Characters;
-using Localization;
 using System;
 using System.Globalization;
 using UnityEngine;

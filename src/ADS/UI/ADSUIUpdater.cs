@@ -3,14 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
 using AppSettings;
-using FightingSystem;
-using FightingSystem.Updater;
 using InventorySystem;
 using ADS;
-using TowerSystem.UI;
-using TowerSystem.Managers;
-using ArenaSystem;
-using ArenaSystem.Updaters;
 using Arena;
 using Arena.UI;
 

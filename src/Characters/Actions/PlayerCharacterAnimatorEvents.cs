@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Characters.Inventory;
 using Characters.Parameters;
-using Characters.Skills;
-using Characters.Settings;
-using Characters.Stats;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 

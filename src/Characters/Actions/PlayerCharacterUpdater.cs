@@ -86,12 +86,12 @@ namespace Characters.Actions
 
             // The shared event state overrides the local state each frame, so Idle or Death can be
             // replaced here whenever the event is walking or fighting.
-            if (EventBehaviorMain.CurrentCharacterState == EventBehavior.CharacterState.Walking)
+            if (EventBehaviorMain.CurrentCharacterState == EventBehaviorMain.CharacterState.Walking)
             {
                 CurrentCharacterState = CharacterState.Walking;
             }
 
-            if (EventBehaviorMain.CurrentCharacterState == EventBehavior.CharacterState.Fighting)
+            if (EventBehaviorMain.CurrentCharacterState == EventBehaviorMain.CharacterState.Fighting)
             {
                 CurrentCharacterState = CharacterState.Fighting;
             }

@@ -78,7 +78,7 @@ namespace ChatSystem.UI
         {
             ChatSystemMain.UI = this;
 
-            CurrentChannel = TranslationEngine.TranslationEngine.Instance.Language;
+            CurrentChannel = TranslationEngine.Instance.Language;
         }
 
         // Start is called before the first frame update
@@ -151,7 +151,7 @@ namespace ChatSystem.UI
         {
             if (CurrentChannel == "none")
             {
-                CurrentChannel = TranslationEngine.TranslationEngine.Instance.Language;
+                CurrentChannel = TranslationEngine.Instance.Language;
             }
 
             if (GuildChannel != "none")

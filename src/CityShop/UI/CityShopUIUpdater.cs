@@ -11,7 +11,6 @@ using Characters;
 using InventorySystem.Classes;
 using InventorySystem.UI;
 using ResourcesLoader;
-using TranslationEngine;
 using UnityEngine;
 
 namespace CityShop.UI
@@ -120,7 +119,7 @@ namespace CityShop.UI
             Element.IconImage.sprite = Icon;
 
             //Имя предмета
-            Element.ItemName.text = TranslationEngine.TranslationEngine.Instance.Trans[NewItem.Localaise_Name];
+            Element.ItemName.text = TranslationEngine.Instance.Trans[NewItem.Localaise_Name];
             //Цена предмета
             if (RealCost > CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins)
             {

@@ -61,7 +61,7 @@ namespace Envorinments.Terrain
 			{
 				return;
 			}
-			if (TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState != 0 && TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState != CharacterState.Strafing)
+			if (TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState != 0 && TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState != TimelapseSystem.Bahaviors.EventBehaviorMain.CharacterState.Strafing)
 			{
 				return;
 			}

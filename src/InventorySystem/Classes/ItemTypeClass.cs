@@ -13,8 +13,12 @@ namespace InventorySystem.Classes
         Gloves,
         Weapon,
         /// <summary>
-        /// Numbered implicitly, so Consumable is 7, the highest value.
+        /// Numbered implicitly, so Consumable is 7.
         /// </summary>
-        Consumable
+        Consumable,
+        /// <summary>
+        /// No category (8); appended so the numbers above stay as stored.
+        /// </summary>
+        None
     }
 }

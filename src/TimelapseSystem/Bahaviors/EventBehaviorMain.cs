@@ -7,7 +7,21 @@ namespace TimelapseSystem.Bahaviors
 {
 	public class EventBehaviorMain
 	{
-		public static int CurrentCharacterState = 0;
+		/// <summary>
+		/// The road's event states; 0 (Walking) is the start value.
+		/// </summary>
+		public enum CharacterState
+		{
+			Walking,
+			Fighting,
+			Death,
+			Escape,
+			Wait,
+			Strafing,
+			CompleteWithAutoContinue
+		}
+
+		public static CharacterState CurrentCharacterState = 0;
 		private static bool TicTac = true;
 		private static string EnemyString = "true";
 
@@ -39,22 +53,22 @@ namespace TimelapseSystem.Bahaviors
 		/// </summary>
 		public static void EventOccured (bool IsArena = false)
 		{
-			if (CurrentCharacterState == Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking) {
+			if (CurrentCharacterState == CharacterState.Walking) {
 				if (IsArena) {
 					CurrentCharacterState = ArenaBattleBehavior ();
 				} else {
 					CurrentCharacterState = DefaultWalkingBehavior ();
 				}
-			} else if (CurrentCharacterState == Characters.Actions.PlayerCharacterUpdater.CharacterState.Fighting) {
+			} else if (CurrentCharacterState == CharacterState.Fighting) {
 				CurrentCharacterState = DefaultFightingBehavior (IsArena);
-			} else if (CurrentCharacterState == Characters.Actions.PlayerCharacterUpdater.CharacterState.Escape) {
+			} else if (CurrentCharacterState == CharacterState.Escape) {
 				CurrentCharacterState = DefaultWaitBehavior (IsArena);
 			}
 
 			// The hero only respawns once 5 seconds have passed since CharacterDeath and the scene
 			// overlay is fully closed. FirstLoad skips both waits, so a save that loaded in the
 			// Death state respawns on the very first call.
-			if (CurrentCharacterState == Characters.Actions.PlayerCharacterUpdater.CharacterState.Death) {
+			if (CurrentCharacterState == CharacterState.Death) {
 				if (PlayerAnimatorEvents == null) {
 					PlayerAnimatorEvents = Characters.CharactersStorage.Instance.LocalPlayerObject.GetComponent<Characters.Actions.PlayerCharacterUpdater> ().AnimatorEventsScript;
 				}
@@ -76,7 +90,7 @@ namespace TimelapseSystem.Bahaviors
 
 			// After an arena win, ArenaWinTimer starts the same 5 second delay before the respawn
 			// that ends the arena round.
-			if (CurrentCharacterState == Characters.Actions.PlayerCharacterUpdater.CharacterState.Wait) {
+			if (CurrentCharacterState == CharacterState.Wait) {
 				TimeSpan TS = DateTime.UtcNow.Subtract (ArenaWinTimer);
 
 				if (TS.TotalSeconds > 5f || FirstLoad) {
@@ -100,16 +114,16 @@ namespace TimelapseSystem.Bahaviors
 		/// possible enemy encounter, and only then moving the hero. Because arrival and encounter
 		/// return early, the hero does not move on a step that ends in either of them.
 		/// </summary>
-		public static int DefaultWalkingBehavior ()
+		public static CharacterState DefaultWalkingBehavior ()
 		{	
 			// With no tutorial updater, or while a tutorial step is blocking, the hero stays in
 			// place and still reports Walking.
 			if (TutorialSystem.TutorialSystemUpdater.Instance == null) {
-				return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+				return CharacterState.Walking;
 			}
 
 			if (TutorialSystem.TutorialSystemUpdater.Instance.StepBlock != null) {
-				return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+				return CharacterState.Walking;
 			}
 
 			if(!TutorialSystem.TutorialSystemUpdater.Instance.Steps[0].StepComplete){
@@ -124,7 +138,7 @@ namespace TimelapseSystem.Bahaviors
 					PlayerAnimatorEvents = Characters.CharactersStorage.Instance.LocalPlayerObject.GetComponent<Characters.Actions.PlayerCharacterUpdater> ().AnimatorEventsScript;
 				}
 				PlayerAnimatorEvents.Death ();
-				return Characters.Actions.PlayerCharacterUpdater.CharacterState.Death;
+				return CharacterState.Death;
 			}
 
 			// This counter rises once per step walked since the last fight. It drives the
@@ -190,7 +204,7 @@ namespace TimelapseSystem.Bahaviors
 							if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart >= AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart) {
 								if (AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].IsAvailable == 0) {
 									TimelapseUpdater.Instance.NextCity = 0;
-									return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+									return CharacterState.Walking;
 								} else {
 									// The hero snaps to the town's exact distance so overshoot
 									// from the step size does not build up. The fader plays the
@@ -198,7 +212,7 @@ namespace TimelapseSystem.Bahaviors
 									Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart = AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart;
 									Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection = 1;
 									FaderMain.Instance.StartFaderIn (2, 0f);
-									return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+									return CharacterState.Walking;
 								}
 							}
 				} else if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == -1) {
@@ -208,7 +222,7 @@ namespace TimelapseSystem.Bahaviors
 								Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart = AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart;
 								Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection = 1;
 								FaderMain.Instance.StartFaderIn (2, 0f);
-								return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+								return CharacterState.Walking;
 							}
 				}
 
@@ -229,7 +243,7 @@ namespace TimelapseSystem.Bahaviors
 
 							FatigueSystem.fs_Main.AddTimer (10f);
 
-							return Characters.Actions.PlayerCharacterUpdater.CharacterState.Fighting;
+							return CharacterState.Fighting;
 						} else {
 							// No enemy could be picked, so the step count restarts rather than
 							// forcing an encounter on every step.
@@ -280,14 +294,14 @@ namespace TimelapseSystem.Bahaviors
 
 			}
 
-			return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+			return CharacterState.Walking;
 		}
 
 		/// <summary>
 		/// One arena step. The first call only starts StartArenaTimer, and calls within the next
 		/// second return Walking, which gives the arena a short warm-up before any fight.
 		/// </summary>
-		private static int ArenaBattleBehavior ()
+		private static CharacterState ArenaBattleBehavior ()
 		{	
 			if (PlayerAnimatorEvents == null) {
 				PlayerAnimatorEvents = Characters.CharactersStorage.Instance.LocalPlayerObject.GetComponent<Characters.Actions.PlayerCharacterUpdater> ().AnimatorEventsScript;
@@ -295,11 +309,11 @@ namespace TimelapseSystem.Bahaviors
 
 			if (StartArenaTimer == DateTime.MinValue) {
 				StartArenaTimer = DateTime.UtcNow;
-				return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+				return CharacterState.Walking;
 			} else {
 				TimeSpan TS = DateTime.UtcNow.Subtract (StartArenaTimer);
 				if (TS.TotalSeconds < 1f) {
-					return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+					return CharacterState.Walking;
 				}
 			}
 
@@ -312,7 +326,7 @@ namespace TimelapseSystem.Bahaviors
 					PlayerAnimatorEvents = Characters.CharactersStorage.Instance.LocalPlayerObject.GetComponent<Characters.Actions.PlayerCharacterUpdater> ().AnimatorEventsScript;
 				}
 				PlayerAnimatorEvents.Death ();
-				return Characters.Actions.PlayerCharacterUpdater.CharacterState.Death;
+				return CharacterState.Death;
 			}
 
 			// Resetting the walk counter keeps the town encounter rules from carrying over into
@@ -330,12 +344,12 @@ namespace TimelapseSystem.Bahaviors
 				EnemyString = SelectArenaEnemyForFight ();
 				if (EnemyString != "false") {
 					TicTac = false;
-					return Characters.Actions.PlayerCharacterUpdater.CharacterState.Fighting;
+					return CharacterState.Fighting;
 				}
 			}
 
 
-			return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+			return CharacterState.Walking;
 		}
 
 		/// <summary>
@@ -640,12 +654,12 @@ namespace TimelapseSystem.Bahaviors
 		/// and when it is false the enemy strikes. The enemy is picked at random from the active
 		/// pool.
 		/// </summary>
-		public static int DefaultFightingBehavior (bool IsArena = false)
+		public static CharacterState DefaultFightingBehavior (bool IsArena = false)
 		{
 			WalkEventsCount = 0;
 
 			if (TutorialSystem.TutorialSystemUpdater.Instance.StepBlock != null) {
-				return Characters.Actions.PlayerCharacterUpdater.CharacterState.Fighting;
+				return CharacterState.Fighting;
 			}
 
 			if(!TutorialSystem.TutorialSystemUpdater.Instance.Steps[1].StepComplete){
@@ -657,7 +671,7 @@ namespace TimelapseSystem.Bahaviors
 			MessageEnemyIcon.Clear ();
 			MessageEnemyText.Clear ();
 
-			int NextCharState = Characters.Actions.PlayerCharacterUpdater.CharacterState.Fighting;
+			CharacterState NextCharState = CharacterState.Fighting;
 
 
 			Characters.Enemy.EnemyMain.EnemyInfoClass EnemyInfo = null;
@@ -776,7 +790,7 @@ namespace TimelapseSystem.Bahaviors
 					Characters.Enemy.EnemyMain.EnemyDeathObjectsPool.Add (EnemyInfo.Object);
 
 
-					NextCharState = Characters.Actions.PlayerCharacterUpdater.CharacterState.Escape;
+					NextCharState = CharacterState.Escape;
 					return NextCharState;
 				}
 			}
@@ -869,10 +883,10 @@ namespace TimelapseSystem.Bahaviors
 					// arena win goes through Wait, which stamps ArenaWinTimer for the delayed
 					// respawn.
 					if (!IsArena) {
-						NextCharState = Characters.Actions.PlayerCharacterUpdater.CharacterState.Escape;
+						NextCharState = CharacterState.Escape;
 					} else {
 						ArenaWinTimer = DateTime.UtcNow;
-						NextCharState = Characters.Actions.PlayerCharacterUpdater.CharacterState.Wait;
+						NextCharState = CharacterState.Wait;
 					}
 					UI.EnemyInfo.EnemyInfoUI.Instance.Load (false);
 				}
@@ -924,7 +938,7 @@ namespace TimelapseSystem.Bahaviors
 
 						AppMetricaStratum.am_Stratum.Event ("InGame", AnalyticsResult);
 					}
-					NextCharState = Characters.Actions.PlayerCharacterUpdater.CharacterState.Death;
+					NextCharState = CharacterState.Death;
 				}
 
 				TicTac = true;
@@ -962,9 +976,9 @@ namespace TimelapseSystem.Bahaviors
 		/// <summary>
 		/// Escape always leads straight back to Walking on the next turn.
 		/// </summary>
-		private static int DefaultWaitBehavior (bool arena)
+		private static CharacterState DefaultWaitBehavior (bool arena)
 		{
-			return Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+			return CharacterState.Walking;
 		}
 
 		/// <summary>
@@ -973,7 +987,7 @@ namespace TimelapseSystem.Bahaviors
 		/// </summary>
 		public static void ReturnToTheCity ()
 		{
-			CurrentCharacterState = Characters.Actions.PlayerCharacterUpdater.CharacterState.Walking;
+			CurrentCharacterState = CharacterState.Walking;
 			EventBehaviorCharRespawn.Respawn ();
 
 		}

@@ -5,7 +5,6 @@ using ADS;
 using Audio;
 using HelpersScript;
 using InventorySystem;
-using UI.RewardUI;
 using UnityEngine;
 using static Characters.Enemy.EnemyMain;
 

@@ -2,9 +2,7 @@ using Characters;
 using Characters.Actions;
 using Characters.Enemy;
 using ADS;
-using UI.RespawnUI;
 using UnityEngine;
-using static UI.RespawnUI.RespawnMain;
 
 namespace TimelapseSystem.Bahaviors
 {

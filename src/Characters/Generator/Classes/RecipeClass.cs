@@ -13,13 +13,15 @@ public class RecipeClass
         public enum GenderClass
         {
             Male,
-            Female
+            Female,
+            None
         }
 
         public GenderClass Gender;
         public int SkinType;
         public int Hairs;
 
+        [Serializable]
         public class EquipmentClass
         {
             public int Helmet;

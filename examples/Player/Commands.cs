@@ -1,0 +1,148 @@
+// The host example's typed commands: each stands in for a tap or a look at the screen.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public class Commands
+    {
+        /// <summary>
+        /// Runs one line; false ends the Player. wait is how long the frames run before the next line.
+        /// </summary>
+        public bool Execute(string line, out float wait)
+        {
+            wait = 0f;
+            string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+                return true;
+            string rest = parts.Length > 2 ? parts[2] : null;
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "wait":
+                    wait = float.Parse(parts[1], CultureInfo.InvariantCulture);
+                    return true;
+                case "call":
+                    Call(parts[1], rest);
+                    return true;
+                case "set":
+                    Set(parts[1], rest ?? string.Empty);
+                    return true;
+                case "show":
+                    Console.WriteLine(parts[1] == "scene" ? SceneManager.GetActiveScene().buildIndex.ToString() : Format(Get(parts[1])));
+                    return true;
+            }
+            Console.WriteLine("commands: call Type.Method [arg] | set Type.Field value | show Type.Field | show scene | wait seconds | quit");
+            return true;
+        }
+
+        /// <summary>
+        /// "Type" or "Type#N": the live component of that type (the Nth one, from 0).
+        /// </summary>
+        public static Component Find(string name)
+        {
+            int index = 0;
+            int hash = name.IndexOf('#');
+            if (hash >= 0)
+            {
+                index = int.Parse(name.Substring(hash + 1));
+                name = name.Substring(0, hash);
+            }
+            Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == name || t.Name == name));
+            if (type == null)
+                throw new ArgumentException("no component type " + name);
+            var live = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>()
+                .OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ToList();
+            if (index >= live.Count)
+                throw new ArgumentException("no live " + name + (index > 0 ? "#" + index : string.Empty));
+            return live[index];
+        }
+
+        static (Component target, string member) Split(string path)
+        {
+            int dot = path.LastIndexOf('.');
+            return (Find(path.Substring(0, dot)), path.Substring(dot + 1));
+        }
+
+        const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+        static void Call(string path, string arg)
+        {
+            var (target, member) = Split(path);
+            MethodInfo method = target.GetType().GetMethods(Members | BindingFlags.Static)
+                .Where(m => m.Name == member && m.GetParameters().Length == (arg == null ? 0 : 1))
+                .OrderBy(m => m.IsPublic ? 0 : 1).FirstOrDefault();
+            if (method == null)
+                throw new ArgumentException("no method " + path);
+            object[] values = arg == null ? new object[0] : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
+            method.Invoke(method.IsStatic ? null : target, values);
+        }
+
+        static object Get(string path)
+        {
+            var (target, member) = Split(path);
+            FieldInfo field = target.GetType().GetField(member, Members | BindingFlags.Static);
+            if (field != null)
+                return field.GetValue(target);
+            PropertyInfo property = target.GetType().GetProperty(member, Members | BindingFlags.Static);
+            if (property != null)
+                return property.GetValue(target);
+            throw new ArgumentException("no field " + path);
+        }
+
+        static void Set(string path, string value)
+        {
+            var (target, member) = Split(path);
+            object current = Get(path);
+            if (current is InputField input)
+                input.text = value;
+            else if (current is Toggle toggle)
+                toggle.isOn = bool.Parse(value);
+            else if (current is Text text)
+                text.text = value;
+            else
+            {
+                FieldInfo field = target.GetType().GetField(member, Members | BindingFlags.Static);
+                field.SetValue(target, Convert(value, field.FieldType));
+            }
+        }
+
+        static object Convert(string value, Type type)
+        {
+            if (type == typeof(string))
+                return value;
+            if (type.IsEnum)
+                return Enum.Parse(type, value);
+            return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        static string Format(object value)
+        {
+            switch (value)
+            {
+                case null:
+                    return "null";
+                case Text text:
+                    return text.text;
+                case InputField input:
+                    return input.text;
+                case Toggle toggle:
+                    return toggle.isOn.ToString();
+                case GameObject gameObject:
+                    return gameObject.activeSelf ? "active" : "inactive";
+                case Component component:
+                    return component.gameObject.activeSelf ? "active" : "inactive";
+            }
+            if (value is System.Collections.IEnumerable list && !(value is string))
+                return string.Join(", ", list.Cast<object>().Select(Format));
+            return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+    }
+}

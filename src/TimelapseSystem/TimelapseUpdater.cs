@@ -1,0 +1,44 @@
+using TimelapseSystem.Bahaviors;
+using UnityEngine;
+
+namespace TimelapseSystem
+{
+    /// <summary>
+    /// The clock of the road and the arena fight (scenes 3 and 6): every DefaultEventOccuredDelay
+    /// seconds it runs one EventBehaviorMain turn, in arena mode when the scene's GameSceneScript
+    /// says IsArena. NextCity is the town the hero walks to in this scene (0: not chosen yet).
+    /// </summary>
+    public class TimelapseUpdater : MonoBehaviour
+    {
+        public static TimelapseUpdater Instance { set; get; }
+
+        public int NextCity;
+
+        private bool IsArena;
+
+        private float Timer;
+
+        void Awake()
+        {
+            Instance = this;
+        }
+
+        void Start()
+        {
+            GameSceneScript sceneScript = FindObjectOfType<GameSceneScript>();
+            IsArena = sceneScript != null && sceneScript.IsArena;
+        }
+
+        void Update()
+        {
+            Timer += Time.deltaTime;
+            if (Timer < AppSettings.SettingsGlobal.Instance.DefaultEventOccuredDelay)
+            {
+                return;
+            }
+            Timer = 0f;
+            EventBehaviorMain.EventOccured(IsArena);
+            TimelapseMain.Stamp();
+        }
+    }
+}

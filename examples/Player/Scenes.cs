@@ -1,13 +1,13 @@
 // The host example's scenes: for each build index the game's components that the scene holds,
 // with the Inspector values that the jobs need. Null Inspector references are wired by the
-// engine stand-in.
+// engine stand-in. Each scene's parts are in the Scenes.*.cs files beside this one.
 using System;
 using AppSettings;
 using UnityEngine;
 
 namespace Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register(string serverUrl)
         {
@@ -23,15 +23,29 @@ namespace Player
                 Add<DontDestroy>("SystemMessage").gameObject.AddComponent<SystemMessage.SystemMessageUpdater>();
                 Add<LoadGlobalSettings>("Loading");
             });
-            // 1: start screen and character creator.
-            EngineHost.RegisterScene(1, () =>
-            {
-            });
+            EngineHost.RegisterScene(1, () => StartScene());
+            EngineHost.RegisterScene(2, () => { TownCity(); TownShop(); TownAds(); TownGuilds(); TownChat(); });
+            EngineHost.RegisterScene(3, () => RoadScene());
+            EngineHost.RegisterScene(4, () => TowerScene());
+            EngineHost.RegisterScene(5, () => ArenaLobbyScene());
+            EngineHost.RegisterScene(6, () => ArenaFightScene());
         }
 
         static T Add<T>(string name) where T : Component
         {
             return new GameObject(name).AddComponent<T>();
         }
+
+        // Each scene part is written in its own file; a part not yet written adds nothing.
+        static partial void StartScene();
+        static partial void TownCity();
+        static partial void TownShop();
+        static partial void TownAds();
+        static partial void TownGuilds();
+        static partial void TownChat();
+        static partial void RoadScene();
+        static partial void TowerScene();
+        static partial void ArenaLobbyScene();
+        static partial void ArenaFightScene();
     }
 }

@@ -24,11 +24,11 @@ namespace Player
                 Add<LoadGlobalSettings>("Loading");
             });
             EngineHost.RegisterScene(1, () => StartScene());
-            EngineHost.RegisterScene(2, () => { TownCity(); TownShop(); TownAds(); TownGuilds(); TownChat(); });
-            EngineHost.RegisterScene(3, () => RoadScene());
+            EngineHost.RegisterScene(2, () => { Hero(); TownCity(); TownShop(); TownAds(); TownGuilds(); TownChat(); });
+            EngineHost.RegisterScene(3, () => { Hero(); RoadScene(); });
             EngineHost.RegisterScene(4, () => TowerScene());
-            EngineHost.RegisterScene(5, () => ArenaLobbyScene());
-            EngineHost.RegisterScene(6, () => ArenaFightScene());
+            EngineHost.RegisterScene(5, () => { Hero(); ArenaLobbyScene(); });
+            EngineHost.RegisterScene(6, () => { Hero(); ArenaFightScene(); });
         }
 
         static T Add<T>(string name) where T : Component

@@ -23,7 +23,9 @@ namespace UnityEngine
         /// path is relative to the Resources folder, "/"-separated, without extension. A .prefab
         /// file gives a prefab GameObject (or, when a component type is asked, that component of
         /// its root); a .json / .txt file a TextAsset; anything else a blank placeholder of the
-        /// asked type named after the path's last part (a GameObject when the type is Object).
+        /// asked type named after the path's last part (a GameObject when the type is Object). The
+        /// game's missing art prefabs are animated sprites, so a placeholder GameObject holds an
+        /// Animator, which keeps the parameters the game sets on it.
         /// The same path and type give the same object again.
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
@@ -75,6 +77,7 @@ namespace UnityEngine
                     GameObject go = new GameObject(name);
                     if (type == typeof(Object) || type == typeof(GameObject))
                     {
+                        go.AddComponent<Animator>();
                         return go;
                     }
                     return type.IsAbstract ? null : go.AddComponent(type);

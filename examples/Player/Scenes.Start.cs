@@ -2,6 +2,7 @@
 // one object, as CreateCharacterScript looks StartSceneMain up beside itself), the generator's
 // Male and Female lists, and the hero's storage that the later scenes hold.
 using System.Collections.Generic;
+using AppSettings;
 using Characters;
 using Characters.Generator;
 using UnityEngine;
@@ -33,6 +34,24 @@ namespace Player
         static void Hero()
         {
             Add<CharactersStorage>("CharactersStorage");
+        }
+
+        /// <summary>
+        /// PlayerPrefsLoader's list (scene 0): the hero's own prefs, which SoftClear deletes when the
+        /// server no longer knows the hero; the settings copy, options, purchases, ads, sign-in and
+        /// tutorial progress belong to the device and are kept.
+        /// </summary>
+        static List<PlayerPrefsLoader.PrefsClass> HeroPrefs()
+        {
+            var prefs = new List<PlayerPrefsLoader.PrefsClass>();
+            foreach (string name in new[] { "Character_ID", "Character_Name", "Character_Gender", "Character_Recipe",
+                "Character_Parameters", "Char_Achievements", "ServerHashCode", "DataLastSave", "DataLastSend",
+                "LastEventOccured", "Arena_Info", "TmpAchivesCycle", "LeaderboardProgress", "GuildSystemInfo", "DailyRewards" })
+            {
+                var state = name == "Character_ID" ? PlayerPrefsLoader.PrefTypeState.Int : PlayerPrefsLoader.PrefTypeState.String;
+                prefs.Add(new PlayerPrefsLoader.PrefsClass { Name = name, state = state });
+            }
+            return prefs;
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Player
             {
                 var services = Add<DontDestroy>("Services").gameObject;
                 services.AddComponent<Server.Request>().URL = serverUrl;
-                services.AddComponent<PlayerPrefsLoader>();
+                services.AddComponent<PlayerPrefsLoader>().Prefs = HeroPrefs();
                 services.AddComponent<AppMetricaStratum.am_Stratum>();
                 services.AddComponent<FPSCounter>();
                 Add<DontDestroy>("Fader").gameObject.AddComponent<FaderMain>();

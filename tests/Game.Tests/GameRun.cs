@@ -1,7 +1,9 @@
 // Test helper: a fresh engine stand-in with the Player's scenes, a clean data folder and the server
 // stand-in on a free loopback port; frames are stepped by the test.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -16,15 +18,14 @@ namespace Game.Tests
         public GameServer.Server Server;
         public string Url;
         public string DataPath;
+        readonly List<string> dataPaths = new List<string>();
 
         public GameRun(bool serverUp = true, string minVersion = null)
         {
             EngineHost.Reset();
             GooglePlayGames.PlayGamesPlatform.StandInReset();
             AppMetrica.Reports.Clear();
-            DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(DataPath);
-            Application.persistentDataPath = DataPath;
+            DataPath = NewDataPath();
             int port = FreePort();
             Url = "http://127.0.0.1:" + port + "/";
             if (serverUp)
@@ -36,7 +37,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Loads the scene and steps frames until cond holds (real time, for the HTTP replies).
+        /// Loads the scene and runs one frame.
         /// </summary>
         public void Load(int buildIndex)
         {
@@ -65,6 +66,17 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// NewHero, then the hero stands in the town at that distance (0: the first town) and
+        /// scene 2 is loaded as when the hero walks in.
+        /// </summary>
+        public void NewHeroInTown(string name = "Hero", int distance = 0)
+        {
+            NewHero(name);
+            Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart = distance;
+            GoTo(2);
+        }
+
+        /// <summary>
         /// Loads the scene and returns once it is the active one and its Start methods have run.
         /// </summary>
         public void GoTo(int buildIndex)
@@ -89,6 +101,29 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The server's answer to "getchar" for the hash stored on this device: the hero as the
+        /// server keeps it (param is its ParametersClass.Parameters JSON).
+        /// </summary>
+        public StartSceneMain.ResponseClass ServerHero()
+        {
+            string body = "{\"Version\":\"" + Application.version + "\",\"ServerHashCode\":\"" + PlayerPrefs.GetString("ServerHashCode") + "\"}";
+            using (var http = new HttpClient())
+            {
+                string reply = http.PostAsync(Url + "getchar", new StringContent(body)).Result.Content.ReadAsStringAsync().Result;
+                return JsonUtility.FromJson<StartSceneMain.ResponseClass>(reply);
+            }
+        }
+
+        /// <summary>
+        /// The app on another device: a fresh start with an empty data folder, the same server.
+        /// </summary>
+        public void NewDevice()
+        {
+            Restart();
+            DataPath = NewDataPath();
+        }
+
+        /// <summary>
         /// Ends this run as if the app were closed; the data folder stays for a later start.
         /// </summary>
         public void Restart()
@@ -96,6 +131,15 @@ namespace Game.Tests
             EngineHost.Reset();
             GooglePlayGames.PlayGamesPlatform.StandInReset();
             Player.Scenes.Register(Url);
+        }
+
+        string NewDataPath()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            Application.persistentDataPath = path;
+            dataPaths.Add(path);
+            return path;
         }
 
         public static int FreePort()
@@ -111,7 +155,10 @@ namespace Game.Tests
         {
             EngineHost.Reset();
             Server?.Stop();
-            try { Directory.Delete(DataPath, true); } catch (IOException) { }
+            foreach (string path in dataPaths)
+            {
+                try { Directory.Delete(path, true); } catch (IOException) { }
+            }
         }
     }
 }

@@ -76,12 +76,14 @@ namespace Player
         static void Call(string path, string arg)
         {
             var (target, member) = Split(path);
+            int given = arg == null ? 0 : 1;
+            // Parameters past the given one must be optional: they take their defaults.
             MethodInfo method = target.GetType().GetMethods(Members | BindingFlags.Static)
-                .Where(m => m.Name == member && m.GetParameters().Length == (arg == null ? 0 : 1))
-                .OrderBy(m => m.IsPublic ? 0 : 1).FirstOrDefault();
+                .Where(m => m.Name == member && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(p => p.IsOptional))
+                .OrderBy(m => m.IsPublic ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault();
             if (method == null)
                 throw new ArgumentException("no method " + path);
-            object[] values = arg == null ? new object[0] : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
+            object[] values = method.GetParameters().Select((p, i) => i < given ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
             method.Invoke(method.IsStatic ? null : target, values);
         }
 

@@ -93,6 +93,7 @@ namespace UnityEngine
                     continue;
                 }
                 Component copy = component is Transform ? clone.transform : clone.AddComponent(component.GetType());
+                copy.engineUnassigned = component.engineUnassigned;
                 map[component] = copy;
                 pairs.Add(new KeyValuePair<Component, Component>(component, copy));
             }

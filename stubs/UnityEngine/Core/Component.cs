@@ -8,6 +8,12 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
 
+        /// <summary>
+        /// Reference fields a prefab file leaves unassigned (given as null): no wiring fills them,
+        /// in the prefab or in its clones.
+        /// </summary>
+        internal HashSet<string> engineUnassigned;
+
         public Transform transform
         {
             get { return (object)gameObject == null ? null : gameObject.transform; }

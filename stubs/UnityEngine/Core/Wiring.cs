@@ -12,7 +12,8 @@ namespace UnityEngine
     /// component (Text, Button, Transform, ...) -> new child named after the field holding one;
     /// an asset (Sprite, AudioClip, ...) -> blank placeholder; one of the game's own components ->
     /// the scene's instance, else an inactive child holding a new one. [HideInInspector] fields
-    /// get no objects. Non-null [Serializable] values and their lists are wired inside.
+    /// get no objects, nor fields a prefab file leaves unassigned. Non-null [Serializable] values
+    /// and their lists are wired inside.
     /// </summary>
     internal static class Wiring
     {
@@ -89,7 +90,7 @@ namespace UnityEngine
         {
             foreach (FieldInfo field in SerializedFields.Of(target.GetType()))
             {
-                if (SerializedFields.IsEngineBaseField(field))
+                if (SerializedFields.IsEngineBaseField(field) || (target is Component c && c.engineUnassigned != null && c.engineUnassigned.Contains(field.Name)))
                 {
                     continue;
                 }

@@ -73,14 +73,14 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new hero enters the town; the checker's first poll (about 5 s in) loads the history.
+        /// A new hero enters the town; the checker's first poll (about 5 s in) loads the history,
+        /// with what happened first on the server.
         /// </summary>
-        static GameRun Town(Action<GameRun> beforeTown = null)
+        static GameRun Town(Action<GameRun> first = null)
         {
             var run = new GameRun();
-            run.NewHero("Hero");
-            beforeTown?.Invoke(run);
-            run.GoTo(2);
+            run.NewHeroInTown("Hero");
+            first?.Invoke(run);
             Assert.True(run.RunUntil(() => !(bool)GetStatic("FirstLoad"), 15f));
             return run;
         }

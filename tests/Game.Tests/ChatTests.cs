@@ -112,7 +112,7 @@ namespace Game.Tests
             return ChatSystemMain.UI.LoadedTextElements.Where(r => r.gameObject.activeSelf).Select(r => r.TextField.text).ToArray();
         }
 
-        static void Type(GameRun run, string text)
+        static void Send(GameRun run, string text)
         {
             ChatSystemMain.UI.Input.text = text;
             ChatSystemMain.UI.SendMessage();
@@ -162,7 +162,7 @@ namespace Game.Tests
             using (var run = Town())
             {
                 Open();
-                Type(run, "What the SHIT");
+                Send(run, "What the SHIT");
                 Assert.Equal("<color=#4169E1>Hero</color>: What the <3", Rows().Single());
             }
         }
@@ -174,7 +174,7 @@ namespace Game.Tests
             {
                 Open();
                 // The reply to a send repeats what came since the last request, "one" included.
-                Type(run, "two");
+                Send(run, "two");
                 Poll(run);
                 Assert.Equal(new[] { 1, 2 }, ChatSystemMain.MessagesIDs["en"]);
                 Assert.Equal(2, Rows().Length);
@@ -199,7 +199,7 @@ namespace Game.Tests
                 ChatSystemMain.UI.SwitchChannel();
                 Assert.True(ChatSystemMain.UI.RightToggle.activeSelf);
                 Assert.Empty(Rows());
-                Type(run, "guild only");
+                Send(run, "guild only");
                 Assert.Equal("<color=#4169E1>Hero</color>: guild only", Rows().Single());
                 // Not for players outside the guild.
                 Assert.DoesNotContain("guild only", Say(run, ann, "guild_1", "let me in"));

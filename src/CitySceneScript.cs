@@ -78,6 +78,8 @@ public class CitySceneScript : MonoBehaviour
         Dictionary<string, object> eventParameters = new Dictionary<string, object>();
         eventParameters.Add("Towns", "enter_id_" + CityId);
         am_Stratum.Event("InGame", eventParameters);
+
+        StartCoroutine(CheckTime());
     }
 
     public void SoundAudio(string Sound)

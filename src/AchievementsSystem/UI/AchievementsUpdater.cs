@@ -165,6 +165,7 @@ namespace AchievementsSystem.UI
 					DisableItemElementsPool.Add(ItemElementsPool[i]);
 				}
 			}
+			ItemElementsPool.Clear();
 			for (int j = 0; j < AchievementsMain.CurrentPrefs.Acivements.Count; j++)
 			{
 				// ArenaLeague and TowerHeight goals get no row here.

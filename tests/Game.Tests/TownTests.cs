@@ -48,6 +48,7 @@ namespace Game.Tests
             DailyRewardsMain.DailyRewards = new DailyRewardsClass();
             BonusesTipUpdater.FailCounter = 0;
             ADSMain.FirstLaunch = true;
+            ADSMain.ADSData = null;
             var run = new GameRun();
             run.NewHero();
             Hero.DistanceFromStart = 0;

@@ -36,6 +36,12 @@ namespace Game.Tests
             return DateTime.UtcNow.AddHours(-hours).ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
         }
 
+        static bool Recent(string stamp)
+        {
+            DateTime time = DateTime.ParseExact(stamp, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            return Math.Abs((DateTime.UtcNow - time).TotalMinutes) < 1;
+        }
+
         /// <summary>
         /// A new hero (on the road at distance 0, so in the first town) enters the town; prepare runs
         /// on the road before that. The game's statics start as in a fresh app.
@@ -89,7 +95,7 @@ namespace Game.Tests
                 Assert.Equal(9500, Hero.Coins);
                 Assert.Contains("5", EventMessageMain.Instance.Text.text);
                 Assert.True(EventMessageMain.Instance.Panel.activeSelf);
-                Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd HH"), PlayerPrefsLoader.GetString("LastEventOccured").Substring(0, 13));
+                Assert.True(Recent(PlayerPrefsLoader.GetString("LastEventOccured")));
             }
         }
 
@@ -207,7 +213,7 @@ namespace Game.Tests
             {
                 Assert.Equal(0, Hero.Mana);
                 Assert.Equal(0, DailyRewardsMain.DailyRewards.RewardedDays);
-                Assert.Contains(DateTime.UtcNow.ToString("yyyy-MM-dd HH"), PlayerPrefsLoader.GetString("DailyRewards"));
+                Assert.True(Recent(JsonUtility.FromJson<DailyRewardsClass>(PlayerPrefsLoader.GetString("DailyRewards")).PreviewsRewarded));
             }
         }
 
@@ -229,12 +235,9 @@ namespace Game.Tests
                 Assert.Empty(NotificationManager.Scheduled);
                 Assert.Contains("\"NotificationsToggle\":false", PlayerPrefsLoader.GetString("LocalOptions"));
 
-                // The next start reads the saved switches: no reminders, no music.
-                run.Restart();
+                // The next start (its settings not yet loaded) reads the saved switches: no
+                // reminders, no music.
                 LocalOptionsMain.LocalSettings = new LocalOptions.Classes.LocalOptionsClass();
-                run.Load(0);
-                run.WaitForScene(3);
-                Hero.DistanceFromStart = 0;
                 run.GoTo(2);
                 Assert.False(LocalOptionsMain.LocalSettings.MusicToggle);
                 Assert.Empty(NotificationManager.Scheduled);

@@ -80,6 +80,8 @@ namespace GuildsSystem.UI{
 						if(LoadedObjects.Count >= i+1)
 						{
 							NewElem = LoadedObjects[i];
+							// Hidden first, so that showing it again runs OnEnable with this member's vote state.
+							NewElem.gameObject.SetActive(false);
 						}else{
 							GameObject newObj = GameObject.Instantiate(Prefab, Prefab.transform.position, Prefab.transform.rotation) as GameObject;
 							newObj.transform.parent = Content;

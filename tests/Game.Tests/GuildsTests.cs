@@ -8,7 +8,6 @@ using GuildsSystem;
 using GuildsSystem.UI;
 using SystemMessage;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -58,21 +57,13 @@ namespace Game.Tests
             return Post(run, "getguild", hash);
         }
 
-        /// <summary>The game started anew with a new hero in town (scene 2).</summary>
+        /// <summary>A new player's hero in the first town (scene 2), the guild window in it.</summary>
         static GameRun Town()
         {
             var run = new GameRun();
+            // A new start of the game: the guild state is loaded once a session.
             GuildsSystemMain.SystemInfo = null;
-            run.Load(0);
-            Assert.True(run.RunUntil(() => SceneManager.GetActiveScene().buildIndex == 1));
-            // TODO(issue-3): GameRun.NewHero / GoTo.
-            Other me = Hero(run, "Tester");
-            PlayerPrefsLoader.SetString("ServerHashCode", me.Hash);
-            PlayerPrefsLoader.SetInt("Character_ID", me.ID);
-            PlayerPrefsLoader.SetString("Character_Name", "Tester");
-            new GameObject("Storage").AddComponent<CharactersStorage>();
-            run.Load(2);
-            EngineHost.Frame(0.02f);
+            run.NewHeroInTown("Tester");
             return run;
         }
 

@@ -544,14 +544,15 @@ namespace GuildsSystem
                 GuildSystemInfo.CurrentGuildInfo cg = JsonUtility.FromJson<GuildSystemInfo.CurrentGuildInfo>(s);
                 if (cg.ResponseCode == 0)
                 {
-                    // The creation cost is taken locally on success, with no clamp at zero.
+                    // The creation cost is taken locally on success, with no clamp at zero, and saved.
                     CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GuildCreatNew.CreateCost;
+                    CharactersStorage.SaveLocalCharParameters(false);
                     SystemInfo.CurrentGuild = cg;
                     SaveSystemInfo();
                     GuildsSystemMain.UIMain.LoadGuildInfo();
                 }
                 else
-                if (cg.ResponseCode == 3) { CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GuildCreatNew.CreateCost; SystemInfo.CurrentGuild = cg; SaveSystemInfo(); GuildsSystemMain.UIMain.LoadGuildInfo(); } else
+                if (cg.ResponseCode == 3) { CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GuildCreatNew.CreateCost; CharactersStorage.SaveLocalCharParameters(false); SystemInfo.CurrentGuild = cg; SaveSystemInfo(); GuildsSystemMain.UIMain.LoadGuildInfo(); } else
                 {
                     SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + cg.ResponseCode, null);
                 }

@@ -4,6 +4,7 @@ using System.Text;
 using System.Text.Json.Nodes;
 using AppSettings;
 using Characters;
+using Characters.Parameters;
 using GuildsSystem;
 using GuildsSystem.UI;
 using SystemMessage;
@@ -162,6 +163,9 @@ namespace Game.Tests
                 JsonObject g = Guild(run, MyHash);
                 Assert.Equal("Iron Wolves", (string)g["GuildName"]);
                 Assert.Equal(first.fs, (int)g["GuildLogo"]["fs"]);
+
+                // Saved, so the cost stays paid when the game is started again.
+                Assert.Equal(50000, JsonUtility.FromJson<ParametersClass.Parameters>(PlayerPrefsLoader.GetString("Character_Parameters")).Coins);
             }
         }
 

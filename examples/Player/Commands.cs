@@ -65,10 +65,41 @@ namespace Player
             return live[index];
         }
 
-        static (Component target, string member) Split(string path)
+        /// <summary>
+        /// "Type.Field.Field.Member": the object that holds Member (the component, or the value
+        /// reached through its fields) and Member's name.
+        /// </summary>
+        static (object target, string member) Split(string path)
         {
-            int dot = path.LastIndexOf('.');
-            return (Find(path.Substring(0, dot)), path.Substring(dot + 1));
+            string[] names = path.Split('.');
+            for (int i = 1; i < names.Length; i++)
+            {
+                Component component;
+                try
+                {
+                    component = Find(string.Join(".", names, 0, i));
+                }
+                catch (ArgumentException) when (i < names.Length - 1)
+                {
+                    continue;
+                }
+                object target = component;
+                for (int j = i; j < names.Length - 1; j++)
+                    target = Member(target, names[j]);
+                return (target, names[names.Length - 1]);
+            }
+            throw new ArgumentException("no component in " + path);
+        }
+
+        static object Member(object target, string member)
+        {
+            FieldInfo field = target.GetType().GetField(member, Members | BindingFlags.Static);
+            if (field != null)
+                return field.GetValue(target);
+            PropertyInfo property = target.GetType().GetProperty(member, Members | BindingFlags.Static);
+            if (property != null)
+                return property.GetValue(target);
+            throw new ArgumentException("no field " + member + " in " + target.GetType().Name);
         }
 
         const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
@@ -90,13 +121,7 @@ namespace Player
         static object Get(string path)
         {
             var (target, member) = Split(path);
-            FieldInfo field = target.GetType().GetField(member, Members | BindingFlags.Static);
-            if (field != null)
-                return field.GetValue(target);
-            PropertyInfo property = target.GetType().GetProperty(member, Members | BindingFlags.Static);
-            if (property != null)
-                return property.GetValue(target);
-            throw new ArgumentException("no field " + path);
+            return Member(target, member);
         }
 
         static void Set(string path, string value)

@@ -19,15 +19,13 @@ namespace Game.Tests
     public class TownShopTests
     {
         /// <summary>
-        /// A new hero with these coins standing in city 1.
+        /// A new hero in city 1, with these coins.
         /// </summary>
         static Parameters InTown(GameRun run, int coins)
         {
-            run.NewHero();
+            run.NewHeroInTown();
             Parameters hero = CharactersStorage.Instance.PlayerCharParams.CharParametes;
             hero.Coins = coins;
-            hero.DistanceFromStart = 0;
-            run.GoTo(2);
             return hero;
         }
 
@@ -67,15 +65,17 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// am_Stratum hands one queued event a second to the analytics stand-in.
+        /// am_Stratum hands its queued events to the analytics stand-in, here one a frame (earlier
+        /// runs may have left events in its static queue).
         /// </summary>
-        static bool Reported(string name, string text)
+        static bool Reported(string name, string json)
         {
-            for (int i = 0; i < 60 * 30 && !AppMetrica.Reports.Exists(r => r.Name == name && r.Json.Contains(text)); i++)
+            Object.FindObjectOfType<AppMetricaStratum.am_Stratum>().SendingTimer = 0f;
+            for (int i = 0; i < 2000 && !AppMetrica.Reports.Exists(r => r.Name == name && r.Json == json); i++)
             {
                 EngineHost.Frame(1f / 60);
             }
-            return AppMetrica.Reports.Exists(r => r.Name == name && r.Json.Contains(text));
+            return AppMetrica.Reports.Exists(r => r.Name == name && r.Json == json);
         }
 
         [Fact]
@@ -101,7 +101,7 @@ namespace Game.Tests
                 Assert.Equal(1, Count(hero, 1));
                 Assert.Equal("1", panel.YouHaveValue.text);
                 Assert.Contains("\"ID\":1,", PlayerPrefsLoader.GetString("Character_Parameters"));
-                Assert.True(Reported("TownShop", "item_id_1"));
+                Assert.True(Reported("TownShop", "{\"Buy\":\"item_id_1\"}"));
             }
         }
 
@@ -118,7 +118,7 @@ namespace Game.Tests
 
                 Assert.Equal(1999, hero.Coins);
                 Assert.Equal(0, Count(hero, 1));
-                Assert.False(Reported("TownShop", "item_id_1"));
+                Assert.False(Reported("TownShop", "{\"Buy\":\"item_id_1\"}"));
             }
         }
 
@@ -138,7 +138,7 @@ namespace Game.Tests
                 Assert.Equal(1000, hero.Coins);
                 Assert.Equal(0, Count(hero, 1));
                 Assert.False(panel.ItemElement.gameObject.activeSelf);
-                Assert.True(Reported("TownShop", "Sell"));
+                Assert.True(Reported("TownShop", "{\"Sell\":\"item_id_1\"}"));
             }
         }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Net.Http;
 using System.Net;
 using System.Net.Sockets;
@@ -22,8 +23,7 @@ namespace Game.Tests
 
         public GameRun(bool serverUp = true, string minVersion = null)
         {
-            EngineHost.Reset();
-            GooglePlayGames.PlayGamesPlatform.StandInReset();
+            Restart();
             AppMetrica.Reports.Clear();
             DataPath = NewDataPath();
             int port = FreePort();
@@ -130,7 +130,10 @@ namespace Game.Tests
         {
             EngineHost.Reset();
             GooglePlayGames.PlayGamesPlatform.StandInReset();
-            Player.Scenes.Register(Url);
+            // A new app start: the analytics events still queued by the last one are gone.
+            ((System.Collections.IList)typeof(AppMetricaStratum.am_Stratum).GetField("Queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            if (Url != null)
+                Player.Scenes.Register(Url);
         }
 
         string NewDataPath()

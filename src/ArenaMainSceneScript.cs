@@ -128,6 +128,8 @@ public class ArenaMainSceneScript : MonoBehaviour
                 // visit.
                 TempClass.LastGetInfo = DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat);
                 
+                // The reply holds no rivals: those a search found and stored stay for the fight.
+                TempClass.OpponentsForFight = ArenaInfo.OpponentsForFight;
                 ArenaInfoOld = ArenaInfo;
                 ArenaInfo = TempClass;
 

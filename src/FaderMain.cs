@@ -21,6 +21,12 @@ public class FaderMain : MonoBehaviour
     public float FadeTime = 0.5f;
 
     /// <summary>
+    /// True from StartFaderIn until its scene load is asked for (or StartFaderOut cancels it): the
+    /// scene on screen is being left, so its clocks (TimelapseUpdater) stand still.
+    /// </summary>
+    public bool Leaving { private set; get; }
+
+    /// <summary>
     /// The first instance stays; a copy from a later scene destroys itself.
     /// </summary>
     void Awake()
@@ -41,6 +47,7 @@ public class FaderMain : MonoBehaviour
     public void StartFaderOut()
     {
         StopAllCoroutines();
+        Leaving = false;
         StartCoroutine(FadeOut());
     }
 
@@ -51,6 +58,7 @@ public class FaderMain : MonoBehaviour
     public void StartFaderIn(int buildIndex, float delay = 1f)
     {
         StopAllCoroutines();
+        Leaving = true;
         StartCoroutine(FadeIn(buildIndex, delay));
     }
 
@@ -75,5 +83,6 @@ public class FaderMain : MonoBehaviour
             yield return null;
         }
         SceneManager.LoadScene(buildIndex);
+        Leaving = false;
     }
 }

@@ -6,7 +6,9 @@ namespace TimelapseSystem
     /// <summary>
     /// The clock of the road and the arena fight (scenes 3 and 6): every DefaultEventOccuredDelay
     /// seconds it runs one EventBehaviorMain turn, in arena mode when the scene's GameSceneScript
-    /// says IsArena. NextCity is the town the hero walks to in this scene (0: not chosen yet).
+    /// says IsArena. NextCity is the town the hero walks to in this scene (0: not chosen yet). Once
+    /// the hero is sent to another scene (FaderMain.Leaving) no turn runs, so none can change the
+    /// hero's state on the way out.
     /// </summary>
     public class TimelapseUpdater : MonoBehaviour
     {
@@ -31,6 +33,10 @@ namespace TimelapseSystem
 
         void Update()
         {
+            if (FaderMain.Instance.Leaving)
+            {
+                return;
+            }
             Timer += Time.deltaTime;
             if (Timer < AppSettings.SettingsGlobal.Instance.DefaultEventOccuredDelay)
             {

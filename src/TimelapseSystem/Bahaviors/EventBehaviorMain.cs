@@ -18,7 +18,9 @@ namespace TimelapseSystem.Bahaviors
 			Escape,
 			Wait,
 			Strafing,
-			CompleteWithAutoContinue
+			// A spell kill (ClickerSystemMain) ends the fight as a blow's kill does: through
+			// Escape, so the next turn walks on.
+			CompleteWithAutoContinue = Escape
 		}
 
 		public static CharacterState CurrentCharacterState = 0;

@@ -21,8 +21,8 @@ public class FaderMain : MonoBehaviour
     public float FadeTime = 0.5f;
 
     /// <summary>
-    /// True from StartFaderIn until its scene load is asked for (or StartFaderOut cancels it): the
-    /// scene on screen is being left, so its clocks (TimelapseUpdater) stand still.
+    /// True from StartFaderIn until its scene load is asked for: the scene on screen is being left,
+    /// so its clocks (TimelapseUpdater) stand still.
     /// </summary>
     public bool Leaving { private set; get; }
 
@@ -42,12 +42,15 @@ public class FaderMain : MonoBehaviour
     }
 
     /// <summary>
-    /// Fades the cover away, showing the scene.
+    /// Fades the cover away, showing the scene; while Leaving the scene load goes on instead.
     /// </summary>
     public void StartFaderOut()
     {
+        if (Leaving)
+        {
+            return;
+        }
         StopAllCoroutines();
-        Leaving = false;
         StartCoroutine(FadeOut());
     }
 

@@ -51,12 +51,14 @@ namespace Player
         }
 
         /// <summary>
-        /// What the arena and tower scenes hold besides the hero: the scene's tutorial and its sound
-        /// sources.
+        /// What the arena and tower scenes hold besides the hero: the scene's tutorial, the saved
+        /// options and the sound sources (LocalOptionsMain loads the options before AudioController
+        /// reads them).
         /// </summary>
         static void TutorialAudio()
         {
             Add<TutorialSystem.TutorialSystemUpdater>("Tutorial");
+            Add<LocalOptions.LocalOptionsMain>("LocalOptions");
             Add<Audio.AudioController>("Audio");
         }
 

@@ -11,6 +11,7 @@
  *                             reply "version". Without it the environment variable
  *                             GAMESERVER_MIN_VERSION is read; unset, every version is accepted.
  *   GAMESERVER_SEASON_SECONDS length of an arena season in seconds (default 604800, a week).
+ *   GAMESERVER_ROTATION_SECONDS time between arena group rotations in seconds (default 3600).
  * The "settings" reply is settings.json beside the program (the JSON of AppSettings.SettingsGlobal).
  * Tests may run it in-process: new Server(port) { MinVersion = ... }.Start(), then Stop().
  */
@@ -42,6 +43,11 @@ namespace GameServer
             if (int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_SEASON_SECONDS"), out season) && season > 0)
             {
                 server.SeasonSeconds = season;
+            }
+            int rotation;
+            if (int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_ROTATION_SECONDS"), out rotation) && rotation > 0)
+            {
+                server.RotationSeconds = rotation;
             }
             try
             {

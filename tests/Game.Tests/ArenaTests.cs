@@ -179,7 +179,7 @@ namespace Game.Tests
                 Assert.Equal("II", lobby.LeagueNumber.text);
                 ArenaMain.UINewLeague.CloseWin();
 
-                // The season ends: the reward of league II is paid once, and wins start again.
+                // The season ends: the reward of league II is paid, and wins start again.
                 int coins = Hero().Coins, bricks = Hero().Bricks, mana = Hero().Mana;
                 run.Server.SeasonSeconds = 1;
                 Assert.True(Play(() => Shown(ArenaMain.UINewSeason.Canvas)));

@@ -6,9 +6,9 @@ namespace TimelapseSystem
     /// <summary>
     /// The clock of the road and the arena fight (scenes 3 and 6): every DefaultEventOccuredDelay
     /// seconds it runs one EventBehaviorMain turn, in arena mode when the scene's GameSceneScript
-    /// says IsArena. NextCity is the town the hero walks to in this scene (0: not chosen yet). Once
-    /// the hero is sent to another scene (FaderMain.Leaving) no turn runs, so none can change the
-    /// hero's state on the way out.
+    /// says IsArena. NextCity is the town the hero walks to in this scene (0: not chosen yet; on the
+    /// road it starts as the first town ahead). Once the hero is sent to another scene
+    /// (FaderMain.Leaving) no turn runs, so none can change the hero's state on the way out.
     /// </summary>
     public class TimelapseUpdater : MonoBehaviour
     {
@@ -29,6 +29,19 @@ namespace TimelapseSystem
         {
             GameSceneScript sceneScript = FindObjectOfType<GameSceneScript>();
             IsArena = sceneScript != null && sceneScript.IsArena;
+            // A trip from a town heads for the first town ahead: EventBehaviorMain's own pick (the
+            // first town at or beyond the hero) would be the town the hero stands in.
+            if (!IsArena && Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == 1)
+            {
+                foreach (AppSettings.SettingsGlobal.CitiesClass city in AppSettings.SettingsGlobal.Instance.CitiesList)
+                {
+                    if (city.DistanceFromStart > Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart)
+                    {
+                        NextCity = city.ID;
+                        break;
+                    }
+                }
+            }
         }
 
         void Update()

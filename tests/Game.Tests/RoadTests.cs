@@ -139,8 +139,12 @@ namespace Game.Tests
                 Assert.True(Walk(() => Scene == 2, 300f));
                 Assert.Equal(300, Hero.DistanceFromStart);
 
-                // On the road again, the 100th step offers to go back to the nearest town.
+                // Out of that town the hero heads for the next one; the 100th step offers to go
+                // back to the nearest town.
                 run.GoTo(3);
+                Assert.Equal(3, TimelapseUpdater.Instance.NextCity);
+                Assert.True(Walk(() => Hero.DistanceFromStart > 300, 30f));
+                Assert.Equal(3, Scene);
                 EventBehaviorMain.ReturnCounter = 99;
                 Assert.True(Walk(() => SystemMessageUpdater.Instance.Panel.activeSelf, 3f));
                 Assert.Equal(TranslationEngine.Instance.Trans["System_Message_Text#5"], SystemMessageUpdater.Instance.Text.text);

@@ -54,15 +54,24 @@ namespace Player
                 index = int.Parse(name.Substring(hash + 1));
                 name = name.Substring(0, hash);
             }
-            Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == name || t.Name == name));
-            if (type == null)
-                throw new ArgumentException("no component type " + name);
+            Type type = TypeOf(name);
             var live = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>()
                 .OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ToList();
             if (index >= live.Count)
                 throw new ArgumentException("no live " + name + (index > 0 ? "#" + index : string.Empty));
             return live[index];
+        }
+
+        static Type TypeOf(string name)
+        {
+            int hash = name.IndexOf('#');
+            if (hash >= 0)
+                name = name.Substring(0, hash);
+            Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == name || t.Name == name));
+            if (type == null)
+                throw new ArgumentException("no component type " + name);
+            return type;
         }
 
         static (Component target, string member) Split(string path)
@@ -75,14 +84,16 @@ namespace Player
 
         static void Call(string path, string arg)
         {
-            var (target, member) = Split(path);
-            MethodInfo method = target.GetType().GetMethods(Members | BindingFlags.Static)
+            // A static method needs no live component (e.g. CustomAds.CustomADLaunch).
+            int dot = path.LastIndexOf('.');
+            string member = path.Substring(dot + 1);
+            MethodInfo method = TypeOf(path.Substring(0, dot)).GetMethods(Members | BindingFlags.Static)
                 .Where(m => m.Name == member && m.GetParameters().Length == (arg == null ? 0 : 1))
                 .OrderBy(m => m.IsPublic ? 0 : 1).FirstOrDefault();
             if (method == null)
                 throw new ArgumentException("no method " + path);
             object[] values = arg == null ? new object[0] : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
-            method.Invoke(method.IsStatic ? null : target, values);
+            method.Invoke(method.IsStatic ? null : Find(path.Substring(0, dot)), values);
         }
 
         static object Get(string path)
@@ -120,6 +131,14 @@ namespace Player
                 return value;
             if (type.IsEnum)
                 return Enum.Parse(type, value);
+            // A GameObject or Transform argument is named by its live GameObject.
+            if (type == typeof(GameObject) || type == typeof(Transform))
+            {
+                GameObject named = UnityEngine.Object.FindObjectsOfType(typeof(GameObject), true).Cast<GameObject>().FirstOrDefault(g => g.name == value);
+                if (named == null)
+                    throw new ArgumentException("no live GameObject " + value);
+                return type == typeof(Transform) ? named.transform : named;
+            }
             return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 

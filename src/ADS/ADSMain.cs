@@ -52,9 +52,6 @@ namespace ADS {
           ADSData.MoneyRewards = 0;
           ADSData.SpeedRewards = 0;
         }
-        // The interstitial counter restarts at each load, so the cycle starts over with each
-        // session.
-        ADSData.NoRewardCounter = 0;
       } else if (ADSData == null) {
         ADSData = new ADSPrefsClass();
         ADSData.ShowsQuota = SettingsGlobal.Instance.AdsRewardedLimit;

@@ -29,9 +29,8 @@ namespace Game.Tests
             ADSMain.ADSData = null;
             ADSMain.FirstLaunch = true;
             var run = new GameRun();
-            run.NewHero();
             Store();
-            run.GoTo(2);
+            run.NewHeroInTown();
             return run;
         }
 

@@ -87,12 +87,14 @@ namespace Player
             // A static method needs no live component (e.g. CustomAds.CustomADLaunch).
             int dot = path.LastIndexOf('.');
             string member = path.Substring(dot + 1);
+            int given = arg == null ? 0 : 1;
+            // Parameters past the given one must be optional: they take their defaults.
             MethodInfo method = TypeOf(path.Substring(0, dot)).GetMethods(Members | BindingFlags.Static)
-                .Where(m => m.Name == member && m.GetParameters().Length == (arg == null ? 0 : 1))
-                .OrderBy(m => m.IsPublic ? 0 : 1).FirstOrDefault();
+                .Where(m => m.Name == member && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(p => p.IsOptional))
+                .OrderBy(m => m.IsPublic ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault();
             if (method == null)
                 throw new ArgumentException("no method " + path);
-            object[] values = arg == null ? new object[0] : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
+            object[] values = method.GetParameters().Select((p, i) => i < given ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
             method.Invoke(method.IsStatic ? null : Find(path.Substring(0, dot)), values);
         }
 

@@ -54,7 +54,10 @@ namespace Player
                 index = int.Parse(name.Substring(hash + 1));
                 name = name.Substring(0, hash);
             }
-            Type type = TypeOf(name);
+            Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == name || t.Name == name));
+            if (type == null)
+                throw new ArgumentException("no component type " + name);
             var live = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>()
                 .OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ToList();
             if (index >= live.Count)
@@ -62,52 +65,77 @@ namespace Player
             return live[index];
         }
 
-        static Type TypeOf(string name)
+        /// <summary>
+        /// "Type.Field.Field.Member": the object that holds Member (the component, or the value
+        /// reached through its fields) and Member's name.
+        /// </summary>
+        static (object target, string member) Split(string path)
         {
-            int hash = name.IndexOf('#');
-            if (hash >= 0)
-                name = name.Substring(0, hash);
-            Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == name || t.Name == name));
-            if (type == null)
-                throw new ArgumentException("no component type " + name);
-            return type;
+            string[] names = path.Split('.');
+            for (int i = 1; i < names.Length; i++)
+            {
+                Component component;
+                try
+                {
+                    component = Find(string.Join(".", names, 0, i));
+                }
+                catch (ArgumentException) when (i < names.Length - 1)
+                {
+                    continue;
+                }
+                object target = component;
+                for (int j = i; j < names.Length - 1; j++)
+                    target = Member(target, names[j]);
+                return (target, names[names.Length - 1]);
+            }
+            throw new ArgumentException("no component in " + path);
         }
 
-        static (Component target, string member) Split(string path)
+        static object Member(object target, string member)
         {
-            int dot = path.LastIndexOf('.');
-            return (Find(path.Substring(0, dot)), path.Substring(dot + 1));
-        }
-
-        const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-
-        static void Call(string path, string arg)
-        {
-            // A static method needs no live component (e.g. CustomAds.CustomADLaunch).
-            int dot = path.LastIndexOf('.');
-            string member = path.Substring(dot + 1);
-            int given = arg == null ? 0 : 1;
-            // Parameters past the given one must be optional: they take their defaults.
-            MethodInfo method = TypeOf(path.Substring(0, dot)).GetMethods(Members | BindingFlags.Static)
-                .Where(m => m.Name == member && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(p => p.IsOptional))
-                .OrderBy(m => m.IsPublic ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault();
-            if (method == null)
-                throw new ArgumentException("no method " + path);
-            object[] values = method.GetParameters().Select((p, i) => i < given ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
-            method.Invoke(method.IsStatic ? null : Find(path.Substring(0, dot)), values);
-        }
-
-        static object Get(string path)
-        {
-            var (target, member) = Split(path);
             FieldInfo field = target.GetType().GetField(member, Members | BindingFlags.Static);
             if (field != null)
                 return field.GetValue(target);
             PropertyInfo property = target.GetType().GetProperty(member, Members | BindingFlags.Static);
             if (property != null)
                 return property.GetValue(target);
-            throw new ArgumentException("no field " + path);
+            throw new ArgumentException("no field " + member + " in " + target.GetType().Name);
+        }
+
+        const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+        static void Call(string path, string arg)
+        {
+            var (target, member) = Static(path) ?? Split(path);
+            int given = arg == null ? 0 : 1;
+            // Parameters past the given one must be optional: they take their defaults.
+            MethodInfo method = (target as Type ?? target.GetType()).GetMethods(Members | BindingFlags.Static)
+                .Where(m => m.Name == member && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(p => p.IsOptional))
+                .OrderBy(m => m.IsPublic ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault();
+            if (method == null)
+                throw new ArgumentException("no method " + path);
+            object[] values = method.GetParameters().Select((p, i) => i < given ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
+            method.Invoke(method.IsStatic ? null : target, values);
+        }
+
+        /// <summary>
+        /// "Type.Method" naming a static method of a component type: called without a live one
+        /// (e.g. CustomAds.CustomADLaunch).
+        /// </summary>
+        static (object target, string member)? Static(string path)
+        {
+            string[] names = path.Split('.');
+            Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == names[0] || t.Name == names[0]));
+            if (names.Length != 2 || type == null || type.GetMethod(names[1], BindingFlags.Public | BindingFlags.Static) == null)
+                return null;
+            return (type, names[1]);
+        }
+
+        static object Get(string path)
+        {
+            var (target, member) = Split(path);
+            return Member(target, member);
         }
 
         static void Set(string path, string value)

@@ -137,6 +137,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InterstitialOnEveryAdsChanceThTownEntryUnlessAdsAreOff()
+        {
+            using (var run = Town())
+            using (var printed = new Printed())
+            {
+                Func<int> shown = () => printed.ToString().Split("interstitial shown").Length - 1;
+                int chance = SettingsGlobal.Instance.AdsChance;
+                // The tutorial's first step blocks the first entry; the next is the first since
+                // launch that asks, which shows none.
+                TutorialSystem.TutorialSystemUpdater.Instance.CloseStep();
+                run.GoTo(3);
+                run.GoTo(2);
+                Assert.Equal(0, shown());
+                for (int entry = 0; entry <= 2 * chance; entry++)
+                {
+                    run.GoTo(3);
+                    run.GoTo(2);
+                    Assert.Equal(entry / chance + 1, shown());
+                }
+
+                PlayerPrefsLoader.SetInt("Disable_Ads", 1);
+                for (int entry = 0; entry < chance; entry++)
+                {
+                    run.GoTo(3);
+                    run.GoTo(2);
+                }
+                Assert.Equal(3, shown());
+            }
+        }
+
+        [Fact]
         public void InHouseAdShowsAnEntryAndOpensItsLink()
         {
             using (var run = Town())

@@ -19,6 +19,7 @@ namespace Player
                 services.AddComponent<PlayerPrefsLoader>().Prefs = HeroPrefs();
                 services.AddComponent<AppMetricaStratum.am_Stratum>();
                 services.AddComponent<FPSCounter>();
+                ContentShop(services);
                 Add<DontDestroy>("Fader").gameObject.AddComponent<FaderMain>();
                 Add<DontDestroy>("SystemMessage").gameObject.AddComponent<SystemMessage.SystemMessageUpdater>();
                 Add<LoadGlobalSettings>("Loading");

@@ -21,15 +21,11 @@ namespace Game.Tests
     public class AdsTests
     {
         /// <summary>
-        /// A new hero in the town. ADSMain keeps its data in statics, which a new run of the app
-        /// would start without.
+        /// A new hero in the town.
         /// </summary>
         static GameRun Town()
         {
-            ADSMain.ADSData = null;
-            ADSMain.FirstLaunch = true;
             var run = new GameRun();
-            Store();
             run.NewHeroInTown();
             return run;
         }
@@ -194,20 +190,6 @@ namespace Game.Tests
                 Assert.False(ad.Anim.GetBool("End"));
                 Assert.True(ad.ADVideoPlayer.isPlaying);
             }
-        }
-
-        /// <summary>
-        /// Scene 0 makes the store listener (Scenes.ContentShop); until it does, the test makes it
-        /// as scene 0 would, its Inspector values set before it wakes.
-        /// </summary>
-        static void Store()
-        {
-            if (ContentShopMain.Instance != null)
-                return;
-            var services = new GameObject("Store");
-            services.SetActive(false);
-            Player.Scenes.ContentShop(services);
-            services.SetActive(true);
         }
 
         [Fact]

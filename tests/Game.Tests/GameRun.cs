@@ -130,7 +130,10 @@ namespace Game.Tests
         {
             EngineHost.Reset();
             GooglePlayGames.PlayGamesPlatform.StandInReset();
-            // A new app start: the analytics events still queued by the last one are gone.
+            // A new app start: the analytics events still queued by the last one are gone, and
+            // the ads data is read again.
+            ADS.ADSMain.ADSData = null;
+            ADS.ADSMain.FirstLaunch = true;
             ((System.Collections.IList)typeof(AppMetricaStratum.am_Stratum).GetField("Queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             if (Url != null)
                 Player.Scenes.Register(Url);

@@ -53,8 +53,6 @@ namespace Game.Tests
             LocalOptionsMain.LocalSettings = new LocalOptions.Classes.LocalOptionsClass();
             DailyRewardsMain.DailyRewards = new DailyRewardsClass();
             BonusesTipUpdater.FailCounter = 0;
-            ADSMain.FirstLaunch = true;
-            ADSMain.ADSData = null;
             var run = new GameRun();
             run.NewHero();
             Hero.DistanceFromStart = 0;

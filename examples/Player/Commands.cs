@@ -106,16 +106,30 @@ namespace Player
 
         static void Call(string path, string arg)
         {
-            var (target, member) = Split(path);
+            var (target, member) = Static(path) ?? Split(path);
             int given = arg == null ? 0 : 1;
             // Parameters past the given one must be optional: they take their defaults.
-            MethodInfo method = target.GetType().GetMethods(Members | BindingFlags.Static)
+            MethodInfo method = (target as Type ?? target.GetType()).GetMethods(Members | BindingFlags.Static)
                 .Where(m => m.Name == member && m.GetParameters().Length >= given && m.GetParameters().Skip(given).All(p => p.IsOptional))
                 .OrderBy(m => m.IsPublic ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault();
             if (method == null)
                 throw new ArgumentException("no method " + path);
             object[] values = method.GetParameters().Select((p, i) => i < given ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
             method.Invoke(method.IsStatic ? null : target, values);
+        }
+
+        /// <summary>
+        /// "Type.Method" naming a static method of a component type: called without a live one
+        /// (e.g. CustomAds.CustomADLaunch).
+        /// </summary>
+        static (object target, string member)? Static(string path)
+        {
+            string[] names = path.Split('.');
+            Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == names[0] || t.Name == names[0]));
+            if (names.Length != 2 || type == null || type.GetMethod(names[1], BindingFlags.Public | BindingFlags.Static) == null)
+                return null;
+            return (type, names[1]);
         }
 
         static object Get(string path)
@@ -147,6 +161,14 @@ namespace Player
                 return value;
             if (type.IsEnum)
                 return Enum.Parse(type, value);
+            // A GameObject or Transform argument is named by its live GameObject.
+            if (type == typeof(GameObject) || type == typeof(Transform))
+            {
+                GameObject named = UnityEngine.Object.FindObjectsOfType(typeof(GameObject), true).Cast<GameObject>().FirstOrDefault(g => g.name == value);
+                if (named == null)
+                    throw new ArgumentException("no live GameObject " + value);
+                return type == typeof(Transform) ? named.transform : named;
+            }
             return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 

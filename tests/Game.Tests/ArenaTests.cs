@@ -55,12 +55,11 @@ namespace Game.Tests
 
         /// <summary>
         /// The other hero, its stats changed and sent to the server, then the player's own device with
-        /// a new hero in the first town. Game statics of an earlier run are cleared as a new start of
-        /// the app would have them.
+        /// a new hero in the first town. The fight's statics of an earlier run are cleared as a new
+        /// start of the app would have them.
         /// </summary>
         static GameRun RivalAndHero(Action<Characters.Parameters.ParametersClass.Parameters> rival = null)
         {
-            ADSMain.ADSData = null;
             EventBehaviorMain.CurrentCharacterState = EventBehaviorMain.CharacterState.Walking;
             Characters.Enemy.EnemyMain.ClearAllEnemyLists();
             var run = new GameRun();
@@ -178,6 +177,9 @@ namespace Game.Tests
                 Assert.Equal("II", ArenaMain.UINewLeague.LeagueText.text);
                 Assert.Equal("II", lobby.LeagueNumber.text);
                 ArenaMain.UINewLeague.CloseWin();
+                // The fetch the new league asks for answers first: a fetch sent before the season
+                // ends reports the old wins again.
+                EngineHost.RunUntil(() => false, 1.5f);
 
                 // The season ends: the reward of league II is paid, and wins start again.
                 int coins = Hero().Coins, bricks = Hero().Bricks, mana = Hero().Mana;

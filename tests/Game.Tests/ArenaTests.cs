@@ -55,20 +55,23 @@ namespace Game.Tests
 
         /// <summary>
         /// The other hero, its stats changed and sent to the server, then the player's own device with
-        /// a new hero in the first town. The fight's statics of an earlier run are cleared as a new
-        /// start of the app would have them.
+        /// a new hero in the first town.
         /// </summary>
         static GameRun RivalAndHero(Action<Characters.Parameters.ParametersClass.Parameters> rival = null)
         {
-            EventBehaviorMain.CurrentCharacterState = EventBehaviorMain.CharacterState.Walking;
-            Characters.Enemy.EnemyMain.ClearAllEnemyLists();
             var run = new GameRun();
             if (rival != null)
             {
                 run.NewHero("Rival");
                 rival(Hero());
-                CharactersStorage.SaveLocalCharParameters(true);
-                Assert.True(run.RunUntil(() => run.ServerHero().param.Contains("\"Strength\":" + Hero().Strength)));
+                // The scene's own earlier send may land after this one: push until the server has it.
+                string strength = "\"Strength\":" + Hero().Strength;
+                for (int i = 0; i < 5 && !run.ServerHero().param.Contains(strength); i++)
+                {
+                    CharactersStorage.SaveLocalCharParameters(true);
+                    run.RunUntil(() => run.ServerHero().param.Contains(strength), 3f);
+                }
+                Assert.Contains(strength, run.ServerHero().param);
                 run.NewDevice();
             }
             run.NewHeroInTown("Hero");

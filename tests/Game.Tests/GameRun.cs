@@ -131,9 +131,11 @@ namespace Game.Tests
             EngineHost.Reset();
             GooglePlayGames.PlayGamesPlatform.StandInReset();
             // A new app start: the analytics events still queued by the last one are gone, and
-            // the ads data is read again.
+            // the ads data is read again, and the road starts walking with no enemies.
             ADS.ADSMain.ADSData = null;
             ADS.ADSMain.FirstLaunch = true;
+            TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState = TimelapseSystem.Bahaviors.EventBehaviorMain.CharacterState.Walking;
+            Characters.Enemy.EnemyMain.ClearAllEnemyLists();
             ((System.Collections.IList)typeof(AppMetricaStratum.am_Stratum).GetField("Queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             if (Url != null)
                 Player.Scenes.Register(Url);

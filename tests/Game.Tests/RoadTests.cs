@@ -57,8 +57,6 @@ namespace Game.Tests
         /// </summary>
         static GameRun Road(bool tutorialDone = false, params int[] area)
         {
-            EventBehaviorMain.CurrentCharacterState = EventBehaviorMain.CharacterState.Walking;
-            EnemyMain.ClearAllEnemyLists();
             AchievementsMain.CurrentPrefs = null;
             var run = new GameRun();
             run.NewHero();

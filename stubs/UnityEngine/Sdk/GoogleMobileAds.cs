@@ -31,31 +31,22 @@ namespace GoogleMobileAds.Api
         public double Amount;
     }
 
-    public class RewardBasedVideoAd
+    /// <summary>
+    /// What both ad kinds share: an ad loads at once, and one loaded ad can be shown once.
+    /// </summary>
+    public abstract class AdStandIn
     {
-        private static readonly RewardBasedVideoAd instance = new RewardBasedVideoAd();
-
         private bool loaded;
-
-        public static RewardBasedVideoAd Instance
-        {
-            get { return instance; }
-        }
 
         public event EventHandler<EventArgs> OnAdLoaded;
 
         public event EventHandler<EventArgs> OnAdFailedToLoad;
 
-        public event EventHandler<Reward> OnAdRewarded;
-
         public event EventHandler<EventArgs> OnAdClosed;
 
         public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-        /// <summary>
-        /// Loads at once and raises OnAdLoaded.
-        /// </summary>
-        public void LoadAd(AdRequest request, string adUnitId)
+        protected void Load()
         {
             loaded = true;
             if (OnAdLoaded != null)
@@ -65,22 +56,20 @@ namespace GoogleMobileAds.Api
         }
 
         /// <summary>
-        /// A loaded video is watched to its end at once: OnAdRewarded, then OnAdClosed.
+        /// Shows the loaded ad (printing what was shown), runs what it grants, then raises OnAdClosed;
+        /// without a loaded ad nothing happens.
         /// </summary>
-        public void Show()
+        protected void Show(string shown, Action grant)
         {
             if (!loaded)
             {
                 return;
             }
             loaded = false;
-            Console.WriteLine("Google Mobile Ads: rewarded video shown");
-            if (OnAdRewarded != null)
+            Console.WriteLine("Google Mobile Ads: " + shown + " shown");
+            if (grant != null)
             {
-                Reward reward = new Reward();
-                reward.Type = "reward";
-                reward.Amount = 1;
-                OnAdRewarded(this, reward);
+                grant();
             }
             if (OnAdClosed != null)
             {
@@ -89,32 +78,55 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class InterstitialAd
+    public class RewardBasedVideoAd : AdStandIn
     {
-        private bool loaded;
+        private static readonly RewardBasedVideoAd instance = new RewardBasedVideoAd();
 
+        public static RewardBasedVideoAd Instance
+        {
+            get { return instance; }
+        }
+
+        public event EventHandler<Reward> OnAdRewarded;
+
+        /// <summary>
+        /// Loads at once and raises OnAdLoaded.
+        /// </summary>
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            Load();
+        }
+
+        /// <summary>
+        /// A loaded video is watched to its end at once: OnAdRewarded, then OnAdClosed.
+        /// </summary>
+        public void Show()
+        {
+            Show("rewarded video", () =>
+            {
+                if (OnAdRewarded != null)
+                {
+                    Reward reward = new Reward();
+                    reward.Type = "reward";
+                    reward.Amount = 1;
+                    OnAdRewarded(this, reward);
+                }
+            });
+        }
+    }
+
+    public class InterstitialAd : AdStandIn
+    {
         public InterstitialAd(string adUnitId)
         {
         }
-
-        public event EventHandler<EventArgs> OnAdLoaded;
-
-        public event EventHandler<EventArgs> OnAdFailedToLoad;
-
-        public event EventHandler<EventArgs> OnAdClosed;
-
-        public event EventHandler<EventArgs> OnAdLeavingApplication;
 
         /// <summary>
         /// Loads at once and raises OnAdLoaded.
         /// </summary>
         public void LoadAd(AdRequest request)
         {
-            loaded = true;
-            if (OnAdLoaded != null)
-            {
-                OnAdLoaded(this, EventArgs.Empty);
-            }
+            Load();
         }
 
         /// <summary>
@@ -122,16 +134,7 @@ namespace GoogleMobileAds.Api
         /// </summary>
         public void Show()
         {
-            if (!loaded)
-            {
-                return;
-            }
-            loaded = false;
-            Console.WriteLine("Google Mobile Ads: interstitial shown");
-            if (OnAdClosed != null)
-            {
-                OnAdClosed(this, EventArgs.Empty);
-            }
+            Show("interstitial", null);
         }
     }
 }

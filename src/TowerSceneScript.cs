@@ -6,6 +6,7 @@ public class TowerSceneScript : MonoBehaviour
 {
 	private void Start()
 	{
+		FaderMain.Instance.StartFaderOut();
 		// Starts tutorial step 0 only until it has been marked complete.
 		if(!TutorialSystem.TutorialSystemUpdater.Instance.Steps[0].StepComplete)
 		{

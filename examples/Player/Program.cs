@@ -51,6 +51,13 @@ namespace Player
                 }
                 return running;
             });
+            // quit, or the end of the input, closes the app as on a phone: it loses the focus,
+            // then quits (after Application.Quit, Run has sent OnApplicationQuit already).
+            if (!EngineHost.QuitRequested)
+            {
+                EngineHost.ApplicationFocus(false);
+                EngineHost.ApplicationQuit();
+            }
             return 0;
         }
     }

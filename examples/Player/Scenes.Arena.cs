@@ -59,7 +59,7 @@ namespace Player
         {
             Add<TutorialSystem.TutorialSystemUpdater>("Tutorial");
             Add<LocalOptions.LocalOptionsMain>("LocalOptions");
-            Add<Audio.AudioController>("Audio");
+            SoundSources();
         }
 
         /// <summary>

@@ -1,8 +1,8 @@
 // Scene 3: the road. The scene script with the road's clock (TimelapseUpdater, TimelapseMain and
 // the trip totals), the scrolling ground and dead enemies, the tap plane and the spell panel, the
-// fatigue timer, the banners, the scene cover, the enemy panel, the offline reward window and the
-// road's tutorial. The hero and the enemies come from their prefabs (Resources Player/, Enemy/).
-using Audio;
+// fatigue timer, the banners, the scene cover, the enemy panel, the rewarded-ads panel, the offline
+// reward window and the road's tutorial. The hero and the enemies come from their prefabs
+// (Resources Player/, Enemy/).
 using ClickerSystem;
 using ClickerSystem.UI;
 using Envorinments.Terrain;
@@ -25,7 +25,7 @@ namespace Player
             var game = Add<GameSceneScript>("GameScene");
             game.IsArena = false;
             game.gameObject.AddComponent<LocalOptionsMain>();
-            game.gameObject.AddComponent<AudioController>();
+            SoundSources();
             game.gameObject.AddComponent<TimelapseUpdater>();
             game.gameObject.AddComponent<TimelapseMain>();
             game.gameObject.AddComponent<TimelapseInfoStorage>();
@@ -43,6 +43,9 @@ namespace Player
             Add<TiredLabel>("TiredLabel");
             Add<SceneOverlaper>("SceneOverlaper").OverlapTime = 1f;
             Add<EnemyInfoUI>("EnemyInfo");
+            // The rewarded-ads panel as in the town: its Start loads the ads data, whose speed
+            // and coin bonuses act on the road.
+            AdsPanel();
 
             // The offline reward window: its rows are clones of an inactive template in Content.
             var reward = Add<BackgroundRewardUpdater>("BackgroundReward");

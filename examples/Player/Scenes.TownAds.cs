@@ -1,6 +1,6 @@
-// The town's ads and content shop: the rewarded-ads panel, the bonuses it gives, and the shop of
-// store products with one row each. The store listener itself (ContentShopMain) is made with the
-// game in scene 0, by ContentShop below.
+// The town's ads and content shop: the rewarded-ads panel, the bonuses it gives (the road holds
+// them too), and the shop of store products with one row each. The store listener itself
+// (ContentShopMain) is made with the game in scene 0, by ContentShop below.
 using System.Collections.Generic;
 using ADS.UI;
 using ContentShop;
@@ -13,14 +13,8 @@ namespace Player
     {
         static partial void TownAds()
         {
+            AdsPanel();
             // Panels start closed: shrunk and see-through until opened.
-            var ads = Add<ADSUIUpdater>("ADSMenu");
-            ads.Trans = ads.transform;
-            ads.Canvas = ads.gameObject.AddComponent<CanvasGroup>();
-            ads.Trans.localScale = Vector3.zero;
-            ads.Canvas.alpha = 0;
-            Add<ADSUIBonuses>("ADSBonuses");
-
             var shop = Add<ContentShopUI>("ContentShop");
             shop.Trans = shop.transform;
             shop.Canvas = shop.gameObject.AddComponent<CanvasGroup>();
@@ -40,6 +34,17 @@ namespace Player
                     row.CheckIfPurchased.Value = 1;
                 }
             }
+        }
+
+        /// <summary>
+        /// The rewarded-ads panel (its Start loads the ads data), closed until opened, and the
+        /// bonuses it gives; the town and the road hold both.
+        /// </summary>
+        static void AdsPanel()
+        {
+            var ads = Add<ADSUIUpdater>("ADSMenu");
+            ads.Canvas = Closed(ads, out ads.Trans);
+            Add<ADSUIBonuses>("ADSBonuses");
         }
 
         /// <summary>

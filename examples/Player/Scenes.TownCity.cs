@@ -13,7 +13,7 @@ namespace Player
         {
             // LocalOptionsMain loads the saved settings before AudioController reads them.
             Add<LocalOptions.LocalOptionsMain>("LocalOptions");
-            Add<Audio.AudioController>("Audio");
+            SoundSources();
             // The lists start before CitySceneScript fills them with the city and the timed goals.
             var achievements = Add<AchievementsUpdater>("Achievements");
             achievements.ItemPrefab = Template<AchievementsItem>(achievements.transform, "AchievementsItem");
@@ -27,6 +27,17 @@ namespace Player
             Add<UI.Options.OptionsButton>("OptionsButton");
             Add<BonusesTipUpdater>("BonusesTip");
             Add<UI.EventMessage.EventMessageMain>("EventMessage");
+        }
+
+        /// <summary>
+        /// The scene's AudioController: its music source holds the scene's track (blank art) and
+        /// plays on awake; the UI and sound sources, left to the Inspector wiring, have no clip.
+        /// </summary>
+        static void SoundSources()
+        {
+            var audio = Add<Audio.AudioController>("Audio");
+            audio.MusicSource = Child(audio, "MusicSource", true).AddComponent<AudioSource>();
+            audio.MusicSource.clip = new AudioClip();
         }
 
         /// <summary>

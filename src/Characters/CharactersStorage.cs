@@ -175,11 +175,13 @@ namespace Characters
         {
             if(!hasFocus)
             {
+                SaveLocalCharParameters();
             }
 
         }
         void OnApplicationQuit()
         {
+            SaveLocalCharParameters();
         }
     }
 }

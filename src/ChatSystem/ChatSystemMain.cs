@@ -187,11 +187,12 @@ namespace ChatSystem
             // seconds; the request's Date was taken before this update.
             LastGetRequest = DateTime.UtcNow;
 
-            // Sends at once when more than 5 seconds have passed since LastSendRequest. Otherwise
-            // the message is queued for ChatSystemChecker's send loop, which passes it through
-            // this method again.
+            // Sends at once when more than 5 seconds have passed since LastSendRequest, which then
+            // starts over. Otherwise the message is queued for ChatSystemChecker's send loop, which
+            // passes it through this method again.
             if (TimeOffset.TotalSeconds > 5)
             {
+                LastSendRequest = Time;
                 Request.Instance.Json("sendchatmessages", JsonUtility.ToJson(Csm), GetMessageResponse);
                 return;
             }

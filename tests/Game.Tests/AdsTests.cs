@@ -100,6 +100,16 @@ namespace Game.Tests
                 EngineHost.RunFor(0.2f);
                 Assert.Equal(0f, ui.Canvas.alpha);
                 Assert.Contains("\"ShowsQuota\":" + (limit - 4), PlayerPrefsLoader.GetString("ADSData"));
+
+                // The app is closed straight after (a second past the server's copy, so the next
+                // start keeps the local one): the next start still has the ad's coins.
+                EngineHost.RunUntil(() => false, 1.1f);
+                EngineHost.ApplicationFocus(false);
+                EngineHost.ApplicationQuit();
+                run.Restart();
+                run.Load(0);
+                run.WaitForScene(2);
+                Assert.Equal(coins + 5000, Hero().Coins);
             }
         }
 

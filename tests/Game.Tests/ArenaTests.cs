@@ -285,6 +285,7 @@ namespace Game.Tests
             {
                 run.NewHeroInTown();
                 Enter(run, 4);
+                Assert.True(run.RunUntil(() => FaderMain.Instance.Fader.alpha == 0f, 3f));
                 var tutorial = TutorialSystemUpdater.Instance;
                 Assert.Same(tutorial.Steps[0].Panel, tutorial.StepBlock);
                 Assert.True(tutorial.Steps[0].Panel.activeSelf);

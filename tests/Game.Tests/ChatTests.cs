@@ -153,6 +153,17 @@ namespace Game.Tests
                 Assert.True(ChatSystemMain.UI.InputerCanvas.interactable);
                 Assert.True(run.RunUntil(() => Rows().Length == 1));
                 Assert.Equal("<color=#4169E1>Hero</color>: Hello town", Rows().Single());
+
+                // A second message within 5 seconds of the first waits in the queue; once they
+                // have passed, the checker's next round (every 10 s) sends it.
+                ChatSystemMain.UI.Input.text = "again";
+                ChatSystemMain.UI.SendMessage();
+                Assert.Single(ChatSystemMain.SendMessagesQuery);
+                SetStatic("LastSendRequest", DateTime.UtcNow.AddSeconds(-6));
+                EngineHost.RunFor(10.5f);
+                Assert.Empty(ChatSystemMain.SendMessagesQuery);
+                Assert.True(run.RunUntil(() => Rows().Length == 2));
+                Assert.Equal("<color=#4169E1>Hero</color>: again", Rows()[1]);
             }
         }
 

@@ -130,8 +130,9 @@ namespace Game.Tests
         {
             EngineHost.Reset();
             GooglePlayGames.PlayGamesPlatform.StandInReset();
-            // A new app start: the analytics events still queued by the last one are gone, and
-            // the ads data is read again, and the road starts walking with no enemies.
+            // A new app start: the analytics events still queued by the last one are gone, the
+            // options and the ads data are read again, and the road starts walking with no enemies.
+            LocalOptions.LocalOptionsMain.LocalSettings = new LocalOptions.Classes.LocalOptionsClass();
             ADS.ADSMain.ADSData = null;
             ADS.ADSMain.FirstLaunch = true;
             TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState = TimelapseSystem.Bahaviors.EventBehaviorMain.CharacterState.Walking;

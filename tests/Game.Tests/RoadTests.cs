@@ -118,6 +118,12 @@ namespace Game.Tests
         {
             using (var run = Road())
             {
+                // Notifications off, the app starts again with the hero on the road.
+                LocalOptions.LocalOptionsMain.LocalSettings.NotificationsToggle = false;
+                LocalOptions.LocalOptionsMain.SavePrefs();
+                run.Restart();
+                run.Load(0);
+                run.WaitForScene(3);
                 // Strong enough to walk through the fights on the way.
                 Hero.Strength = Hero.Stamina = 50;
                 Hero.Health = 5000;
@@ -246,6 +252,10 @@ namespace Game.Tests
                 }
                 Assert.Equal(coins + SettingsGlobal.Instance.EnemyDictionary[1].Parameters.CharParametes.Coins, Hero.Coins);
                 Assert.True(Walk(() => EventBehaviorMain.CurrentCharacterState == EventBehaviorMain.CharacterState.Walking, 3f));
+                // The steps after the kill move the hero on, with no enemy met at once.
+                int distance = Hero.DistanceFromStart;
+                Assert.True(Walk(() => Hero.DistanceFromStart > distance, 5f));
+                Assert.Null(Enemy);
 
                 // One mana refills every charge; a potion heals to full; a stamina potion rests.
                 int mana = Hero.Mana;

@@ -50,7 +50,6 @@ namespace Game.Tests
         {
             AchievementsMain.CurrentPrefs = null;
             AchievementsMain.Leaderboards = null;
-            LocalOptionsMain.LocalSettings = new LocalOptions.Classes.LocalOptionsClass();
             DailyRewardsMain.DailyRewards = new DailyRewardsClass();
             BonusesTipUpdater.FailCounter = 0;
             var run = new GameRun();
@@ -220,7 +219,8 @@ namespace Game.Tests
         {
             using (var run = Town())
             {
-                Audio.AudioMain.PlayMusic();
+                // With music on, the music plays on entering the scene.
+                Assert.True(Audio.AudioMain.Controller.MusicSource.isPlaying);
                 UnityEngine.Object.FindObjectOfType<OptionsButton>().OpenOptions();
                 var options = UnityEngine.Object.FindObjectOfType<OptionsUI>();
                 Assert.True(options.gameObject.activeInHierarchy);
@@ -254,7 +254,8 @@ namespace Game.Tests
             {
                 var tip = UnityEngine.Object.FindObjectOfType<BonusesTipUpdater>();
                 EngineHost.RunFor(0.5f);
-                Assert.Equal(1f, tip.Canvas.alpha);
+                // Shown: still at full size (a tip not shown shrinks away).
+                Assert.Equal(Vector3.one, tip.Trans.localScale);
                 Assert.Equal(0, BonusesTipUpdater.FailCounter);
                 tip.Close();
                 EngineHost.RunFor(0.5f);

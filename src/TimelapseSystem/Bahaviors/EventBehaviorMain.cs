@@ -976,10 +976,12 @@ namespace TimelapseSystem.Bahaviors
 
 
 		/// <summary>
-		/// Escape always leads straight back to Walking on the next turn.
+		/// Escape always leads straight back to Walking on the next turn. The walk counter starts
+		/// over here too, as a spell kill reaches Escape without a fighting turn.
 		/// </summary>
 		private static CharacterState DefaultWaitBehavior (bool arena)
 		{
+			WalkEventsCount = 0;
 			return CharacterState.Walking;
 		}
 

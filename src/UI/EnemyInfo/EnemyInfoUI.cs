@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Characters.Enemy;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,7 +9,7 @@ namespace UI.EnemyInfo
     /// <summary>
     /// Panel with the name and health of the enemy being fought. Load shows the active enemy (the
     /// first entry of EnemyMain's active pool) or hides the panel when there is none; the health
-    /// follows the fight every frame.
+    /// follows the fight every frame, and the panel hides once that enemy has left the pool.
     /// </summary>
     public class EnemyInfoUI : MonoBehaviour
     {
@@ -28,12 +29,22 @@ namespace UI.EnemyInfo
             Panel.SetActive(false);
         }
 
+        /// <summary>
+        /// Once its enemy has left the active pool (killed, fled), the panel hides.
+        /// </summary>
         void Update()
         {
-            if (Enemy != null)
+            if (Enemy == null)
+            {
+                return;
+            }
+            if (EnemyMain.EnemyActiveObjectsPool.Values.Any(list => list.Contains(Enemy)))
             {
                 ShowHealth();
+                return;
             }
+            Enemy = null;
+            Panel.SetActive(false);
         }
 
         /// <summary>

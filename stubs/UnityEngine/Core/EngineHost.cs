@@ -298,8 +298,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Ends the scope; unless it is inside another one, its MonoBehaviours are woken (Awake,
-        /// OnEnable) in the order they were added, those on active objects only.
+        /// Ends the scope; unless it is inside another one, its AudioSources set to play on awake
+        /// start playing, then its MonoBehaviours are woken (Awake, OnEnable) in the order they
+        /// were added, those on active objects only.
         /// </summary>
         internal static void EndDefer(DeferScope scope)
         {
@@ -318,6 +319,11 @@ namespace UnityEngine
                 {
                     behaviour.lifeDeferred = false;
                     woken.Add(behaviour);
+                }
+                AudioSource source = component as AudioSource;
+                if (source != null && source.playOnAwake && source.enabled && source.gameObject.activeInHierarchy)
+                {
+                    source.Play();
                 }
             }
             foreach (MonoBehaviour behaviour in woken)

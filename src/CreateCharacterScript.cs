@@ -55,7 +55,8 @@ using UnityEngine.UI;
         private StartSceneMain SceneScript;
 
         /// <summary>
-        /// Serialized recipes of the looks shown so far, newest last, capped at 10 entries.
+        /// Serialized recipes of the looks shown before the current one, newest last, capped at 10
+        /// entries.
         /// </summary>
         List<string>LastRecipe=new List<string>();
         /// <summary>
@@ -75,12 +76,12 @@ using UnityEngine.UI;
         }
         public void CharacterSpriteSelect(int state)
         {
-            // Next: Random.Range(0, 2) returns 0 or 1, so about half the rolls differ from the
-            // current gender and swap the model via SetCharacter. The other half regenerate a
-            // random look for the same gender. Either way, the resulting recipe is then pushed
-            // onto the history.
+            // Next: the current look is pushed onto the history first. Random.Range(0, 2) returns
+            // 0 or 1, so about half the rolls differ from the current gender and swap the model
+            // via SetCharacter. The other half regenerate a random look for the same gender.
             if (state == 1)
             {//next
+                LastRecipe.Add(GeneratorMain.GenerateRecipe());
                 int RNDInt = UnityEngine.Random.Range(0, 2);
                 if ((int) CharacterGender != RNDInt)
                 {
@@ -96,7 +97,6 @@ using UnityEngine.UI;
                     GeneratorMain.RandomGenerate();
                     GeneratorMain.LoadRecipe();
                 }
-                LastRecipe.Add(GeneratorMain.GenerateRecipe());
             }
             else
             {
@@ -114,6 +114,7 @@ using UnityEngine.UI;
                 else
                 {
                     // With an empty history, previous behaves exactly like next.
+                    LastRecipe.Add(GeneratorMain.GenerateRecipe());
                     int RNDInt = UnityEngine.Random.Range(0, 2);
                     if ((int) CharacterGender != RNDInt)
                     {
@@ -127,7 +128,6 @@ using UnityEngine.UI;
                         GeneratorMain.RandomGenerate();
                         GeneratorMain.LoadRecipe();
                     }
-                    LastRecipe.Add(GeneratorMain.GenerateRecipe());
                 }
             }
             // Keeps at most 10 entries by dropping the oldest; only one is added per call, so a

@@ -76,6 +76,7 @@ public class StartSceneMain : MonoBehaviour
 	/// Raised start position keeps the generated body clear of the start-screen buttons.
 	/// </summary>
 	public Vector3 CharPosition = new Vector3(0f, 4.4f, 0f);//начальная позиция персонажа чтобы не пересекался с кнопками
+	Coroutine AnimLoop;
 	/// <summary>
 	/// Начало загрузки
 	/// </summary>
@@ -176,9 +177,9 @@ public class StartSceneMain : MonoBehaviour
 			SetCharacter();
 			FaderMain.Instance.StartFaderOut();
 		}
-		// Started on every path through this method, so a repeated button press starts one more
-		// copy of the loop.
-		StartCoroutine(AnimRandomizer());
+		// Started once, on the first pass through this method; a later button press keeps it.
+		if (AnimLoop == null)
+			AnimLoop = StartCoroutine(AnimRandomizer());
 	}
 	/// <summary>
 	///Метод авторизации на сервере через Gplay

@@ -65,6 +65,15 @@ namespace ADS {
     }
 
     static void LoadAdMobListeners() {
+      // An interstitial serves one ad: HandleInterstitialClosed drops a shown one, and a new one is
+      // created here for the next LoadAd call.
+      if (interstitial == null) {
+        interstitial = new InterstitialAd(SettingsGlobal.Instance.AdsAndSales.AdMobInter);
+        interstitial.OnAdLoaded += HandleInterstitialLoaded;
+        interstitial.OnAdLeavingApplication += HandleInterstitialClick;
+        interstitial.OnAdClosed += HandleInterstitialClosed;
+        interstitial.OnAdFailedToLoad += HandleInterstitialFailed;
+      }
       // The guard keeps handlers from being added twice, which would run each reward twice.
       if (ListenersLoaded)
         return;
@@ -73,13 +82,6 @@ namespace ADS {
       rewardBasedVideo.OnAdClosed += HandleRewardBasedVideoClosed;
       rewardBasedVideo.OnAdFailedToLoad += HandleRewardBasedVideoFailed;
       rewardBasedVideo.OnAdLeavingApplication += HandleRewardBasedVideoLeaving;
-
-      // The interstitial is created once here and reused for every later LoadAd call.
-      interstitial = new InterstitialAd(SettingsGlobal.Instance.AdsAndSales.AdMobInter);
-      interstitial.OnAdLoaded += HandleInterstitialLoaded;
-      interstitial.OnAdLeavingApplication += HandleInterstitialClick;
-      interstitial.OnAdClosed += HandleInterstitialClosed;
-      interstitial.OnAdFailedToLoad += HandleInterstitialFailed;
       ListenersLoaded = true;
     }
 
@@ -90,8 +92,9 @@ namespace ADS {
       // startup.
       if (!FirstLaunch) {
         // Only every AdsChance-th call reaches an ad: with AdsChance 3, counters 0, 3 and 6 pass.
-        // The counter grows here on the other calls and in HandleInterstitialLoaded, so a failed
-        // AdMob load leaves it on a multiple and the next call retries.
+        // The counter grows here on the other calls, on a Unity Ads show and in
+        // HandleInterstitialLoaded, so a failed AdMob load leaves it on a multiple and the next
+        // call retries.
         if (ADSData.NoRewardCounter % SettingsGlobal.Instance.AdsChance == 0) {
           RewardedTypes = RewardedTypesClass.noRewarded;
           if (ADSData.uAdsStartDay == "0") {
@@ -115,6 +118,7 @@ namespace ADS {
           // non-rewarded result; otherwise AdMob serves the interstitial.
           if (UnityEngine.Random.Range(1, 3) == 1 && Advertisement.isInitialized && ADSData.uAdsView < 25 && uAdsErrors == 0) {
             ADSData.uAdsView++;
+            ADSData.NoRewardCounter++;
             // uAdsErrors stays at 1 until HandleShowResult clears it, so no second Unity Ads show
             // starts while one is pending or after a failure.
             uAdsErrors++;
@@ -221,9 +225,6 @@ namespace ADS {
         AdMobDelegate();
         return;
       }
-      // With the quota used up, the ad still plays but grants nothing and sends no event.
-      if (quota && ADSData.ShowsQuota <= 0)
-        return;
       DateTime EndTime = DateTime.MinValue;
       // The default StartCycle marks a cycle that has not started yet, so the first reward opens
       // one at the current time.
@@ -231,15 +232,20 @@ namespace ADS {
         DateTime CycleEnd = DateTime.UtcNow;
         EndTime = DateTime.ParseExact(ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
         TimeSpan ts = CycleEnd.Subtract(EndTime);
-        // After 60 minutes all counters are replaced with defaults, which clears the Money and
-        // Speed bonuses, the click-bonus windows and the Unity Ads daily count.
+        // After 60 minutes a new cycle starts: the quota is full again and the Money and Speed
+        // bonuses are cleared, as in LoadADSData; the daily counts keep their own windows.
         if (ts.TotalMinutes > 60) {
-          ADSData = new ADSPrefsClass();
+          ADSData.MoneyRewards = 0;
+          ADSData.SpeedRewards = 0;
           ADSData.StartCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
           ADSData.ShowsQuota = SettingsGlobal.Instance.AdsRewardedLimit;
         }
       } else
         ADSData.StartCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+      // With the quota used up in the current cycle, the ad still plays but grants nothing and
+      // sends no event.
+      if (quota && ADSData.ShowsQuota <= 0)
+        return;
       // The counter can drop below zero only when quota is false, through the click bonus.
       if (quota)
         ADSData.ShowsQuota--;
@@ -292,6 +298,8 @@ namespace ADS {
                 {"NoReward", "Closed" }
             };
       AppMetricaStratum.am_Stratum.Event("ADS", Events);
+      interstitial.Destroy();
+      interstitial = null;
     }
 
     static void HandleInterstitialClick(System.Object sender, EventArgs args) {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace AppMetricaStratum
@@ -40,14 +41,13 @@ namespace AppMetricaStratum
         }
 
         /// <summary>
-        /// Sends one event per dictionary pair. Each value is cast to string, so a non-string value
-        /// throws.
+        /// Sends one event per dictionary pair; a non-string value is sent as its invariant text.
         /// </summary>
         public static void Event(string l1, Dictionary<string, object> dic)
         {
             foreach (var pair in dic)
             {
-                Event(l1, pair.Key, (string)pair.Value);
+                Event(l1, pair.Key, Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
             }
         }
         public static void Event(string l1, string l2 = "event", string l3 = "event")

@@ -77,13 +77,13 @@ namespace AppSettings
             else
             {
                 Debug.Log("Settings Loaded");
-                // The raw JSON is saved before parsing, so the next offline start can use this
-                // same data.
-                PlayerPrefsLoader.SetString("SavedGlobalSettings", s);
                 SettingsGlobal savedobj = JsonUtility.FromJson<SettingsGlobal>(s);
                 SettingsGlobal.Instance = savedobj;
                 GlobalSettings = savedobj;
                 SettingsBehavior();
+                // The raw JSON is saved once it has been read, so the next offline start can use
+                // this same data and a broken reply keeps the last good copy.
+                PlayerPrefsLoader.SetString("SavedGlobalSettings", s);
                 FaderMain.Instance.StartFaderIn(1, 2f);
 
                 tempdic = new Dictionary<string, object>();

@@ -23,8 +23,7 @@ namespace HelpersScript
         }
 
         /// <summary>
-        /// Every write in the loop goes to idx + 1, which is out of range when idx is the last
-        /// index, so the method relies on the loop ending before it writes there.
+        /// Puts the item at j, moves the items from j on one place down, and drops the last one.
         /// </summary>
         public static void Shift<T>(this List<T> list, int i, int j)
         {
@@ -33,7 +32,7 @@ namespace HelpersScript
             {
                 if (idx > j)
                 {
-                    list[idx + 1] = list[idx];
+                    list[idx] = list[idx - 1];
                 }
                 if (idx <= j)
                 {

@@ -139,6 +139,20 @@ namespace Game.Tests
                 ui.ShowAdsMoney();
                 Assert.Equal(limit - 1, ADSMain.ADSData.ShowsQuota);
                 Assert.Equal(1, ADSMain.ADSData.MoneyRewards);
+
+                // Used up again and an hour later, a reward that comes without the panel reopening
+                // opens the new cycle too; the daily counts are kept.
+                for (int i = 1; i < limit; i++)
+                    ui.ShowAdsMoney();
+                ADSMain.ADSData.uAdsView = 3;
+                ADSMain.ADSData.dBonusPerDay = 2;
+                ADSMain.ADSData.StartCycle = DateTime.UtcNow.AddMinutes(-61).ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                ADSMain.ShowAd(ADSMain.RewardedTypesClass.Speed);
+                Assert.Equal(limit - 1, ADSMain.ADSData.ShowsQuota);
+                Assert.Equal(0, ADSMain.ADSData.MoneyRewards);
+                Assert.Equal(1, ADSMain.ADSData.SpeedRewards);
+                Assert.Equal(3, ADSMain.ADSData.uAdsView);
+                Assert.Equal(2, ADSMain.ADSData.dBonusPerDay);
             }
         }
 

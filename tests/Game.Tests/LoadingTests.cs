@@ -28,6 +28,10 @@ namespace Game.Tests
                 Assert.True(PlayerPrefsLoader.HasKey("SavedGlobalSettings"));
                 // am_Stratum hands its queued events to AppMetrica one a second.
                 Assert.True(run.RunUntil(() => AppMetrica.Reports.Exists(r => r.Json.Contains("Remote")), 15f));
+                // A number among the attributes is sent as its text, and the pairs after it too.
+                AppMetricaStratum.am_Stratum.Event("Count", new System.Collections.Generic.Dictionary<string, object> { { "Value", 2.5 }, { "Name", "x" } });
+                Assert.True(run.RunUntil(() => AppMetrica.Reports.Exists(r => r.Name == "Count" && r.Json.Contains("\"x\"")), 15f));
+                Assert.Contains(AppMetrica.Reports, r => r.Name == "Count" && r.Json.Contains("\"2.5\""));
             }
         }
 

@@ -45,13 +45,15 @@ namespace Game.Tests
                 StartSceneMain start = Creator(run);
                 var creator = start.GetComponent<CreateCharacterScript>();
                 Assert.Contains("PixeledCharacters/Male/Bodies/Body_Skin" + GeneratorMain.LastBody.Recipe.SkinType, GeneratorMain.LastBody.LoadedElements.Keys);
+                string initial = GeneratorMain.GenerateRecipe();
                 creator.CharacterSpriteSelect(1);
                 string first = GeneratorMain.GenerateRecipe();
                 creator.CharacterSpriteSelect(1);
-                // Previous walks back through the history: the newest entry (the look shown), then the one before.
-                creator.CharacterSpriteSelect(0);
+                // Previous walks back through the looks shown before: the one before the current, then the first.
                 creator.CharacterSpriteSelect(0);
                 Assert.Equal(first, GeneratorMain.GenerateRecipe());
+                creator.CharacterSpriteSelect(0);
+                Assert.Equal(initial, GeneratorMain.GenerateRecipe());
                 Assert.Equal((int)GeneratorMain.LastBody.Recipe.Gender, (int)creator.CharacterGender);
 
                 creator.CharacterName.text = "Arthur";

@@ -1,4 +1,4 @@
-// Stand-in for GoogleMobileAds.Api (Google Mobile Ads plugin): an ad loads at once, and showing it runs its events at once, the rewarded one granting its reward.
+// Stand-in for GoogleMobileAds.Api (Google Mobile Ads plugin): an ad loads at once, and showing it runs its events at once, the rewarded one granting its reward; an interstitial object serves one ad.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -57,13 +57,13 @@ namespace GoogleMobileAds.Api
 
         /// <summary>
         /// Shows the loaded ad (printing what was shown), runs what it grants, then raises OnAdClosed;
-        /// without a loaded ad nothing happens.
+        /// without a loaded ad nothing happens. Returns whether it was shown.
         /// </summary>
-        protected void Show(string shown, Action grant)
+        protected bool Show(string shown, Action grant)
         {
             if (!loaded)
             {
-                return;
+                return false;
             }
             loaded = false;
             Console.WriteLine("Google Mobile Ads: " + shown + " shown");
@@ -75,6 +75,7 @@ namespace GoogleMobileAds.Api
             {
                 OnAdClosed(this, EventArgs.Empty);
             }
+            return true;
         }
     }
 
@@ -115,18 +116,26 @@ namespace GoogleMobileAds.Api
         }
     }
 
+    /// <summary>
+    /// One object serves one ad: once shown or destroyed it loads no other.
+    /// </summary>
     public class InterstitialAd : AdStandIn
     {
+        private bool spent;
+
         public InterstitialAd(string adUnitId)
         {
         }
 
         /// <summary>
-        /// Loads at once and raises OnAdLoaded.
+        /// Loads at once and raises OnAdLoaded, unless this object is spent.
         /// </summary>
         public void LoadAd(AdRequest request)
         {
-            Load();
+            if (!spent)
+            {
+                Load();
+            }
         }
 
         /// <summary>
@@ -134,7 +143,15 @@ namespace GoogleMobileAds.Api
         /// </summary>
         public void Show()
         {
-            Show("interstitial", null);
+            if (Show("interstitial", null))
+            {
+                spent = true;
+            }
+        }
+
+        public void Destroy()
+        {
+            spent = true;
         }
     }
 }

@@ -35,7 +35,7 @@ public class BonusesTipUpdater : MonoBehaviour
         {
             // With no saved record, the last show is backdated three hours so the first check can
             // pass at once.
-            Info.LastShow = DateTime.UtcNow.AddHours(-3).ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            Info.LastShow = DateTime.UtcNow.AddHours(-3).ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
         }
 
         // Below two failures the tip object is destroyed without showing.
@@ -49,7 +49,7 @@ public class BonusesTipUpdater : MonoBehaviour
             {
                 Show = true;
                 FailCounter = 0;
-                Info.LastShow = CurTime.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                Info.LastShow = CurTime.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                 PlayerPrefsLoader.SetString("BonusesTip", JsonUtility.ToJson(Info));
             }
         }

@@ -130,7 +130,7 @@ public class CitySceneScript : MonoBehaviour
                         EventMessageMain.Open(messageStr, icon, false);
                     }                    
 
-                    PlayerPrefsLoader.SetString("LastEventOccured", currentTime.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat));
+                    PlayerPrefsLoader.SetString("LastEventOccured", currentTime.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));
                 }
             }
             

@@ -2,6 +2,7 @@ using ADS.Classes;
 using ADS.UI;
 using AppSettings;
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using GoogleMobileAds.Api;
@@ -98,7 +99,7 @@ namespace ADS {
         if (ADSData.NoRewardCounter % SettingsGlobal.Instance.AdsChance == 0) {
           RewardedTypes = RewardedTypesClass.noRewarded;
           if (ADSData.uAdsStartDay == "0") {
-            ADSData.uAdsStartDay = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            ADSData.uAdsStartDay = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
             ADSData.uAdsView = 0;
             SaveADSData();
           } else {
@@ -108,7 +109,7 @@ namespace ADS {
             // The window resets after 24 hours either way, so a clock moved backwards also starts
             // a new day.
             if (tst.TotalHours > 24 || tst.TotalHours < -24) {
-              ADSData.uAdsStartDay = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+              ADSData.uAdsStartDay = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
               ADSData.uAdsView = 0;
               SaveADSData();
             }
@@ -237,11 +238,11 @@ namespace ADS {
         if (ts.TotalMinutes > 60) {
           ADSData.MoneyRewards = 0;
           ADSData.SpeedRewards = 0;
-          ADSData.StartCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+          ADSData.StartCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
           ADSData.ShowsQuota = SettingsGlobal.Instance.AdsRewardedLimit;
         }
       } else
-        ADSData.StartCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+        ADSData.StartCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
       // With the quota used up in the current cycle, the ad still plays but grants nothing and
       // sends no event.
       if (quota && ADSData.ShowsQuota <= 0)
@@ -320,27 +321,27 @@ namespace ADS {
       // A dAdReward value of 1 switches off the click bonus entirely.
       if (SettingsGlobal.Instance.dAdReward != 1) {
         if (ADSData.dBonusDayCycle == "0") {
-          ADSData.dBonusDayCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+          ADSData.dBonusDayCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
           ADSData.dBonusPerDay = 0;
           SaveADSData();
         } else {
           DateTime EndTime = DateTime.ParseExact(ADSData.dBonusDayCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
           TimeSpan tst = DateTime.UtcNow.Subtract(EndTime);
           if (tst.TotalHours > 24 || tst.TotalHours < -24) {
-            ADSData.dBonusDayCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            ADSData.dBonusDayCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
             ADSData.dBonusPerDay = 0;
             SaveADSData();
           }
         }
         if (ADSData.dBonusHourCycle == "0") {
-          ADSData.dBonusHourCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+          ADSData.dBonusHourCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
           ADSData.dBonusPerHour = 0;
           SaveADSData();
         } else {
           DateTime EndTime = DateTime.ParseExact(ADSData.dBonusHourCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
           TimeSpan tst = DateTime.UtcNow.Subtract(EndTime);
           if (tst.TotalMinutes > 60 || tst.TotalMinutes < -60) {
-            ADSData.dBonusHourCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+            ADSData.dBonusHourCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
             ADSData.dBonusPerHour = 0;
             SaveADSData();
           }

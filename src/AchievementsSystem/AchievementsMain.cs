@@ -824,7 +824,7 @@ namespace AchievementsSystem
             {
                 // The cycle start is stored before rolling, so a later call in the same four hours
                 // does not roll again. Existing timed entries are not removed here.
-                AppSettings.PlayerPrefsLoader.SetString("TmpAchivesCycle", DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat));
+                AppSettings.PlayerPrefsLoader.SetString("TmpAchivesCycle", DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));
                 // Goals scale with the cities the player has, meaning city entries whose value is
                 // 1. If there are none, city 1 is used so the pools and reward formulas always
                 // have at least one city.
@@ -886,7 +886,7 @@ namespace AchievementsSystem
                     // 60 to 180 minutes, and the target is 5, 10, 15 or 20 kills.
                     Ach.ID = MonsterPoll[UnityEngine.Random.Range(0, MonsterPoll.Count)];
                     DateTime EndDate = System.DateTime.UtcNow.AddMinutes(UnityEngine.Random.Range(60, 181));
-                    Ach.End = EndDate.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    Ach.End = EndDate.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                     Ach.TmpG = 5 + UnityEngine.Random.Range(0, 4) * 5;
 
                     // Small targets (5 or 10) always pay coins: target times the enemy's coin
@@ -936,7 +936,7 @@ namespace AchievementsSystem
                     Ach.Tmp = true;
 
                     DateTime EndDate = System.DateTime.UtcNow.AddMinutes(UnityEngine.Random.Range(60, 181));
-                    Ach.End = EndDate.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    Ach.End = EndDate.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                     // The target is 25 to 50 in steps of 5. Coins are target times cities times
                     // 200: 30 kills with 2 cities pays 12000.
                     Ach.TmpG = 25 + UnityEngine.Random.Range(0, 6) * 5;
@@ -980,7 +980,7 @@ namespace AchievementsSystem
                 Ach2.Type = AchievementsSystem.Classes.AchievementsPrefs.AcivementType.DistanceAll;
                 Ach2.Tmp = true;
                 DateTime EndDate2 = System.DateTime.UtcNow.AddMinutes(UnityEngine.Random.Range(60, 181));
-                Ach2.End = EndDate2.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                Ach2.End = EndDate2.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                 // The lower bound of the roll grows with the number of cities, so more cities give
                 // longer targets. With 1 city the target is 500 to 5500. Range needs the city
                 // count to stay at 11 or below, or the lower bound passes the upper one.
@@ -1029,7 +1029,7 @@ namespace AchievementsSystem
                     Ach.Tmp = true;
 
                     DateTime EndDate = System.DateTime.UtcNow.AddMinutes(UnityEngine.Random.Range(60, 181));
-                    Ach.End = EndDate.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    Ach.End = EndDate.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                     Ach.TmpG = 5 + UnityEngine.Random.Range(0, 5) * 5;
 
                     if (Ach.TmpG >= 5 && Ach.TmpG < 15)

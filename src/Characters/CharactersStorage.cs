@@ -132,7 +132,7 @@ namespace Characters
         AppSettings.PlayerPrefsLoader.SetString("Character_Name",CharParams.Name);
             AppSettings.PlayerPrefsLoader.SetString("Character_Gender",CharParams.Gender.ToString());
         string ParametersString = JsonUtility.ToJson(CharParams.CharParametes);
-        AppSettings.PlayerPrefsLoader.SetString("DataLastSave",DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat));
+        AppSettings.PlayerPrefsLoader.SetString("DataLastSave",DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));
         AppSettings.PlayerPrefsLoader.SetString("Character_Parameters",ParametersString);
         //Send data on server
         DateTime NowDateTime = DateTime.UtcNow;
@@ -167,7 +167,7 @@ namespace Characters
             Server.Request.Instance.Json("adddata", JsonUtility.ToJson(NewData));
             // The send time is stamped as soon as the request is issued. No reply is awaited here,
             // so the next throttle window starts from this moment.
-            AppSettings.PlayerPrefsLoader.SetString("DataLastSend", DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat));
+            AppSettings.PlayerPrefsLoader.SetString("DataLastSend", DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));
         }
     }
 

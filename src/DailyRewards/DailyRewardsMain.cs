@@ -37,7 +37,7 @@ namespace DailyRewards
 				// The popup reads RewardedDays, so it has to open before the day index moves on.
 				UI.OpenReward();
 				CharactersStorage.Instance.PlayerCharParams.CharParametes.Mana += UI.RewardsForDays[DailyRewards.RewardedDays];
-				DailyRewards.PreviewsRewarded = now.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+				DailyRewards.PreviewsRewarded = now.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
 				// The day index wraps after 6, which gives a seven-day cycle of 0 to 6.
 				if (DailyRewards.RewardedDays == 6)
 				{
@@ -50,7 +50,7 @@ namespace DailyRewards
 			}
 			else if (internal_diff.TotalHours > 48.0)
 			{
-				DailyRewards.PreviewsRewarded = now.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+				DailyRewards.PreviewsRewarded = now.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
 				DailyRewards.RewardedDays = 0;
 			}
 			// The state is saved on every check, including when nothing changed.

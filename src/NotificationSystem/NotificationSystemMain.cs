@@ -44,18 +44,18 @@ namespace NotificationSystem {
             int TimeToNotfi2 = 720;
             int TimeToNotfi3 = 1440;
 
-            // When a timestamp is saved, the first delay becomes the absolute number of minutes
-            // between now and that timestamp plus 4 hours. For example, a value saved 3 h ago
-            // gives 60, and one saved 5 h ago also gives 60. If the difference is exactly zero,
+            // When a timestamp is saved, the first delay is the time left until that timestamp
+            // plus 4 hours: a value saved 3 h ago gives 60. Once the 4 hours have passed the new
+            // goals are ready, so the reminder comes at once. If the difference is exactly zero,
             // the default of 360 remains.
             if (AppSettings.PlayerPrefsLoader.HasKey("TmpAchivesCycle")) {
                 DateTime LastSpin = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("TmpAchivesCycle"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                 DateTime CurrentSpin = LastSpin.AddHours(4);
                 TimeSpan CurrentSpinCoolDown = DateTime.UtcNow.Subtract(CurrentSpin);
                 if (CurrentSpinCoolDown.TotalMinutes > 0) {
-                    // Convert.ToInt32 rounds the fractional minutes to the nearest whole number.
-                    TimeToNotfi = Convert.ToInt32(CurrentSpinCoolDown.TotalMinutes);
+                    TimeToNotfi = 0;
                 } else if (CurrentSpinCoolDown.TotalMinutes < 0) {
+                    // Convert.ToInt32 rounds the fractional minutes to the nearest whole number.
                     TimeToNotfi = Convert.ToInt32(-CurrentSpinCoolDown.TotalMinutes);
                 }
             }
@@ -126,7 +126,7 @@ namespace NotificationSystem {
                 DateTime CurrentSpin = LastSpin.AddHours(4);
                 TimeSpan CurrentSpinCoolDown = DateTime.UtcNow.Subtract(CurrentSpin);
                 if (CurrentSpinCoolDown.TotalMinutes > 0) {
-                    TimeToNotfi = Convert.ToInt32(CurrentSpinCoolDown.TotalMinutes);
+                    TimeToNotfi = 0;
                 } else if (CurrentSpinCoolDown.TotalMinutes < 0) {
                     TimeToNotfi = Convert.ToInt32(-CurrentSpinCoolDown.TotalMinutes);
                 }
@@ -200,7 +200,7 @@ namespace NotificationSystem {
             // A bonus cycle lasts one hour from its saved start time.
             DateTime NextCycle = ParsedDate.AddHours(1);
 
-            DateTime Now = DateTime.Now;
+            DateTime Now = DateTime.UtcNow;
 
             TimeSpan time = NextCycle.Subtract(Now);
 
@@ -210,12 +210,11 @@ namespace NotificationSystem {
 
 
 
-            // A cycle that has already ended gives a negative span, which is flipped to its
-            // absolute value. A cycle started 20 min ago gives 40, and one started 90 min ago
-            // gives -30, which becomes 30.
+            // A cycle started 20 min ago gives 40. One that has already ended (or never started)
+            // gives a negative span: the videos are there already, so nothing is announced.
             if (TotalSeconds < 0) {
                 //логика отрицательная
-                TotalSeconds = -TotalSeconds;
+                return;
             }
 
 

@@ -31,7 +31,7 @@ namespace TimelapseSystem
         public static void Stamp()
         {
             LastEventOccured = DateTime.UtcNow;
-            AppSettings.PlayerPrefsLoader.SetString("LastEventOccured", LastEventOccured.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat));
+            AppSettings.PlayerPrefsLoader.SetString("LastEventOccured", LastEventOccured.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using ADS;
 using AchievementsSystem;
@@ -85,14 +86,34 @@ namespace Game.Tests
                 Assert.Equal(1, city.ID);
                 Assert.Equal(1, city.NotReceived);
                 Assert.Contains(AchievementsMain.CurrentPrefs.Acivements, a => a.Tmp && a.Type == AchievementsPrefs.AcivementType.DistanceAll);
-                // Three town reminders and the bonus video one.
-                Assert.Equal(4, NotificationManager.Scheduled.Count);
+                // Three town reminders; no bonus video one, as no bonus cycle runs.
+                Assert.Equal(3, NotificationManager.Scheduled.Count);
                 Assert.NotNull(TutorialSystemUpdater.Instance.StepBlock);
                 // 1% a whole hour away: 5 hours of 10000 coins; the message shows hundreds.
                 Assert.Equal(9500, Hero.Coins);
                 Assert.Contains("5", EventMessageMain.Instance.Text.text);
                 Assert.True(EventMessageMain.Instance.Panel.activeSelf);
                 Assert.True(Recent(PlayerPrefsLoader.GetString("LastEventOccured")));
+
+                // On the road, the goals' cycle over 3 hours ago: their reminder comes at once. A
+                // bonus cycle started 20 minutes ago is announced at its end, whatever the zone.
+                PlayerPrefsLoader.SetString("TmpAchivesCycle", Ago(7));
+                ADSMain.ADSData.StartCycle = Ago(20 / 60.0);
+                ADSMain.SaveADSData();
+                string zone = Environment.GetEnvironmentVariable("TZ");
+                Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+                TimeZoneInfo.ClearCachedData();
+                try
+                {
+                    run.GoTo(3);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("TZ", zone);
+                    TimeZoneInfo.ClearCachedData();
+                }
+                Assert.Equal(0, NotificationManager.Scheduled[0].Delay.TotalMinutes);
+                Assert.Equal(40, Math.Round(NotificationManager.Scheduled[3].Delay.TotalMinutes));
             }
         }
 
@@ -244,6 +265,40 @@ namespace Game.Tests
                 UnityEngine.Object.FindObjectOfType<OptionsUI>().MusicToggle.isOn = true;
                 EngineHost.Frame(0.02f);
                 Assert.True(Audio.AudioMain.Controller.MusicSource.isPlaying);
+
+                // The shop button, after the options, opens the shop panel.
+                UnityEngine.Object.FindObjectOfType<OptionsButton>().OpenShop();
+                Assert.Contains(UnityEngine.Object.FindObjectsOfType<OptionsUI>(), o => o.name == "OptionsShop(Clone)" && o.gameObject.activeInHierarchy);
+            }
+        }
+
+        [Fact]
+        public void TimesAreReadBackUnderAnotherCulture()
+        {
+            // A phone set to Finnish writes times with dots (19.06.49).
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+            try
+            {
+                using (var run = Town(() => BonusesTipUpdater.FailCounter = 2))
+                {
+                    var tip = UnityEngine.Object.FindObjectOfType<BonusesTipUpdater>();
+                    EngineHost.RunFor(0.5f);
+                    Assert.Equal(Vector3.one, tip.Trans.localScale);
+                    // A timed goal not met yet is only checked for its end.
+                    var goal = AchievementsMain.CurrentPrefs.Acivements.First(a => a.Tmp);
+                    Row(a => a == goal).ReceiveReward();
+                    Assert.Contains(goal, AchievementsMain.CurrentPrefs.Acivements);
+
+                    // Entering again reads the goals' cycle and the daily reward's time.
+                    run.GoTo(2);
+                    Assert.True(Recent(PlayerPrefsLoader.GetString("TmpAchivesCycle")));
+                    Assert.True(Recent(JsonUtility.FromJson<DailyRewardsClass>(PlayerPrefsLoader.GetString("DailyRewards")).PreviewsRewarded));
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 

@@ -9,13 +9,13 @@ namespace UI.Options
         public Transform CanvasTrans;
 
         /// <summary>
-        /// One instance is kept and reused, shared by both options and shop.
+        /// One instance of each panel is kept and reused: the options and the shop.
         /// </summary>
         private GameObject InstantObject;
+        private GameObject InstantShopObject;
 
         /// <summary>
-        /// Reuses the existing panel if present, so after the shop opens this shows the shop
-        /// prefab.
+        /// Reuses the existing options panel if present.
         /// </summary>
         public void OpenOptions()
         {
@@ -41,19 +41,19 @@ namespace UI.Options
         /// </summary>
         public void OpenShop()
         {
-            if (InstantObject == null)
+            if (InstantShopObject == null)
             {
                 GameObject cachedObject = ResourcesLoader.Loader.Load("UI/OptionsShop", typeof(GameObject)) as GameObject;
-                InstantObject = Instantiate(cachedObject, cachedObject.transform.position, cachedObject.transform.rotation);
+                InstantShopObject = Instantiate(cachedObject, cachedObject.transform.position, cachedObject.transform.rotation);
             }
 
-            InstantObject.transform.parent = CanvasTrans;
-            RectTransform rect = InstantObject.GetComponent<RectTransform>();
+            InstantShopObject.transform.parent = CanvasTrans;
+            RectTransform rect = InstantShopObject.GetComponent<RectTransform>();
             rect.anchorMin = Vector2.zero;
             rect.anchorMax = Vector2.one;
             rect.offsetMin = Vector2.zero;
             rect.offsetMax = Vector2.zero;
-            InstantObject.GetComponent<OptionsUI>().OpenOptions();
+            InstantShopObject.GetComponent<OptionsUI>().OpenOptions();
         }
 
         public void UIAudio(string Sound)

@@ -24,6 +24,11 @@ namespace UI.InSceneInfo.CharTopInfo
             CharTopInfoMain.ObjectsList.Add(transform.root.gameObject, this);
         }
 
+        private void OnDestroy()
+        {
+            CharTopInfoMain.ObjectsList.Remove(transform.root.gameObject);
+        }
+
         /// <summary>
         /// text must have at least as many entries as icon, or indexing text throws; extra text
         /// entries are ignored.

@@ -126,7 +126,7 @@ public class ArenaMainSceneScript : MonoBehaviour
             {
                 // The fetch time is stamped here so Start can apply the 15-minute rule on the next
                 // visit.
-                TempClass.LastGetInfo = DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                TempClass.LastGetInfo = DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                 
                 // The reply holds no rivals: those a search found and stored stay for the fight.
                 TempClass.OpponentsForFight = ArenaInfo.OpponentsForFight;
@@ -137,7 +137,7 @@ public class ArenaMainSceneScript : MonoBehaviour
                 // time and the relative field zeroed, so a stored copy stays correct after a
                 // restart. E.g. 3600 becomes now plus one hour.
                 DateTime ItemRemoveLocalTime = DateTime.UtcNow.AddSeconds(ArenaInfo.GroupRotationDate).ToUniversalTime();
-                ArenaInfo.GroupRotationLocalDate = ItemRemoveLocalTime.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                ArenaInfo.GroupRotationLocalDate = ItemRemoveLocalTime.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                 ArenaInfo.GroupRotationDate = 0;
 
                 LoadData();

@@ -74,7 +74,7 @@ namespace Arena
         {
             ADSMain.ADSData.TicketsShowQuota--;
             if (ADSMain.ADSData.TicketsShowQuota <= 0)
-                ADSMain.ADSData.StartTicketCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                ADSMain.ADSData.StartTicketCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             ADSMain.SaveADSData();
             ArenaMain.MainScript.SendRequestOpponnentsRequest();
         }

@@ -309,8 +309,9 @@ namespace ChatSystem
                     }
 
                     // Removing pool entry 0 after taking it keeps one figure from being handed out
-                    // twice.
+                    // twice; the retired figure is shown again.
                     ChatMsgObjDeactive[Gender].RemoveAt(0);
+                    Player.SetActive(true);
                 }
                 else
                 {

@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using AppSettings;
 using Characters;
@@ -63,7 +64,7 @@ namespace ChatSystem
                     Version = Application.version,
                     ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode"),
                     Channel = TranslationEngine.Instance.Language,
-                    Date = LastGetRequest.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat)
+                    Date = LastGetRequest.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture)
                 };
 
                 // Stamped before the request goes out, so calls in the next 15 seconds are skipped
@@ -155,21 +156,16 @@ namespace ChatSystem
         }
 
         /// <summary>
-        /// Empty text is dropped. The server's reply to a send is handled by GetMessageResponse, so
-        /// it is merged like fetched messages.
+        /// Text left empty once filtered is dropped. The server's reply to a send is handled by
+        /// GetMessageResponse, so it is merged like fetched messages.
         /// </summary>
         public static void SendMessage(string Channel, string Message)
         {
-            if (Message.Length == 0)
-            {
-                return;
-            }
-
             ChatSystemSendMessage Csm = new ChatSystemSendMessage
             {
                 Version = Application.version,
                 ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode"),
-                Date = LastGetRequest.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat)
+                Date = LastGetRequest.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture)
             };
 
             // Bad words are filtered first. Then anything shaped like a tag, such as <b> or
@@ -177,6 +173,10 @@ namespace ChatSystem
             // rich-text formatting.
             Message = BadwordsFilter.FilterWords(Message);
             Message = Regex.Replace(Message, "<.*?>", string.Empty);
+            if (Message.Length == 0)
+            {
+                return;
+            }
 
             Csm.Channel = Channel;
             Csm.Message = Message;
@@ -220,10 +220,10 @@ namespace ChatSystem
                     int Lol4 = Lol3.IndexOf("#");
                     string Lol5 = Lol3.Substring(0, Lol4);
                     string Lol6 = Lol3.Substring(Lol4 + 1);
-                    // When no space follows the id, IndexOf returns -1 and Substring(0) keeps the
-                    // id text, so "@Bob#42" yields the colored "@Bob" followed by " 42".
+                    // The id runs up to the first space; with none after it, nothing follows the
+                    // colored name.
                     int Lol7 = Lol6.IndexOf(" ");
-                    string Lol9 = Lol6.Substring(Lol7 + 1);
+                    string Lol9 = Lol7 < 0 ? string.Empty : Lol6.Substring(Lol7 + 1);
                     string Lol10 = Lol2 + "<color=#808080>@" + Lol5 + "</color> " + Lol9;
                     return Lol10;
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using ADS;
@@ -232,6 +233,21 @@ namespace Game.Tests
 
         [Fact]
         public void NoTicketAdPaysOneSearchWithinQuotaAndLostFightGoesBackToLobby()
+        {
+            // On a phone set to Finnish, which writes times with dots (19.06.49).
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+            try
+            {
+                NoTicketAdAndLostFight();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        static void NoTicketAdAndLostFight()
         {
             using (var run = RivalAndHero(rival => { rival.Strength = 100; rival.Luck = 10; }))
             {

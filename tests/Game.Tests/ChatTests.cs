@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
@@ -95,7 +96,7 @@ namespace Game.Tests
         /// </summary>
         static void Poll(GameRun run)
         {
-            AllowPoll();
+            SetStatic("LastGetRequest", DateTime.UtcNow.AddSeconds(-15));
             ChatSystemMain.GetMessages(TranslationEngine.Instance.Language);
             // The reply moves the next allowed request a second past its arrival.
             Assert.True(run.RunUntil(() => (DateTime)GetStatic("LastGetRequest") > DateTime.UtcNow));
@@ -122,19 +123,30 @@ namespace Game.Tests
         [Fact]
         public void ReadListsMessagesAndCountsUnreadWhileClosed()
         {
+            // On a phone set to Thai (its calendar counts 543 years more), the times asked for are
+            // the server's.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
             string ann = null;
-            using (var run = Town(r => { ann = OtherHero(r, "Ann"); Say(r, ann, "en", "first"); }))
+            try
             {
-                var icons = UnityEngine.Object.FindObjectOfType<RightSideIcons>();
-                Assert.False(icons.ChatBadge.activeSelf);
-                Say(run, ann, "en", "second");
-                Say(run, ann, "en", "third");
-                Poll(run);
-                Assert.Equal("2", icons.ChatBadgeText.text);
+                using (var run = Town(r => { ann = OtherHero(r, "Ann"); Say(r, ann, "en", "first"); }))
+                {
+                    var icons = UnityEngine.Object.FindObjectOfType<RightSideIcons>();
+                    Assert.False(icons.ChatBadge.activeSelf);
+                    Say(run, ann, "en", "second");
+                    Say(run, ann, "en", "third");
+                    Poll(run);
+                    Assert.Equal("2", icons.ChatBadgeText.text);
 
-                Open();
-                Assert.False(icons.ChatBadge.activeSelf);
-                Assert.Equal(new[] { "<color=#4169E1>Ann</color>: first", "<color=#4169E1>Ann</color>: second", "<color=#4169E1>Ann</color>: third" }, Rows());
+                    Open();
+                    Assert.False(icons.ChatBadge.activeSelf);
+                    Assert.Equal(new[] { "<color=#4169E1>Ann</color>: first", "<color=#4169E1>Ann</color>: second", "<color=#4169E1>Ann</color>: third" }, Rows());
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
@@ -164,6 +176,19 @@ namespace Game.Tests
                 Assert.Empty(ChatSystemMain.SendMessagesQuery);
                 Assert.True(run.RunUntil(() => Rows().Length == 2));
                 Assert.Equal("<color=#4169E1>Hero</color>: again", Rows()[1]);
+            }
+        }
+
+        [Fact]
+        public void GuildTabWithNoGuildSendsToTheLanguageChannel()
+        {
+            using (var run = Town())
+            {
+                Open();
+                // The tab is left on Guild (a static) after the player's guild is gone.
+                ChatSystemUpdater.ChannelSwitcher = ChatSystemUpdater.ChannelSwitchEnum.Guild;
+                Send(run, "still here");
+                Assert.Equal("<color=#4169E1>Hero</color>: still here", Rows().Single());
             }
         }
 
@@ -239,7 +264,8 @@ namespace Game.Tests
         [Fact]
         public void AnotherHerosMessageWalksTheirHeroAcross()
         {
-            using (var run = Town(r => Say(r, OtherHero(r, "Ann"), "en", "hello")))
+            string ann = null;
+            using (var run = Town(r => Say(r, ann = OtherHero(r, "Ann"), "en", "hello")))
             {
                 var walker = UnityEngine.Object.FindObjectsOfType<PlayerCharacterUpdater>()
                     .Single(p => p.CurrentCharacterState == PlayerCharacterUpdater.CharacterState.ChatWalking);
@@ -250,6 +276,12 @@ namespace Game.Tests
                 EngineHost.RunFor(14f);
                 Assert.False(walker.gameObject.activeSelf);
                 Assert.True(Math.Abs(walker.transform.position.x) > 8f && Math.Sign(walker.transform.position.x) != Math.Sign(start));
+
+                // Ann's next message walks the same figure across again.
+                Say(run, ann, "en", "again");
+                Poll(run);
+                Assert.True(walker.gameObject.activeSelf);
+                Assert.Equal("again", walker.SpeechBubble.MessageText.text);
             }
         }
     }

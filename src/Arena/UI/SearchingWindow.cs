@@ -33,6 +33,8 @@ namespace Arena.UI
             // Hiding the close button is what lets the dot animation run. Showing it again in
             // ErrorOccured freezes the label on the failure text.
             this.CloseButton.SetActive(false);
+            this.Label.text = TranslationEngine.Instance.Trans["UI_Label_SearchingOpponents"];
+            dots = 0;
             this.Show = true;
         }
 

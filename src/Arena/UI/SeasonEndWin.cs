@@ -21,6 +21,7 @@ namespace Arena.UI
         public Text RewardEmeralds;
 
         private bool Show;
+        private string DescriptionText;
 
         private void Awake()
         {
@@ -63,13 +64,13 @@ namespace Arena.UI
         {
             this.Show = true;
             SeasonText.text = HelpersScript.IntToRoman.Convert(season);
-            // Replaces the placeholder inside the label's current text, so the placeholder must
-            // still be in that text when this runs.
-            Description.text = Description.text.Replace("%league%", HelpersScript.IntToRoman.Convert(league));
+            // The label's first text, with its placeholder, is kept for every later call.
+            if (DescriptionText == null)
+                DescriptionText = Description.text;
+            Description.text = DescriptionText.Replace("%league%", HelpersScript.IntToRoman.Convert(league));
             RewardBricks.text = "+" + bricks;
-            // Coins are divided by 100 with integer division before display, so 250 coins shows
-            // +2, while the full 250 is credited below.
-            this.RewardCoins.text = "+" + Mathf.RoundToInt((float)(coins / 100));
+            // Coins are shown in hundreds, rounded, while the full amount is credited below.
+            this.RewardCoins.text = "+" + Mathf.RoundToInt(coins / 100f);
             RewardEmeralds.text = "+" + emeralds;
 
             Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Bricks += bricks;

@@ -260,10 +260,10 @@ namespace ChatSystem.UI
             }
             ActiveFrame = true;
 
-            // Sends to GuildChannel whenever the Guild tab is active, and to the language channel
-            // otherwise.
+            // Sends to GuildChannel when the Guild tab is active and a guild channel is set, as the
+            // messages are read, and to the language channel otherwise.
             var currentChannel = CurrentChannel;
-            if (ChannelSwitcher == ChannelSwitchEnum.Guild)
+            if (ChannelSwitcher == ChannelSwitchEnum.Guild && GuildChannel != "none")
             {
                 currentChannel = GuildChannel;
             }

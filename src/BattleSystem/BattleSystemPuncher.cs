@@ -216,9 +216,9 @@ namespace BattleSystem
 
                 //Словить урон
                 int FinalDamage = AttackerStrength*AppSettings.SettingsGlobal.Instance.StrengthModify;
-                // Integer division runs before the multiply, so bases below 100 get no bonus. A
-                // base of 250 with a roll of 40 gives 2 * 40 = 80, for a total of 330.
-                int Modify =  Mathf.RoundToInt(FinalDamage / 100 * DamageGenarator);
+                // The roll adds that percent of the base, rounded: a base of 250 with a roll of 40
+                // gives 100, for a total of 350.
+                int Modify =  Mathf.RoundToInt(FinalDamage / 100f * DamageGenarator);
                 int Result = FinalDamage + Modify;
                 DamageInfo.Damage = Result;
                 if (DamageInfo.Damage < 0)
@@ -241,8 +241,8 @@ namespace BattleSystem
                 if (CriticalGenerator <= CriticalHitChance)
                 {
                     DamageInfo.CriticalSuccess = true;
-                    // Integer division again: damage 330 with a roll of 30 adds 3 * 30 = 90.
-                    DamageInfo.Damage += Mathf.RoundToInt(DamageInfo.Damage / 100 * CriticalGenerator);
+                    // The same percent rule: damage 330 with a roll of 30 adds 99.
+                    DamageInfo.Damage += Mathf.RoundToInt(DamageInfo.Damage / 100f * CriticalGenerator);
 
                 }
 

@@ -93,10 +93,10 @@ namespace ClickerSystem
                 // Shifts y by half the rect height so it is measured from the bottom edge rather
                 // than the centre.
                 pvec.y = ThisRect.rect.height / 2 + pvec.y;
-                // Camera position plus local offset, scaled down by 50; a tap 100 units right of a
-                // camera at x 0 lands at x 2.
-                PointerPosition.x = (GameCamera.position.x + pvec.x) / 50;
-                PointerPosition.y = (GameCamera.position.y + pvec.y) / 50;
+                // Camera position plus the local offset scaled down by 50; a tap 100 units right
+                // of a camera at x 0 lands at x 2.
+                PointerPosition.x = GameCamera.position.x + pvec.x / 50;
+                PointerPosition.y = GameCamera.position.y + pvec.y / 50;
                 PointerPosition.z = 0;
 
                 // The effect is never placed below y 5.

@@ -28,11 +28,12 @@ namespace Environments
 			{
 				for (int i = 0; i < EnemyMain.EnemyDeathObjectsPool.Count; i++)
 				{
-					// Destroyed entries are dropped. The index is not stepped back, so the entry
-					// after each removal is skipped until next frame.
+					// Destroyed entries are dropped; the index steps back so the entry after each
+					// removal is still moved this frame.
 					if (!EnemyMain.EnemyDeathObjectsPool[i])
 					{
 						EnemyMain.EnemyDeathObjectsPool.RemoveAt(i);
+						i--;
 						continue;
 					}
 					TempVector = EnemyMain.EnemyDeathObjectsPool[i].transform.position;
@@ -51,6 +52,7 @@ namespace Environments
 						EnemyMain.EnemyObjectsPool[key].Add(EnemyMain.EnemyDeathObjectsPool[i]);
 						EnemyMain.EnemyDeathObjectsPool[i].SetActive(false);
 						EnemyMain.EnemyDeathObjectsPool.RemoveAt(i);
+						i--;
 					}
 				}
 			}

@@ -29,8 +29,8 @@ namespace TimelapseSystem
         {
             GameSceneScript sceneScript = FindObjectOfType<GameSceneScript>();
             IsArena = sceneScript != null && sceneScript.IsArena;
-            // A trip from a town heads for the first town ahead: EventBehaviorMain's own pick (the
-            // first town at or beyond the hero) would be the town the hero stands in.
+            // A trip from a town heads for the first town ahead, as EventBehaviorMain's own pick
+            // (the first town beyond the hero) would.
             if (!IsArena && Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == 1)
             {
                 foreach (AppSettings.SettingsGlobal.CitiesClass city in AppSettings.SettingsGlobal.Instance.CitiesList)

@@ -155,6 +155,16 @@ namespace Game.Tests
                 SystemMessageUpdater.Instance.Ok();
                 Assert.True(Walk(() => Scene == 2, 3f));
                 Assert.Equal(300, Hero.DistanceFromStart);
+
+                // The next town closed, the hero walks on past it, and the ground (scrolling faster
+                // here, a tile every 8 s) changes to the next town's type through a transition tile.
+                SettingsGlobal.Instance.CitiesDictionary[3].IsAvailable = 0;
+                SettingsGlobal.Instance.TerrainMovementSpeed = 5f;
+                run.GoTo(3);
+                Assert.True(Walk(() => Hero.DistanceFromStart > 800, 200f));
+                Assert.Equal(3, Scene);
+                var tiles = (System.Collections.IDictionary)typeof(TerrainMovement).GetField("TerrainList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                Assert.Contains(tiles.Keys.Cast<string>(), k => k.StartsWith("Terrains/Trans/Terrain1-2/"));
             }
         }
 
@@ -178,7 +188,7 @@ namespace Game.Tests
 
                 // The enemy strikes first, then the hero: each blow pops up over the one hit.
                 Assert.True(Walk(() => PopUps(enemy.Object).Count > 0, 10f));
-                Assert.Matches("^(-10|" + TranslationEngine.Instance.Trans["Battle_Miss"] + ")$", PopUps(enemy.Object)[0]);
+                Assert.Matches("^(-[1-3][0-9]|" + TranslationEngine.Instance.Trans["Battle_Miss"] + ")$", PopUps(enemy.Object)[0]);
 
                 Assert.True(Walk(() => Enemy == null, 120f));
                 Assert.Equal(EnemyUpdater.CharacterState.Death, enemy.Object.GetComponent<EnemyUpdater>().CurrentCharacterState);
@@ -201,6 +211,8 @@ namespace Game.Tests
             {
                 // A Golem beaten once before weighs 10 - 1 in the draw, here against no other.
                 AchievementsMain.AddAchiveValue(AchievementsPrefs.AcivementType.MonsterKill, 5, 1);
+                // Sturdy enough to outlast the Golem's blows.
+                Hero.Health = 1000;
                 int coins = Hero.Coins;
                 Assert.True(Walk(() => Enemy != null, 30f));
                 var enemy = Enemy;
@@ -213,6 +225,12 @@ namespace Game.Tests
                 Assert.False(TimelapseInfoStorage.Instance.Storage.ContainsKey("AllKills"));
                 Assert.True(Walk(() => EventBehaviorMain.CurrentCharacterState == EventBehaviorMain.CharacterState.Walking, 3f));
                 Assert.False(RareLabel.Instance.gameObject.activeSelf);
+
+                // The next enemy strikes with its own animator, not the one that fled.
+                SettingsGlobal.Instance.CitiesDictionary[1].EnemiesInArea = new List<int> { 1 };
+                Assert.True(Walk(() => Enemy != null, 30f));
+                var next = Enemy.Object.GetComponent<EnemyUpdater>().AnimatorEventsScript.Anim[0];
+                Assert.True(Walk(() => next.GetBool("Punch"), 10f));
             }
         }
 
@@ -243,6 +261,11 @@ namespace Game.Tests
                 Assert.Equal(health - 5, enemy.Parameters.CharParametes.Health);
                 Assert.Equal(0.95f, ClickerSystemMain.ElementsCharge.Thunder, 3);
                 Assert.Contains("-5", PopUps(enemy.Object));
+                // With the camera moved on 4, the next strike is placed 4 further too.
+                EngineHost.Frame(0.02f);
+                clicker.GameCamera.position = new Vector3(4f, 0f, 0f);
+                clicker.OnPointerClick(new PointerEventData(new Vector2(100f, 0f)));
+                Assert.Equal(new Vector3(6f, 5f, 0f), clicker.ClickerEffectPointer.localPosition);
 
                 // Casting on until it dies pays as a blow does, and the hero walks on.
                 int coins = Hero.Coins;
@@ -429,12 +452,15 @@ namespace Game.Tests
                 }
                 Assert.InRange(crits, 1, 499);
 
-                // Under 100 the roll adds nothing: strength 1 hits for exactly 10. An equipped
-                // item's strength counts (item 13: +5), as does the undead flag (1..5).
+                // Under 100 the roll adds its percent too: strength 1 hits for 10 to 20 (crits
+                // aside). An equipped item's strength counts (item 13: +5), as does the undead
+                // flag (1..5).
                 var weak = Fighter(1, luck: 100);
-                Assert.All(Enumerable.Range(0, 50).Select(i => BattleSystemPuncher.Punch(weak, defender)).Where(b => b.HitSuccess), b => Assert.Equal(10, b.Damage));
+                var blows = Enumerable.Range(0, 50).Select(i => BattleSystemPuncher.Punch(weak, defender)).Where(b => b.HitSuccess && !b.CriticalSuccess).ToList();
+                Assert.All(blows, b => Assert.InRange(b.Damage, 10, 20));
+                Assert.Contains(blows, b => b.Damage > 10);
                 weak.CharParametes.Equipment.Weapon = 13;
-                Assert.All(Enumerable.Range(0, 50).Select(i => BattleSystemPuncher.Punch(weak, defender)).Where(b => b.HitSuccess), b => Assert.Equal(60, b.Damage));
+                Assert.All(Enumerable.Range(0, 50).Select(i => BattleSystemPuncher.Punch(weak, defender)).Where(b => b.HitSuccess && !b.CriticalSuccess), b => Assert.InRange(b.Damage, 60, 120));
                 Assert.All(Enumerable.Range(0, 50).Select(i => BattleSystemPuncher.Punch(attacker, defender, true)).Where(b => b.HitSuccess), b => Assert.InRange(b.Damage, 1, 5));
 
                 defender.CharParametes.Health = 5;

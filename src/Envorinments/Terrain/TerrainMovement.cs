@@ -259,15 +259,19 @@ namespace Envorinments.Terrain
 					terrainPath = "Terrains/" + folder + "/Terrain_far";
 					if (LastAddTerrain != null)
 					{
+						// The last tile's link is matched in its own type's folder; on a type
+						// change every next piece comes from the transition folder.
+						string lastFolder = "Terrains/Type" + LastAddTerrain.Type;
 						if (LastAddTerrain.Type != terrainType)
 						{
 							folder = "Trans/Terrain" + LastAddTerrain.Type + "-" + terrainType;
+							terrainPath = "Terrains/" + folder + "/Terrain_far";
 						}
-						if (LastAddTerrain.Link == "Terrains/" + folder + "/Terrain_near")
+						if (LastAddTerrain.Link == lastFolder + "/Terrain_near")
 						{
 							terrainPath = "Terrains/" + folder + "/Terrain_nearend";
 						}
-						if (LastAddTerrain.Link == "Terrains/" + folder + "/Terrain_farend")
+						if (LastAddTerrain.Link == lastFolder + "/Terrain_farend")
 						{
 							terrainPath = "Terrains/" + folder + "/Terrain_near";
 						}
@@ -279,19 +283,21 @@ namespace Envorinments.Terrain
 					terrainPath = "Terrains/" + folder + "/Terrain_near";
 					if (LastAddTerrain != null)
 					{
+						string lastFolder = "Terrains/Type" + LastAddTerrain.Type;
 						if (LastAddTerrain.Type != terrainType)
 						{
 							folder = "Trans/Terrain" + LastAddTerrain.Type + "-" + terrainType;
+							terrainPath = "Terrains/" + folder + "/Terrain_near";
 						}
-						if (LastAddTerrain.Link == "Terrains/" + folder + "/Terrain_far")
+						if (LastAddTerrain.Link == lastFolder + "/Terrain_far")
 						{
 							terrainPath = "Terrains/" + folder + "/Terrain_farend";
 						}
-						if (LastAddTerrain.Link == "Terrains/" + folder + "/Terrain_farend")
+						if (LastAddTerrain.Link == lastFolder + "/Terrain_farend")
 						{
 							terrainPath = "Terrains/" + folder + "/Terrain_near";
 						}
-						if (LastAddTerrain.Link == "Terrains/" + folder + "/Terrain_nearend")
+						if (LastAddTerrain.Link == lastFolder + "/Terrain_nearend")
 						{
 							terrainPath = "Terrains/" + folder + "/Terrain_farend";
 						}

@@ -162,14 +162,14 @@ namespace TimelapseSystem.Bahaviors
 			if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart > 0) {
 				// NextCity 0 means no target town is set, so one is picked from CitiesList. The
 				// scan assumes the list is sorted by DistanceFromStart. Walking forward, it takes
-				// the first town at or beyond the hero. Walking back, it keeps the last town the
-				// hero has already passed.
+				// the first town beyond the hero. Walking back, it keeps the last town the hero has
+				// already passed.
 				if (TimelapseUpdater.Instance.NextCity == 0) {
 					for (int i = 0; i < AppSettings.SettingsGlobal.Instance.CitiesList.Count; i++) {
 						if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == 1) {
 							NextPossibleCity = AppSettings.SettingsGlobal.Instance.CitiesList [i].DistanceFromStart;
 							TimelapseUpdater.Instance.NextCity = AppSettings.SettingsGlobal.Instance.CitiesList [i].ID;
-							if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart <= AppSettings.SettingsGlobal.Instance.CitiesList [i].DistanceFromStart) {
+							if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart < AppSettings.SettingsGlobal.Instance.CitiesList [i].DistanceFromStart) {
 								break;
 							}
 						} else if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == -1) {
@@ -419,8 +419,8 @@ namespace TimelapseSystem.Bahaviors
 			int SelectedEnemy = 0;
 
 			// While tutorial step 2 is done and step 3 is not, the choice is fixed rather than
-			// random. It takes the rare area enemy, with ChanceToMeet of 15 or less, that has the
-			// highest Thunder resistance. Enemies above 15 are skipped.
+			// random. It takes the common area enemy, with ChanceToMeet above 15, that has the
+			// highest Thunder resistance. Rare ones, which flee, are skipped.
 			if (TutorialSystem.TutorialSystemUpdater.Instance != null && TutorialSystem.TutorialSystemUpdater.Instance.Steps [2].StepComplete
 			    && !TutorialSystem.TutorialSystemUpdater.Instance.Steps [3].StepComplete) {
 				AppSettings.SettingsGlobal.EnemyListClass ThunderBoss = null;
@@ -790,7 +790,8 @@ namespace TimelapseSystem.Bahaviors
 					}
 
 					Characters.Enemy.EnemyMain.EnemyDeathObjectsPool.Add (EnemyInfo.Object);
-
+					// As after a kill, the next fight looks its animator up on its own enemy.
+					EnemyAnimatorEvents = null;
 
 					NextCharState = CharacterState.Escape;
 					return NextCharState;

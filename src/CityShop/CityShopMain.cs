@@ -31,14 +31,14 @@ namespace CityShop
             if (!AppSettings.SettingsGlobal.Instance.ItemsDictionary.ContainsKey(ItemID)) { return; }
 
             // Takes the ID of the first city whose DistanceFromStart equals the player's and stops
-            // the loop there.
+            // the loop there; with none, CityID stays 0.
             int CityID = 0;
             //Определяем город
             for (int i = 0; i < AppSettings.SettingsGlobal.Instance.CitiesList.Count; i++)
             {
-                CityID = AppSettings.SettingsGlobal.Instance.CitiesList[i].ID;
                 if (CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart == AppSettings.SettingsGlobal.Instance.CitiesList[i].DistanceFromStart)
                 {
+                    CityID = AppSettings.SettingsGlobal.Instance.CitiesList[i].ID;
                     break;
                 }
             }

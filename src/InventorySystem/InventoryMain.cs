@@ -87,7 +87,8 @@ namespace InventorySystem
             // This indexer throws if an owned item id is missing from ItemsDictionary.
             ItemTypeClass ItemType = AppSettings.SettingsGlobal.Instance.ItemsDictionary[ItemID].ItemType;
 
-            if(ItemType == ItemTypeClass.Junk)
+            // Only gear fills a slot; other items stay in the inventory.
+            if(ItemType == ItemTypeClass.Junk || ItemType == ItemTypeClass.Ingredient || ItemType == ItemTypeClass.Consumable)
             {
                 return;
             }

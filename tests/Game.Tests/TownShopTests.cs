@@ -112,6 +112,7 @@ namespace Game.Tests
             {
                 Parameters hero = InTown(run, 1999);
                 UIItemAdditional panel = ShopPanel(1);
+                Assert.Equal("<color=red>20</color>", panel.ItemElement.Counter.text);
                 Assert.False(panel.BuyButton.activeSelf);
                 panel.BuyItem();
                 Frames();
@@ -119,6 +120,14 @@ namespace Game.Tests
                 Assert.Equal(1999, hero.Coins);
                 Assert.Equal(0, Count(hero, 1));
                 Assert.False(Reported("TownShop", "{\"Buy\":\"item_id_1\"}"));
+
+                // Away from every town's distance the shop lists nothing and sells nothing.
+                hero.Coins = 5000;
+                hero.DistanceFromStart = 150;
+                Object.FindObjectOfType<CityShopUIUpdater>().OpenShop();
+                Assert.Empty(CityShopUIUpdater.ItemElementsPool);
+                CityShop.CityShopMain.BuyItem(11);
+                Assert.Equal(0, Count(hero, 11));
             }
         }
 
@@ -139,6 +148,12 @@ namespace Game.Tests
                 Assert.Equal(0, Count(hero, 1));
                 Assert.False(panel.ItemElement.gameObject.activeSelf);
                 Assert.True(Reported("TownShop", "{\"Sell\":\"item_id_1\"}"));
+
+                // The shop's panel for it, closed and opened again, shows none owned.
+                UIItemAdditional shop = CityShopUIUpdater.ItemElementsPool[1].AdditionalElement;
+                shop.OpenCloseAdditionalInfo();
+                shop.OpenCloseAdditionalInfo();
+                Assert.Equal("0", shop.YouHaveValue.text);
             }
         }
 
@@ -155,6 +170,13 @@ namespace Game.Tests
                 Assert.Equal(1, hero.Equipment.Helmet);
                 Assert.Equal(0, Count(hero, 1));
                 Assert.False(UIUpdater.ItemElementsPool.ContainsKey(1));
+                // A potion takes the row the cap left: its panel shows no stat rows.
+                InventoryMain.AddItem(11);
+                UIItemAdditional potion = UIUpdater.ItemElementsPool[11].AdditionalElement;
+                if (potion.gameObject.activeSelf)
+                    potion.OpenCloseAdditionalInfo();
+                potion.OpenCloseAdditionalInfo();
+                Assert.False(potion.EffectStamina.transform.parent.gameObject.activeSelf);
 
                 // The Iron Helmet beside the worn cap: Stamina +3, two more than the cap.
                 UIItemAdditional panel = InventoryPanel(6);

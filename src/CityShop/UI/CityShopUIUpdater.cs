@@ -74,10 +74,10 @@ namespace CityShop.UI
             //Определяем город
             for (int i = 0; i < SettingsGlobal.Instance.CitiesList.Count; i++)
             {
-                CityID = SettingsGlobal.Instance.CitiesList[i].ID;
                 if (CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart ==
                     SettingsGlobal.Instance.CitiesList[i].DistanceFromStart)
                 {
+                    CityID = SettingsGlobal.Instance.CitiesList[i].ID;
                     break;
                 }
             }
@@ -101,8 +101,8 @@ namespace CityShop.UI
             }
 
             var NewItem = SettingsGlobal.Instance.ItemsDictionary[value.ID];
-            // The displayed price is the stock cost divided by 100, so 2500 shows as 25.
-            int RealCost = Mathf.RoundToInt(value.Cost / 100);
+            // The displayed price is the stock cost in hundreds, rounded, so 2500 shows as 25.
+            int RealCost = Mathf.RoundToInt(value.Cost / 100f);
 
             // With no spare row, the data is written onto the template itself, and the clone made
             // below copies those values.
@@ -121,7 +121,7 @@ namespace CityShop.UI
             //Имя предмета
             Element.ItemName.text = TranslationEngine.Instance.Trans[NewItem.Localaise_Name];
             //Цена предмета
-            if (RealCost > CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins)
+            if (value.Cost > CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins)
             {
                 //Если не хватает денег, подсвечиваем красным
                 Element.Counter.text = "<color=red>" + RealCost + "</color>";
@@ -130,7 +130,6 @@ namespace CityShop.UI
             {
                 Element.Counter.text = RealCost.ToString();
             }
-            Element.Counter.text = RealCost.ToString();
 
             GameObject NewTextElement = Element.gameObject;
             // A reused row is taken off the front of the disabled pool only after it has been
@@ -159,7 +158,7 @@ namespace CityShop.UI
 
         /// <summary>
         /// A count of zero or less retires the row to the disabled pool; any other count is written
-        /// into the row's Counter.
+        /// into the row panel's owned count, as BuyItem does.
         /// </summary>
         public void DropItem(int ItemID, int NewCount)
         {
@@ -173,7 +172,7 @@ namespace CityShop.UI
                 }
                 else
                 {
-                    ItemElementsPool[ItemID].Counter.text = NewCount.ToString();
+                    ItemElementsPool[ItemID].AdditionalElement.YouHaveValue.text = NewCount.ToString();
                 }
             }
         }

@@ -94,9 +94,8 @@ namespace InventorySystem.UI
                 TypeValue.text = TranslationEngine.Instance.Trans["Item_Type_Name_" + itemInfoFromSettings.ItemType.ToString()];
                 if (CostValue != null)
                 {
-                    // The integer division runs before the rounding, so the shown price is
-                    // truncated: Cost 1250 gives 1250 / 100 = 12, then 12 / 2 = 6.
-                    CostValue.text = Mathf.RoundToInt((float)(Cost / 100 / 2)).ToString();
+                    // Half the cost, shown in hundreds and rounded: Cost 1250 gives 6.25, so 6.
+                    CostValue.text = Mathf.RoundToInt(Cost / 200f).ToString();
                 }
 
                 if (BuyButton != null)
@@ -114,15 +113,18 @@ namespace InventorySystem.UI
                 }
                 if (YouHaveValue != null)
                 {
-                    // If the item is not owned, the previous text is left in place.
+                    // An item not owned shows 0.
                     if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.InventroryItems.ContainsKey(ItemElement.ItemID))
                     {
                         YouHaveValue.text = Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.InventroryItems[ItemElement.ItemID].ItemCount.ToString();
                     }
+                    else
+                    {
+                        YouHaveValue.text = "0";
+                    }
                 }
 
-                // Stat rows are refreshed only for gear types; other items keep the rows from
-                // whichever item was shown before.
+                // Stat rows are filled only for gear types; other items hide them.
                 if (itemInfoFromSettings.ItemType == InventorySystem.Classes.ItemTypeClass.Armour || itemInfoFromSettings.ItemType == InventorySystem.Classes.ItemTypeClass.Helmet || itemInfoFromSettings.ItemType == InventorySystem.Classes.ItemTypeClass.Gloves || itemInfoFromSettings.ItemType == InventorySystem.Classes.ItemTypeClass.Shoes || itemInfoFromSettings.ItemType == InventorySystem.Classes.ItemTypeClass.Weapon)
                 {
                     int item_in_slot = 0;
@@ -294,6 +296,14 @@ namespace InventorySystem.UI
                             EffectWisdom.text += " (<color=red>" + Difference + "</color>)";
                         }
                     }
+                }
+                else
+                {
+                    EffectStrength.transform.parent.gameObject.SetActive(false);
+                    EffectDexterity.transform.parent.gameObject.SetActive(false);
+                    EffectLuck.transform.parent.gameObject.SetActive(false);
+                    EffectStamina.transform.parent.gameObject.SetActive(false);
+                    EffectWisdom.transform.parent.gameObject.SetActive(false);
                 }
                 // Activation comes after filling, so the panel never appears with stale values.
                 gameObject.SetActive(true);

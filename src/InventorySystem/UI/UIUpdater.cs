@@ -139,9 +139,8 @@ namespace InventorySystem.UI
 
         public void AddItem(int ItemID, int NewCount)
         {
-            // An existing key with a destroyed row throws here and is ignored, so no new row is
-            // built for that ID.
-            if (ItemElementsPool.ContainsKey(ItemID))
+            // A key whose row was destroyed (a scene reload) gets a new row below.
+            if (ItemElementsPool.ContainsKey(ItemID) && ItemElementsPool[ItemID] != null)
             {
                 try
                 {

@@ -84,7 +84,7 @@ namespace GuildsSystem
                 Server.Request.Instance.Json("getguild", JsonUtility.ToJson(MIR), GuildInfoResponse);
                 // The timestamp is written when the request is sent, so a failed or unanswered
                 // request still blocks retries for the cooldown.
-                SystemInfo.LastInfoRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastInfoRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -141,7 +141,7 @@ namespace GuildsSystem
                 FGR.name = r;
                 Server.Request.Instance.Json("findguild", JsonUtility.ToJson(FGR), FindGuildResponse);
 
-                SystemInfo.LastFindRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastFindRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -187,7 +187,7 @@ namespace GuildsSystem
                 GRR.Page = page;
                 Server.Request.Instance.Json("guildsranking", JsonUtility.ToJson(GRR), GuildsRankingResponse);
 
-                SystemInfo.LastGuildsRankingRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastGuildsRankingRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -202,14 +202,14 @@ namespace GuildsSystem
             if (s != "error")
             {
                 GuildsRankingResponse GRR = JsonUtility.FromJson<GuildsRankingResponse>(s);
-                // This save runs before the new ranking is stored, so the ranking written here is
-                // the previous one; the new page is kept only in memory until a later save.
                 SaveSystemInfo();
                 if (GRR.ResponseCode == 0)
                 {
                     SystemInfo.GuildsRanking = GRR;
                     // The cooldown restarts from the response time rather than the send time.
-                    SystemInfo.LastGuildsRankingRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    SystemInfo.LastGuildsRankingRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+                    // Saved again, so the new ranking is kept too.
+                    SaveSystemInfo();
                     GuildsRankingSection.LoadGuild(SystemInfo.GuildsRanking);
                 }
                 else
@@ -252,13 +252,13 @@ namespace GuildsSystem
                     // before this call.
                     GRR.page = GuildMembersSection.page;
                     Server.Request.Instance.Json("guildmembers", JsonUtility.ToJson(GRR), GuildMembersResponse);
-                    SystemInfo.LastMembersRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    SystemInfo.LastMembersRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {
                     GRR.page = MembersRequestSection.page;
                     Server.Request.Instance.Json("guildmembersrequests", JsonUtility.ToJson(GRR), GuildMembersReqResponse);
-                    SystemInfo.LastMembersReq = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    SystemInfo.LastMembersReq = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             else
@@ -274,13 +274,13 @@ namespace GuildsSystem
             if (s != "error")
             {
                 GuildMembersResponse GMR = JsonUtility.FromJson<GuildMembersResponse>(s);
-                // Saved before the new member list is cached, so the stored copy lags one response
-                // behind until a later save.
                 SaveSystemInfo();
                 if (GMR.ResponseCode == 0)
                 {
                     SystemInfo.GuildMembers = GMR;
-                    SystemInfo.LastMembersRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    SystemInfo.LastMembersRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+                    // Saved again, so the new member list is kept too.
+                    SaveSystemInfo();
                     GuildMembersSection.LoadMembers(SystemInfo.GuildMembers);
                 }
                 else
@@ -304,7 +304,7 @@ namespace GuildsSystem
                 SaveSystemInfo();
                 if (GMR.ResponseCode == 0)
                 {
-                    SystemInfo.LastMembersReq = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                    SystemInfo.LastMembersReq = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                     MembersRequestSection.LoadMembers(GMR);
                 }
                 else
@@ -335,7 +335,7 @@ namespace GuildsSystem
                 GRR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
                 Server.Request.Instance.Json("guildimprovedata", JsonUtility.ToJson(GRR), ImproveDataResponse);
 
-                SystemInfo.LastImproveDataRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastImproveDataRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -349,7 +349,7 @@ namespace GuildsSystem
             {
                 // The response is cached even when its code is an error.
                 SystemInfo.GuildImproveData = JsonUtility.FromJson<GuildImproveDataResponse>(s);
-                SystemInfo.LastImproveDataRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastImproveDataRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 SaveSystemInfo();
                 if (SystemInfo.GuildImproveData.ResponseCode == 0)
                 {
@@ -383,7 +383,7 @@ namespace GuildsSystem
                 GCSR.Coins = Coins * 100;
                 Server.Request.Instance.Json("guildsendcoins", JsonUtility.ToJson(GCSR), SendCoinsForGuildResponse);
 
-                SystemInfo.LastCoinsGuildSend = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastCoinsGuildSend = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -393,10 +393,10 @@ namespace GuildsSystem
             if (s != "error")
             {
                 GuildCoinsSendResponse GMR = JsonUtility.FromJson<GuildCoinsSendResponse>(s);
-                SystemInfo.LastCoinsGuildSend = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastCoinsGuildSend = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 // Refreshing the improve-data timestamp keeps the cached data, updated below, from
                 // being overwritten by a fetch for the next 15 seconds.
-                SystemInfo.LastImproveDataRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastImproveDataRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 SaveSystemInfo();
 
                 if (GMR.ResponseCode == 0) // Normal response
@@ -448,7 +448,7 @@ namespace GuildsSystem
                 // is cached the same way.
                 Server.Request.Instance.Json("guildjoin", JsonUtility.ToJson(GMR), GuildInfoResponse);
 
-                SystemInfo.LastJoinGuildRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastJoinGuildRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
 
         }
@@ -471,7 +471,7 @@ namespace GuildsSystem
                 // The vote reply carries the updated member list.
                 Server.Request.Instance.Json("guildkickvote", JsonUtility.ToJson(GMR), GuildMembersResponse);
 
-                SystemInfo.LastMemberKickVoteRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastMemberKickVoteRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
 
         }
@@ -597,7 +597,7 @@ namespace GuildsSystem
                 string desc = Regex.Replace(GuildSettingsUI.DescInput.text, "<.*?>", String.Empty);
                 GSSR.Desc = desc;
 
-                SystemInfo.LastSaveSettings = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastSaveSettings = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 // The description is updated locally before the server answers and stays even if
                 // the save fails.
                 SystemInfo.CurrentGuild.Desc = desc;
@@ -654,7 +654,7 @@ namespace GuildsSystem
                 GSSR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
                 GSSR.User = User;
                 GSSR.State = state;
-                SystemInfo.LastSaveSettings = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat);
+                SystemInfo.LastSaveSettings = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 // No callback is passed, so the reply is not processed here.
                 Server.Request.Instance.Json("guildacceptmemberreq", JsonUtility.ToJson(GSSR), null);
                 return true;

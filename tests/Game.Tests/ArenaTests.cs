@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Globalization;
 using System.Linq;
 using System.Threading;
 using ADS;
@@ -235,16 +234,7 @@ namespace Game.Tests
         public void NoTicketAdPaysOneSearchWithinQuotaAndLostFightGoesBackToLobby()
         {
             // On a phone set to Finnish, which writes times with dots (19.06.49).
-            CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
-            try
-            {
-                NoTicketAdAndLostFight();
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
+            GameRun.InCulture("fi-FI", NoTicketAdAndLostFight);
         }
 
         static void NoTicketAdAndLostFight()

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
@@ -125,10 +124,8 @@ namespace Game.Tests
         {
             // On a phone set to Thai (its calendar counts 543 years more), the times asked for are
             // the server's.
-            CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
             string ann = null;
-            try
+            GameRun.InCulture("th-TH", () =>
             {
                 using (var run = Town(r => { ann = OtherHero(r, "Ann"); Say(r, ann, "en", "first"); }))
                 {
@@ -143,11 +140,7 @@ namespace Game.Tests
                     Assert.False(icons.ChatBadge.activeSelf);
                     Assert.Equal(new[] { "<color=#4169E1>Ann</color>: first", "<color=#4169E1>Ann</color>: second", "<color=#4169E1>Ann</color>: third" }, Rows());
                 }
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
+            });
         }
 
         [Fact]

@@ -151,6 +151,24 @@ namespace Game.Tests
             return path;
         }
 
+        /// <summary>
+        /// Runs body on a phone set to that culture (CultureInfo.CurrentCulture), then sets the
+        /// culture back.
+        /// </summary>
+        public static void InCulture(string name, Action body)
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(name);
+            try
+            {
+                body();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         public static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

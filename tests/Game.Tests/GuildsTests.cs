@@ -147,8 +147,7 @@ namespace Game.Tests
                 create.GenerateIcon();
                 var second = create.CurrentRecipe;
                 Assert.NotSame(first, second);
-                create.LoadPrevIcon();
-                Assert.Same(second, create.CurrentRecipe);
+                // Previous shows the logo before the one just made.
                 create.LoadPrevIcon();
                 Assert.Same(first, create.CurrentRecipe);
                 Assert.Equal(first.fc, create.IconControlls.FImage.color);
@@ -288,6 +287,24 @@ namespace Game.Tests
                 Assert.True(rows[1].LeaveBlock.activeSelf);
                 Assert.True(rows[2].VoteButtonsCanvas.interactable);
 
+                // Past the last page the label shows; a page back, the rows show without it, and
+                // so they do when 1 is typed on the empty page.
+                Cooled();
+                members.NextPage();
+                Assert.True(run.RunUntil(() => members.CantFindLabel.activeSelf));
+                Cooled();
+                members.PrevPage();
+                Assert.True(run.RunUntil(() => Rows<GuildMemberElement>(members.Content).Length == 3));
+                Assert.False(members.CantFindLabel.activeSelf);
+                Cooled();
+                members.NextPage();
+                Assert.True(run.RunUntil(() => members.CantFindLabel.activeSelf));
+                Cooled();
+                members.PageField.text = "1";
+                members.FieldChangePage();
+                Assert.True(run.RunUntil(() => Rows<GuildMemberElement>(members.Content).Length == 3));
+                Assert.Equal(1, members.page);
+
                 rows[2].VoteForKick(1);
                 Assert.True(run.RunUntil(() => rows[2].VotesForKick == 1));
                 Assert.Equal(1, (int)Post(run, "guildmembers", lead.Hash)["Members"][2]["VotesForKick"]);
@@ -347,6 +364,13 @@ namespace Game.Tests
                 requests.NextPage();
                 Assert.True(run.RunUntil(() => requests.CantFindLabel.activeSelf));
                 Assert.Equal("2", requests.PageField.text);
+
+                // A cleared page field goes to page 1.
+                Cooled();
+                requests.PageField.text = "";
+                requests.FieldChangePage();
+                Assert.Equal("1", requests.PageField.text);
+                Assert.Equal(1, requests.page);
             }
         }
 
@@ -372,6 +396,10 @@ namespace Game.Tests
             {
                 GuildImprove improve = Donate(run, 150);
                 Assert.Equal(85000, Coins);
+                // More than the player has (850 hundreds) is cut to what they have.
+                improve.CoinsInput.text = "2000";
+                improve.CheckEnterCoins();
+                Assert.Equal("850", improve.CoinsInput.text);
                 Assert.True(run.RunUntil(() => improve.Indicator.text == "50/200"));
                 Assert.Equal(0.25f, improve.Filler.fillAmount);
                 Assert.Equal("2", GuildsSystemMain.UIMain.MainInfo.GuildLevelText.text);
@@ -381,6 +409,12 @@ namespace Game.Tests
 
         [Fact]
         public void DonationRepeatedWithinCooldownSendsNothing()
+        {
+            // On a phone set to Finnish, which writes times with dots (19.06.49).
+            GameRun.InCulture("fi-FI", RepeatedDonation);
+        }
+
+        static void RepeatedDonation()
         {
             using (var run = Town())
             {

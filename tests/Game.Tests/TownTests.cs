@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using ADS;
 using AchievementsSystem;
@@ -276,9 +275,7 @@ namespace Game.Tests
         public void TimesAreReadBackUnderAnotherCulture()
         {
             // A phone set to Finnish writes times with dots (19.06.49).
-            CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
-            try
+            GameRun.InCulture("fi-FI", () =>
             {
                 using (var run = Town(() => BonusesTipUpdater.FailCounter = 2))
                 {
@@ -295,11 +292,7 @@ namespace Game.Tests
                     Assert.True(Recent(PlayerPrefsLoader.GetString("TmpAchivesCycle")));
                     Assert.True(Recent(JsonUtility.FromJson<DailyRewardsClass>(PlayerPrefsLoader.GetString("DailyRewards")).PreviewsRewarded));
                 }
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
+            });
         }
 
         [Fact]

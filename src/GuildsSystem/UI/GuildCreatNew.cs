@@ -80,8 +80,8 @@ namespace GuildsSystem.UI{
 				SavedLogo.RemoveAt(0);
 			}
 			SavedLogo.Add(NewRecipe);
-			// Resets stepping back so the next LoadPrevIcon starts from the top of the history.
-			renum = 9;
+			// Points at the newest entry, so the next LoadPrevIcon shows the one before it.
+			renum = SavedLogo.Count - 1;
 			CurrentRecipe = NewRecipe;
 		}
 
@@ -89,8 +89,7 @@ namespace GuildsSystem.UI{
 		{
 			if(SavedLogo.Count > 0 && renum > 0)
 			{
-				// Clamps the index to the history size. Example: 4 saved and renum 9 gives renum
-				// 4, then 3 after the decrement, which is the newest entry.
+				// Clamps the index to the history size.
 				if(SavedLogo.Count < renum)
 				{
 					renum = SavedLogo.Count;

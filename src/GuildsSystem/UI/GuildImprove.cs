@@ -89,23 +89,26 @@ namespace GuildsSystem.UI{
 
 		public void CheckEnterCoins()
 		{
-			int count = Convert.ToInt32(CoinsInput.text);
-			// One donation is capped at 10000.
+			// The field is in hundreds of coins; text that is no number counts as 0.
+			int count;
+			int.TryParse(CoinsInput.text, out count);
+			// One donation is capped at 10000, and at the coins the player has.
 			if(count > 10000)
 			{
 				CoinsInput.text = "10000";
 				count = 10000;
 			}
-			if(Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins < count)
+			if(Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins / 100 < count)
 			{
-				CoinsInput.text = count.ToString();
+				CoinsInput.text = (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins / 100).ToString();
 			}
 		}
 
 		public void SendNewCoins()
 		{
-			int Value = Convert.ToInt32(CoinsInput.text);
-			// Zero or negative amounts are ignored. The controls are locked right away, before the
+			int Value;
+			int.TryParse(CoinsInput.text, out Value);
+			// Zero or negative amounts, and text that is no number, are ignored. The controls are locked right away, before the
 			// next poll, so one click cannot send twice.
 			if(Value <= 0)
 			{

@@ -170,7 +170,7 @@ namespace GuildsSystem.UI{
 			}else{
 				PrevPageButton.interactable = true;
 			}
-			GuildsSystemMain.GuildMembersRequest(false,false);
+			GuildMembersRequest();
 		}
 
 		public void PrevPage()
@@ -184,18 +184,18 @@ namespace GuildsSystem.UI{
 			}else{
 				PrevPageButton.interactable = true;
 			}
-			GuildsSystemMain.GuildMembersRequest(false,false);
+			GuildMembersRequest();
 		}
 
 		public void FieldChangePage()
 		{
-			// Convert.ToInt32 throws on non-numeric text. Values of 1 or less reset the field to
-			// "1" and send no request, even when the current page is higher.
-			int newP = Convert.ToInt32(PageField.text);
+			// Values of 1 or less, and text that is no number, go to page 1.
+			int newP;
+			int.TryParse(PageField.text, out newP);
 			if(newP <= 1)
 			{
 				PageField.text = "1";
-				return;
+				newP = 1;
 			}
 			page = newP;
 			GuildsSystemMain.GuildMembersRequest(false,false);

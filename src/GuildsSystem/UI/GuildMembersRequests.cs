@@ -138,7 +138,7 @@ namespace GuildsSystem.UI{
 			}else{
 				PrevPageButton.interactable = true;
 			}
-			GuildsSystemMain.GuildMembersRequest(false,true);
+			GuildMembersRequest();
 		}
 
 		public void PrevPage()
@@ -152,18 +152,18 @@ namespace GuildsSystem.UI{
 			}else{
 				PrevPageButton.interactable = true;
 			}
-			GuildsSystemMain.GuildMembersRequest(false,true);
+			GuildMembersRequest();
 		}
 
 		public void FieldChangePage()
 		{
-			// Non-numeric text throws. A page of 1 or less only resets the field and sends no
-			// request.
-			int newP = Convert.ToInt32(PageField.text);
+			// A page of 1 or less, or text that is no number, goes to page 1.
+			int newP;
+			int.TryParse(PageField.text, out newP);
 			if(newP <= 1)
 			{
 				PageField.text = "1";
-				return;
+				newP = 1;
 			}
 			page = newP;
 			GuildsSystemMain.GuildMembersRequest(false,true);

@@ -200,11 +200,12 @@ namespace GuildsSystem.UI
             // Text that does not parse gives 0 and is treated like page 1.
             int.TryParse(PageField.text, out convResult);
 
-            // Input of 1 or less only resets the field and sends no request; the page already
-            // loaded stays.
+            // Input of 1 or less goes to page 1.
             if (convResult <= 1)
             {
                 PageField.text = "1";
+                page = 1;
+                GuildsRankingRequest();
             }
             else
             {

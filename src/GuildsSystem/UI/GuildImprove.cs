@@ -98,9 +98,10 @@ namespace GuildsSystem.UI{
 				CoinsInput.text = "10000";
 				count = 10000;
 			}
-			if(Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins / 100 < count)
+			int have = Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins / 100;
+			if(have < count)
 			{
-				CoinsInput.text = (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins / 100).ToString();
+				CoinsInput.text = have.ToString();
 			}
 		}
 
@@ -108,8 +109,8 @@ namespace GuildsSystem.UI{
 		{
 			int Value;
 			int.TryParse(CoinsInput.text, out Value);
-			// Zero or negative amounts, and text that is no number, are ignored. The controls are locked right away, before the
-			// next poll, so one click cannot send twice.
+			// Zero or negative amounts, and text that is no number, are ignored. The controls are
+			// locked right away, before the next poll, so one click cannot send twice.
 			if(Value <= 0)
 			{
 				return;

@@ -204,14 +204,10 @@ namespace GuildsSystem.UI
             if (convResult <= 1)
             {
                 PageField.text = "1";
-                page = 1;
-                GuildsRankingRequest();
+                convResult = 1;
             }
-            else
-            {
-                page = convResult;
-                GuildsRankingRequest();
-            }
+            page = convResult;
+            GuildsRankingRequest();
         }
 
         public void UIAudio(string Sound)

@@ -2,16 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using Characters.Actions;
 using Characters.Generator;
 using Characters.Parameters;
 using HelpersScript;
 using ResourcesLoader;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.Networking;
-using UnityEngine.Playables;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Server;
 using GooglePlayGames;
@@ -113,8 +108,8 @@ public class StartSceneMain : MonoBehaviour
 	public void ConnectSocialByButton()
 	{
 		// Hides Start and shows the loader until SocialAuthEnd decides which path to take.
-		StartButton.SetActive(value: false);
-		Loading.SetActive(value: true);
+		StartButton.SetActive(false);
+		Loading.SetActive(true);
 		PlayGamesPlatform.Activate();
 		Social.localUser.Authenticate(delegate (bool success)
 		{
@@ -153,11 +148,11 @@ public class StartSceneMain : MonoBehaviour
 		}
 		else
 		{
-			Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
-			dictionary2.Add("GPlayConnect", "False");
-			AppMetricaStratum.am_Stratum.Event("CharacterCreator", dictionary2);
-			StartButton.SetActive(value: true);
-			Loading.SetActive(value: false);
+			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			dictionary.Add("GPlayConnect", "False");
+			AppMetricaStratum.am_Stratum.Event("CharacterCreator", dictionary);
+			StartButton.SetActive(true);
+			Loading.SetActive(false);
 		}
 		// param stays "0" unless a usable id was stored above, so a failed or "1000" sign-in falls
 		// through to the hash path.
@@ -171,9 +166,9 @@ public class StartSceneMain : MonoBehaviour
 		}
 		else
 		{
-			Dictionary<string, object> dictionary3 = new Dictionary<string, object>();
-			dictionary3.Add("LoadCreator", "Loaded");
-			AppMetricaStratum.am_Stratum.Event("CharacterCreator", dictionary3);
+			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			dictionary.Add("LoadCreator", "Loaded");
+			AppMetricaStratum.am_Stratum.Event("CharacterCreator", dictionary);
 			SetCharacter();
 			FaderMain.Instance.StartFaderOut();
 		}
@@ -209,8 +204,7 @@ public class StartSceneMain : MonoBehaviour
 		if (s != "error")
 		{
 			ResponseClass responseClass = JsonUtility.FromJson<ResponseClass>(s);
-			int responseCode = responseClass.ResponseCode;
-			if (responseCode == 0)
+			if (responseClass.ResponseCode == 0)
 			{
 				GetCharResponse(responseClass);
 				return;
@@ -250,8 +244,7 @@ public class StartSceneMain : MonoBehaviour
 		if (s != "error")
 		{
 			ResponseClass responseClass = JsonUtility.FromJson<ResponseClass>(s);
-			int responseCode = responseClass.ResponseCode;
-			if (responseCode == 0)
+			if (responseClass.ResponseCode == 0)
 			{
 				GetCharResponse(responseClass);
 				return;
@@ -277,21 +270,20 @@ public class StartSceneMain : MonoBehaviour
 	/// <param name="Response"></param>
 	public void GetCharResponse(ResponseClass Response, bool LoadLocal = false)
 	{
-		bool flag = false;
+		bool keepLocalHero = false;
 		if (!LoadLocal)
 		{
 			// The server date "0001-01-01 00:00:00" means no activity was recorded, so the
 			// comparison is skipped.
 			if (AppSettings.PlayerPrefsLoader.HasKey("DataLastSave") && Response.Last_Active != "0001-01-01 00:00:00")
 			{
-				DateTime dateTime = DateTime.ParseExact(Response.Last_Active, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-				DateTime dateTime2 = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("DataLastSave"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
-				int num = DateTime.Compare(dateTime, dateTime2);
-				// If the server's last activity is earlier than the local save, flag keeps the
-				// local hero and parameters instead of overwriting them.
-				if (num < 0)
+				DateTime serverLastActive = DateTime.ParseExact(Response.Last_Active, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+				DateTime localLastSave = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("DataLastSave"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+				// If the server's last activity is earlier than the local save, the local hero and
+				// parameters are kept instead of overwritten.
+				if (DateTime.Compare(serverLastActive, localLastSave) < 0)
 				{
-					flag = true;
+					keepLocalHero = true;
 				}
 			}
 			// The hash, account id and achievements flag are always taken from the server, even
@@ -307,7 +299,7 @@ public class StartSceneMain : MonoBehaviour
 			{
 				AppSettings.SettingsGlobal.Instance.isAchievements = false;
 			}
-			if (!flag)
+			if (!keepLocalHero)
 			{
 				AppSettings.PlayerPrefsLoader.SetString("Character_Name", Response.Character_Name);
 				AppSettings.PlayerPrefsLoader.SetString("Character_Gender", Response.Character_Gender);
@@ -329,18 +321,18 @@ public class StartSceneMain : MonoBehaviour
 				parameters.DistanceFromStart = 0;
 				parameters.WalkingDirection = 1;
 			}
-			bool flag2 = false;
+			bool inCity = false;
 			for (int i = 0; i < AppSettings.SettingsGlobal.Instance.CitiesList.Count; i++)
 			{
 				if (parameters.DistanceFromStart == AppSettings.SettingsGlobal.Instance.CitiesList[i].DistanceFromStart)
 				{
-					flag2 = true;
+					inCity = true;
 					break;
 				}
 			}
 			// Standing exactly on a city's distance loads scene 2; any other distance loads scene
 			// 3.
-			if (flag2)
+			if (inCity)
 			{
 				Dictionary<string, object> dictionary = new Dictionary<string, object>();
 				dictionary.Add("CharacterLoaded", "StartTown");
@@ -349,17 +341,17 @@ public class StartSceneMain : MonoBehaviour
 			}
 			else
 			{
-				Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
-				dictionary2.Add("CharacterLoaded", "StartFight");
-				AppMetricaStratum.am_Stratum.Event("CharacterCreator", dictionary2);
+				Dictionary<string, object> dictionary = new Dictionary<string, object>();
+				dictionary.Add("CharacterLoaded", "StartFight");
+				AppMetricaStratum.am_Stratum.Event("CharacterCreator", dictionary);
 				FaderMain.Instance.StartFaderIn(3);
 			}
 		}
 		else
 		{
-			Dictionary<string, object> dictionary3 = new Dictionary<string, object>();
-			dictionary3.Add("LoadCreator", "Loaded");
-			AppMetricaStratum.am_Stratum.Event("CharacterCreator", dictionary3);
+			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			dictionary.Add("LoadCreator", "Loaded");
+			AppMetricaStratum.am_Stratum.Event("CharacterCreator", dictionary);
 			AppSettings.PlayerPrefsLoader.SoftClear();
 			SetCharacter();
 			FaderMain.Instance.StartFaderOut();
@@ -381,14 +373,14 @@ public class StartSceneMain : MonoBehaviour
 		if (GeneratorMain.LastBody == null)
 		{
 			// The prefab path is built from the gender string, e.g. "Player/MalePlayer".
-			GameObject original = Loader.Load("Player/"+Gender+"Player", typeof(GameObject)) as GameObject;
-			GameObject gameObject = UnityEngine.Object.Instantiate(original);
-			gameObject.transform.position = CharPosition;
+			GameObject prefab = Loader.Load("Player/"+Gender+"Player", typeof(GameObject)) as GameObject;
+			GameObject player = UnityEngine.Object.Instantiate(prefab);
+			player.transform.position = CharPosition;
 			GeneratorMain.RandomGenerate();
 			GeneratorMain.LoadRecipe();
 		}
-		StartButton.SetActive(value: true);
-		Loading.SetActive(value: false);
+		StartButton.SetActive(true);
+		Loading.SetActive(false);
 	}
 	/// <summary>
 	/// отрисовка анимаций в интерфейсе создания персонажа
@@ -398,7 +390,7 @@ public class StartSceneMain : MonoBehaviour
 	{
 		while (true)
 		{
-			if ((bool)GeneratorMain.LastBody)
+			if (GeneratorMain.LastBody)
 			{
 				GeneratorMain.LastBody.AnimatorEvents.Reset();
 			}
@@ -408,7 +400,7 @@ public class StartSceneMain : MonoBehaviour
 				yield return null;
 				i++;
 			}
-			if ((bool)GeneratorMain.LastBody)
+			if (GeneratorMain.LastBody)
 			{
 				GeneratorMain.LastBody.AnimatorEvents.Run(1);
 			}
@@ -416,7 +408,7 @@ public class StartSceneMain : MonoBehaviour
 			{
 				yield return null;
 			}
-			if ((bool)GeneratorMain.LastBody)
+			if (GeneratorMain.LastBody)
 			{
 				GeneratorMain.LastBody.AnimatorEvents.Reset();
 			}
@@ -424,7 +416,7 @@ public class StartSceneMain : MonoBehaviour
 			{
 				yield return null;
 			}
-			if ((bool)GeneratorMain.LastBody)
+			if (GeneratorMain.LastBody)
 			{
 				GeneratorMain.LastBody.AnimatorEvents.Punch(1);
 			}

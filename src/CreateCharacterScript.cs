@@ -211,20 +211,20 @@ using UnityEngine.UI;
                 Debug.Log("CreateCharacter Return Code "+Back.ReturnCode);
             }
         }
-/// <summary>
-/// Plays the named UI sound through AudioMain.
-/// </summary>
-public void UIAudio(string Sound)
-{
-    AudioMain.PlayUISound(Sound);
-}
-    /// <summary>
-    /// Logs an analytics event when the player uses the name field.
-    /// </summary>
-    public void ChangeNameYMEvent()
-    {
+        /// <summary>
+        /// Plays the named UI sound through AudioMain.
+        /// </summary>
+        public void UIAudio(string Sound)
+        {
+            AudioMain.PlayUISound(Sound);
+        }
+        /// <summary>
+        /// Logs an analytics event when the player uses the name field.
+        /// </summary>
+        public void ChangeNameYMEvent()
+        {
             Dictionary<string, object> eventAttributesParams = new Dictionary<string, object>();
             eventAttributesParams.Add("NameField", "EnterName");
             AppMetricaStratum.am_Stratum.Event("CharacterCreator", eventAttributesParams);
         }
-}
+    }

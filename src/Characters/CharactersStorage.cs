@@ -118,7 +118,7 @@ namespace Characters
             // Writes the loaded data straight back only when the active scene's build index is
             // above 1.
             if(SceneManager.GetActiveScene().buildIndex>1)SaveLocalCharParameters();
-    }
+        }
         /// <summary>
         /// Local preferences are written on every call; Push only forces the server send, whatever
         /// the time since the last one.
@@ -126,16 +126,16 @@ namespace Characters
         public static void SaveLocalCharParameters(bool Push=false)
         {
             ParametersClass CharParams=Instance.PlayerCharParams;
-        // Emptying the older list before serializing means the next load skips the conversion
-        // branch and reads InvItemsList instead.
-        Instance.PlayerCharParams.CharParametes.InventroryItemsList.Clear();
-        AppSettings.PlayerPrefsLoader.SetString("Character_Name",CharParams.Name);
+            // Emptying the older list before serializing means the next load skips the conversion
+            // branch and reads InvItemsList instead.
+            Instance.PlayerCharParams.CharParametes.InventroryItemsList.Clear();
+            AppSettings.PlayerPrefsLoader.SetString("Character_Name",CharParams.Name);
             AppSettings.PlayerPrefsLoader.SetString("Character_Gender",CharParams.Gender.ToString());
-        string ParametersString = JsonUtility.ToJson(CharParams.CharParametes);
-        AppSettings.PlayerPrefsLoader.SetString("DataLastSave",DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));
-        AppSettings.PlayerPrefsLoader.SetString("Character_Parameters",ParametersString);
-        //Send data on server
-        DateTime NowDateTime = DateTime.UtcNow;
+            string ParametersString = JsonUtility.ToJson(CharParams.CharParametes);
+            AppSettings.PlayerPrefsLoader.SetString("DataLastSave",DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));
+            AppSettings.PlayerPrefsLoader.SetString("Character_Parameters",ParametersString);
+            //Send data on server
+            DateTime NowDateTime = DateTime.UtcNow;
             // Without a DataLastSend key the span is measured from DateTime.MinValue, so the first
             // save always qualifies for a send. ParseExact throws if the stored text doesn't match
             // DefaultDateTimeStringFormat.
@@ -143,19 +143,19 @@ namespace Characters
             if (AppSettings.PlayerPrefsLoader.HasKey("DataLastSend")) LastSendDateTime = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("DataLastSend"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat,CultureInfo.InvariantCulture);
             TimeSpan TimeBetweenSend = NowDateTime - LastSendDateTime;
 
-        // Both bounds must be passed, so the wait is the larger of SendDataSpeed and 60 seconds.
-        // With SendDataSpeed 30, a save 45 s after the last send stays local; with 300, it waits
-        // until past 300 s.
-        if ((TimeBetweenSend.TotalSeconds>AppSettings.SettingsGlobal.Instance.SendDataSpeed && TimeBetweenSend.TotalSeconds>60) || Push)
-        {
-            SendDataClass NewData = new SendDataClass();
-            NewData.Version = Application.version;
+            // Both bounds must be passed, so the wait is the larger of SendDataSpeed and 60 seconds.
+            // With SendDataSpeed 30, a save 45 s after the last send stays local; with 300, it waits
+            // until past 300 s.
+            if ((TimeBetweenSend.TotalSeconds>AppSettings.SettingsGlobal.Instance.SendDataSpeed && TimeBetweenSend.TotalSeconds>60) || Push)
+            {
+                SendDataClass NewData = new SendDataClass();
+                NewData.Version = Application.version;
 
-            // GPlayID keeps its default unless the stored GPlayAuth flag equals 1.
-            if (AppSettings.PlayerPrefsLoader.HasKey("GPlayAuth") && AppSettings.PlayerPrefsLoader.GetInt("GPlayAuth")==1)
-                NewData.GPlayID = UnityEngine.Social.localUser.id;
-            NewData.ServerHashCode = AppSettings.PlayerPrefsLoader.GetString("ServerHashCode");
-            NewData.param = CharParams.CharParametes;
+                // GPlayID keeps its default unless the stored GPlayAuth flag equals 1.
+                if (AppSettings.PlayerPrefsLoader.HasKey("GPlayAuth") && AppSettings.PlayerPrefsLoader.GetInt("GPlayAuth")==1)
+                    NewData.GPlayID = UnityEngine.Social.localUser.id;
+                NewData.ServerHashCode = AppSettings.PlayerPrefsLoader.GetString("ServerHashCode");
+                NewData.param = CharParams.CharParametes;
                 if (AppSettings.PlayerPrefsLoader.HasKey("Char_Achievements"))
                 {
                     string ToParseAchievementsParams = AppSettings.PlayerPrefsLoader.GetString("Char_Achievements");
@@ -164,12 +164,12 @@ namespace Characters
                     if (ToParseAchievementsParams != string.Empty)
                         NewData.Achievements = JsonUtility.FromJson<AchievementsPrefs>(AppSettings.PlayerPrefsLoader.GetString("Char_Achievements"));
                 }
-            Server.Request.Instance.Json("adddata", JsonUtility.ToJson(NewData));
-            // The send time is stamped as soon as the request is issued. No reply is awaited here,
-            // so the next throttle window starts from this moment.
-            AppSettings.PlayerPrefsLoader.SetString("DataLastSend", DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));
+                Server.Request.Instance.Json("adddata", JsonUtility.ToJson(NewData));
+                // The send time is stamped as soon as the request is issued. No reply is awaited here,
+                // so the next throttle window starts from this moment.
+                AppSettings.PlayerPrefsLoader.SetString("DataLastSend", DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));
+            }
         }
-    }
 
         void OnApplicationFocus(bool hasFocus)
         {

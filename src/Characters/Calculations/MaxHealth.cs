@@ -11,8 +11,6 @@ namespace Characters.Calculations
     {
         public static int Calculate(ParametersClass Params)
         {
-            int returnValue = 0;
-
             int bonusStats = 0;
 
             // Item id 0 means an empty slot; ids missing from the item dictionary are skipped.
@@ -50,9 +48,7 @@ namespace Characters.Calculations
             }
 
             // Example: stamina 10, bonus 4, modifier 5 gives (10 + 4) * 5 = 70.
-            returnValue = (Params.CharParametes.Stamina + bonusStats) * AppSettings.SettingsGlobal.Instance.HealthModify;
-
-            return returnValue;
+            return (Params.CharParametes.Stamina + bonusStats) * AppSettings.SettingsGlobal.Instance.HealthModify;
         }
     }
 }

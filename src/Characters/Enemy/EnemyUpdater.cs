@@ -113,7 +113,7 @@ namespace Characters.Enemy
             {
                 MoveToFightingPoint();
             }
-    }
+        }
         /// <summary>
         /// Each frame covers 5 × deltaTime of the remaining distance, about 8% at 60 fps, so
         /// movement slows on approach and stops within 0.1 units.

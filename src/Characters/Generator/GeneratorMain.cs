@@ -31,8 +31,6 @@ namespace Characters.Generator
         /// </summary>
         public static string GenerateRecipe(GeneratorUpdater Body = null)
         {
-            string Recipe = "error";
-
             if (Body == null)
             {
                 Body = LastBody;
@@ -40,11 +38,10 @@ namespace Characters.Generator
 
             if (Body == null)
             {
-                return Recipe;
+                return "error";
             }
 
-            Recipe = JsonUtility.ToJson(Body.Recipe);
-            return Recipe;
+            return JsonUtility.ToJson(Body.Recipe);
         }
 
         /// <summary>
@@ -64,7 +61,7 @@ namespace Characters.Generator
                 return;
             }
 
-            GeneratorSettings.SettingsClass GeneratorSettingss = null;
+            GeneratorSettings.SettingsClass GenderSettings = null;
 
             // Picks the settings entry whose Name equals the gender enum's name, e.g. "Female" for
             // GenderClass.Female; the first match wins.
@@ -72,40 +69,40 @@ namespace Characters.Generator
             {
                 if (GeneratorSettings.Instance.Settings[i].Name == Body.Recipe.Gender.ToString())
                 {
-                    GeneratorSettingss = GeneratorSettings.Instance.Settings[i];
+                    GenderSettings = GeneratorSettings.Instance.Settings[i];
                     break;
                 }
             }
 
-            if (GeneratorSettingss.Skins.Count > 0)
+            if (GenderSettings.Skins.Count > 0)
             {
                 // Skin list entries are resource names. Stripping the "Body_Skin" prefix leaves
                 // the number stored in SkinType, so "Body_Skin4" becomes 4. An entry whose
                 // remainder isn't an integer makes int.Parse throw.
-                string Name = GeneratorSettingss.Skins[Random.Range(0, GeneratorSettingss.Skins.Count)];
+                string Name = GenderSettings.Skins[Random.Range(0, GenderSettings.Skins.Count)];
                 Name = Name.Replace("Body_Skin", string.Empty);
                 Body.Recipe.SkinType = int.Parse(Name);
             }
 
-            if (GeneratorSettingss.Hairs.Count > 0)
+            if (GenderSettings.Hairs.Count > 0)
             {
                 // Same scheme as skins: "Hair_Style2" yields Hairs = 2, the number LoadRecipe
                 // appends to its Hair_Style path.
-                string Name = GeneratorSettingss.Hairs[Random.Range(0, GeneratorSettingss.Hairs.Count)];
+                string Name = GenderSettings.Hairs[Random.Range(0, GenderSettings.Hairs.Count)];
                 Name = Name.Replace("Hair_Style", string.Empty);
                 Body.Recipe.Hairs = int.Parse(Name);
             }
 
-            if (GeneratorSettingss.Armour.Count > 0)
+            if (GenderSettings.Armour.Count > 0)
             {
                 // Unity's integer Random.Range excludes the maximum, so with 3 armour entries this
                 // yields 1, 2 or 3. It never yields 0, which LoadRecipe treats as no armour.
-                Body.Recipe.Equipment.Armour = Random.Range(1, GeneratorSettingss.Armour.Count + 1);
+                Body.Recipe.Equipment.Armour = Random.Range(1, GenderSettings.Armour.Count + 1);
             }
 
-            if (GeneratorSettingss.Weapon.Count > 0)
+            if (GenderSettings.Weapon.Count > 0)
             {
-                Body.Recipe.Equipment.Weapon = Random.Range(1, GeneratorSettingss.Weapon.Count + 1);
+                Body.Recipe.Equipment.Weapon = Random.Range(1, GenderSettings.Weapon.Count + 1);
             }
         }
 
@@ -148,11 +145,9 @@ namespace Characters.Generator
                 Gender = "Female";
             }
 
-            string Path = string.Empty;
-
             // The body is always loaded, e.g. Female with SkinType 3 gives
             // "PixeledCharacters/Female/Bodies/Body_Skin3". The path string is also the cache key.
-            Path = "PixeledCharacters/" + Gender + "/Bodies/Body_Skin" + Body.Recipe.SkinType;
+            string Path = "PixeledCharacters/" + Gender + "/Bodies/Body_Skin" + Body.Recipe.SkinType;
             if (!Body.LoadedElements.ContainsKey(Path))
             {
                 // On first use of this path, the prefab is cloned and parented to the body at zero

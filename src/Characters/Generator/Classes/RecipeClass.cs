@@ -7,8 +7,8 @@ using UnityEngine;
 
 namespace Characters.Generator.Classes
 {
-[Serializable]
-public class RecipeClass
+    [Serializable]
+    public class RecipeClass
     {
         public enum GenderClass
         {
@@ -31,6 +31,5 @@ public class RecipeClass
             public int Weapon;
         }
         public EquipmentClass Equipment = new EquipmentClass();
-}
-
+    }
 }

@@ -17,8 +17,7 @@ namespace HelpersScript
         public static void Swap<T>(this List<T> list, int i, int j)
         {
             var tmp = list[i];
-            var tmp2 = list[j];
-            list[i] = tmp2;
+            list[i] = list[j];
             list[j] = tmp;
         }
 

@@ -23,54 +23,44 @@ namespace HelpersScript
         /// </summary>
         public static string NumberToTextConversion(long i, long more = 10000)
         {
-            string str = "0";
-
             if (i < more)
             {
-                str = i.ToString();
-                return str;
+                return i.ToString();
             }
 
             if (i >= 1000000000000000000)
             {
-                str = (i / 1000000000000000000).ToString() + "Q";
-                return str;
+                return (i / 1000000000000000000).ToString() + "Q";
             }
 
             if (i >= 1000000000000000)
             {
-                str = (i / 1000000000000000).ToString() + "q";
-                return str;
+                return (i / 1000000000000000).ToString() + "q";
             }
 
             if (i >= 1000000000000)
             {
-                str = (i / 1000000000000).ToString() + "T";
-                return str;
+                return (i / 1000000000000).ToString() + "T";
             }
 
             if (i >= 1000000000)
             {
-                str = (i / 1000000000).ToString() + "B";
-                return str;
+                return (i / 1000000000).ToString() + "B";
             }
 
             if (i >= 1000000)
             {
-                str = (i / 1000000).ToString() + "M";
-                return str;
+                return (i / 1000000).ToString() + "M";
             }
 
             // When more is below 10000, values from more up to 9999 skip every branch and are
             // printed in full below.
             if (i >= 10000)
             {
-                str = (i / 1000).ToString() + "K";
-                return str;
+                return (i / NumConversion.K).ToString() + "K";
             }
 
-            str = i.ToString();
-            return str;
+            return i.ToString();
         }
     }
 }

@@ -43,21 +43,21 @@ namespace AppMetricaStratum
         /// <summary>
         /// Sends one event per dictionary pair; a non-string value is sent as its invariant text.
         /// </summary>
-        public static void Event(string l1, Dictionary<string, object> dic)
+        public static void Event(string label, Dictionary<string, object> dic)
         {
             foreach (var pair in dic)
             {
-                Event(l1, pair.Key, Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
+                Event(label, pair.Key, Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
             }
         }
-        public static void Event(string l1, string l2 = "event", string l3 = "event")
+        public static void Event(string label, string key = "event", string value = "event")
         {
             // An empty label part becomes "event", so the event dictionary always gets a usable
             // key and value.
-            if (l2 == string.Empty)
-                l2 = "event";
-            if (l3 == string.Empty)
-                l3 = "event";
+            if (key == string.Empty)
+                key = "event";
+            if (value == string.Empty)
+                value = "event";
 
             EventClass TempClass;
 
@@ -72,9 +72,9 @@ namespace AppMetricaStratum
                 TempClass.Label = string.Empty;
                 TempClass.EventDic.Clear();
             }
-            TempClass.Label = l1;
+            TempClass.Label = label;
             TempClass.Type = Types.Event;
-            TempClass.EventDic.Add(l2, l3);
+            TempClass.EventDic.Add(key, value);
             Queue.Add(TempClass);
         }
         public static void Error(string condition, string error)

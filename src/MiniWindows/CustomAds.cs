@@ -91,9 +91,9 @@ namespace MiniWindows {
 
         public void LoadVideo() {
 
-            Dictionary<string, object> en = new Dictionary<string, object>();
-            en.Add("CustomAD", "Open");
-            AppMetricaStratum.am_Stratum.Event("ADS", en);
+            Dictionary<string, object> eventAttributesParams = new Dictionary<string, object>();
+            eventAttributesParams.Add("CustomAD", "Open");
+            AppMetricaStratum.am_Stratum.Event("ADS", eventAttributesParams);
 
             // With an empty list CurrentMiniAd keeps its previous value, which is null on the
             // first call, so ClickVideo then only hides.
@@ -126,9 +126,9 @@ namespace MiniWindows {
 
         public void ClickVideo() {
 
-            Dictionary<string, object> en = new Dictionary<string, object>();
-            en.Add("CustomAD", "Click");
-            AppMetricaStratum.am_Stratum.Event("ADS", en);
+            Dictionary<string, object> eventAttributesParams = new Dictionary<string, object>();
+            eventAttributesParams.Add("CustomAD", "Click");
+            AppMetricaStratum.am_Stratum.Event("ADS", eventAttributesParams);
 
             if (CurrentMiniAd == null) {
                 Hide();
@@ -142,15 +142,15 @@ namespace MiniWindows {
         public static void CustomADLaunch(Transform parent) {
             // Unity's bool conversion treats a destroyed object like null, so a new prefab is
             // created when no live instance exists.
-            if (CustomAds.Instance == false) {
+            if (!Instance) {
                 GameObject CustomADPrefab = ResourcesLoader.Loader.Load("UI/CustomAds", typeof(GameObject)) as GameObject;
-                GameObject CustomAds = GameObject.Instantiate(CustomADPrefab);
-                CustomAds.transform.SetParent(parent);
-                CustomAds.transform.localScale = Vector3.one;
-                CustomAds.transform.SetAsLastSibling();
-                CustomAds.transform.position = new Vector3(1200, 0, 0);
+                GameObject CustomADObject = GameObject.Instantiate(CustomADPrefab);
+                CustomADObject.transform.SetParent(parent);
+                CustomADObject.transform.localScale = Vector3.one;
+                CustomADObject.transform.SetAsLastSibling();
+                CustomADObject.transform.position = new Vector3(1200, 0, 0);
             } else {
-                CustomAds.Instance.Show();
+                Instance.Show();
             }
         }
 

@@ -41,11 +41,11 @@ public class BonusesTipUpdater : MonoBehaviour
         // Below two failures the tip object is destroyed without showing.
         if (FailCounter >= 2)
         {
-            DateTime CrossLaunchTime = DateTime.ParseExact(Info.LastShow, SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+            DateTime LastShowTime = DateTime.ParseExact(Info.LastShow, SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
             DateTime CurTime = DateTime.UtcNow;
             // Strictly more than three hours; on success the counter resets and the new time is
             // saved.
-            if ((CurTime - CrossLaunchTime).TotalHours > 3)
+            if ((CurTime - LastShowTime).TotalHours > 3)
             {
                 Show = true;
                 FailCounter = 0;

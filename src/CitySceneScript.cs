@@ -33,8 +33,7 @@ public class CitySceneScript : MonoBehaviour
 
     void Start()
     {
-        int maxHealth = Characters.Calculations.MaxHealth.Calculate(Characters.CharactersStorage.Instance.PlayerCharParams);
-        Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Health = maxHealth;
+        Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Health = Characters.Calculations.MaxHealth.Calculate(Characters.CharactersStorage.Instance.PlayerCharParams);
 
         FaderMain.Instance.StartFaderOut();
 
@@ -56,8 +55,7 @@ public class CitySceneScript : MonoBehaviour
         GameObject backgroundPref = Loader.Load("CityBackgrounds/" + SettingsGlobal.Instance.CitiesDictionary[CityId].BackgroundImage, typeof(GameObject)) as GameObject;
         Instantiate(backgroundPref, backgroundPref.transform.position, backgroundPref.transform.rotation);
         
-        AchievementsPrefs.AcivementType type = AchievementsPrefs.AcivementType.CityAchive;
-        AchievementsMain.AddAchiveValue(type, CityId, 1);
+        AchievementsMain.AddAchiveValue(AchievementsPrefs.AcivementType.CityAchive, CityId, 1);
         AchievementsMain.GenerateTempAchivements();
         // Character parameters are saved after the health refill and city achievement.
         Characters.CharactersStorage.SaveLocalCharParameters();
@@ -98,9 +96,9 @@ public class CitySceneScript : MonoBehaviour
         {
             if (PlayerPrefsLoader.HasKey("LastEventOccured") && PlayerPrefsLoader.GetString("LastEventOccured") != string.Empty)
             {
-                DateTime lastLogin = DateTime.ParseExact(PlayerPrefsLoader.GetString("LastEventOccured"), SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+                DateTime lastEvent = DateTime.ParseExact(PlayerPrefsLoader.GetString("LastEventOccured"), SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                 DateTime currentTime = DateTime.UtcNow.ToUniversalTime();
-                TimeSpan diffTime = currentTime.Subtract(lastLogin);
+                TimeSpan diffTime = currentTime.Subtract(lastEvent);
 
                 // After three or more hours since the last event, 1% of coins per whole hour is
                 // lost, capped at 25%. E.g. 10000 coins after 5 hours loses 500.
@@ -117,7 +115,7 @@ public class CitySceneScript : MonoBehaviour
                             coinsWaste = (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins / 100 ) * 25;
                         }
 
-                        Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= (int)coinsWaste;
+                        Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= coinsWaste;
                         if(Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins < 0)
                         {
                             Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins = 0;
@@ -126,8 +124,7 @@ public class CitySceneScript : MonoBehaviour
                         string messageStr = TranslationEngine.Instance.Trans["UI_Event_Text_LostCoins"];
                         // The message shows the loss divided by 100, as the arena rewards do.
                         messageStr = messageStr.Replace("{Coins}", "<color=red>" + Mathf.RoundToInt(coinsWaste / 100).ToString() + "</color>");
-                        string icon = "UI/CoinsBonusIcon";
-                        EventMessageMain.Open(messageStr, icon, false);
+                        EventMessageMain.Open(messageStr, "UI/CoinsBonusIcon", false);
                     }                    
 
                     PlayerPrefsLoader.SetString("LastEventOccured", currentTime.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture));

@@ -321,8 +321,7 @@ namespace AchievementsSystem
             if (UnityEngine.Social.localUser.authenticated)
             {
                 // The leaderboard keeps the best raw distance locally but reports it divided by
-                // 100. The division is done in integers before the float cast, so 1250 is reported
-                // as 12.
+                // 100. The division is done in integers, so 1250 is reported as 12.
                 string lb = "DISTANCE_LEADERBOARD_ID";
                 if (Leaderboards.LeaderboardsDictionary.ContainsKey(lb) == false)
                 {
@@ -334,7 +333,7 @@ namespace AchievementsSystem
                 if (Leaderboards.LeaderboardsDictionary[lb].value < AddValue)
                 {
                     Leaderboards.LeaderboardsDictionary[lb].value = AddValue;
-                    ((GooglePlayGames.PlayGamesPlatform)UnityEngine.Social.Active).ReportScore(Mathf.RoundToInt((float)(AddValue / 100)), lb, onReportProgressComplete);
+                    ((GooglePlayGames.PlayGamesPlatform)UnityEngine.Social.Active).ReportScore(Mathf.RoundToInt(AddValue / 100), lb, onReportProgressComplete);
                 }
             }
             if (Ach.Value >= NewVal)
@@ -695,7 +694,7 @@ namespace AchievementsSystem
                 NewResValue += AddValue;
 
                 Leaderboards.LeaderboardsDictionary[lb].value = NewResValue;
-                ((GooglePlayGames.PlayGamesPlatform)UnityEngine.Social.Active).ReportScore(Mathf.RoundToInt((float)(NewResValue / 100)), lb, onReportProgressComplete);
+                ((GooglePlayGames.PlayGamesPlatform)UnityEngine.Social.Active).ReportScore(Mathf.RoundToInt(NewResValue / 100), lb, onReportProgressComplete);
             }
 
             if (Ach != null)
@@ -727,11 +726,8 @@ namespace AchievementsSystem
                     Leaderboards.LeaderboardsDictionary.Add(lb, NewLeaderBoard);
                     Leaderboards.LeaderboardsList.Add(NewLeaderBoard);
                 }
-                int NewResValue = Leaderboards.LeaderboardsDictionary[lb].value;
-                NewResValue = AddValue;
-
-                Leaderboards.LeaderboardsDictionary[lb].value = NewResValue;
-                ((GooglePlayGames.PlayGamesPlatform)UnityEngine.Social.Active).ReportScore(NewResValue, lb, onReportProgressComplete);
+                Leaderboards.LeaderboardsDictionary[lb].value = AddValue;
+                ((GooglePlayGames.PlayGamesPlatform)UnityEngine.Social.Active).ReportScore(AddValue, lb, onReportProgressComplete);
             }            
         }
 
@@ -776,8 +772,7 @@ namespace AchievementsSystem
                 if(Achivement.Tmp == true)
                 {
                     DateTime EndTime = DateTime.ParseExact(Achivement.End, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
-                    int _comp = DateTime.Compare(EndTime, DateTime.UtcNow);
-                    if (_comp < 0)
+                    if (DateTime.Compare(EndTime, DateTime.UtcNow) < 0)
                     {
                         CurrentPrefs.Acivements.Remove(Achivement);
                         GenerateTempAchivements();
@@ -807,11 +802,10 @@ namespace AchievementsSystem
             bool Generate = false;
             if (AppSettings.PlayerPrefsLoader.HasKey("TmpAchivesCycle"))
             {
-                DateTime TmpCTime = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("TmpAchivesCycle"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
-                DateTime NextCycle = TmpCTime.AddHours(4);
+                DateTime CycleStart = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("TmpAchivesCycle"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+                DateTime NextCycle = CycleStart.AddHours(4);
 
-                int _comp = DateTime.Compare(NextCycle, System.DateTime.UtcNow);
-                if (_comp < 0)
+                if (DateTime.Compare(NextCycle, System.DateTime.UtcNow) < 0)
                 {
                     Generate = true;
                 }                
@@ -855,8 +849,8 @@ namespace AchievementsSystem
                     // One random enemy is drawn per owned city. Enemies with ChanceToMeet of 15 or
                     // less are skipped, so a city can add nothing to the pool. An enemy can appear
                     // more than once, which raises its odds.
-                    int RandCity = UnityEngine.Random.Range(0, AppSettings.SettingsGlobal.Instance.CitiesDictionary[CityPool[i]].EnemiesInArea.Count);
-                    int Monster = AppSettings.SettingsGlobal.Instance.CitiesDictionary[CityPool[i]].EnemiesInArea[RandCity];
+                    int RandEnemy = UnityEngine.Random.Range(0, AppSettings.SettingsGlobal.Instance.CitiesDictionary[CityPool[i]].EnemiesInArea.Count);
+                    int Monster = AppSettings.SettingsGlobal.Instance.CitiesDictionary[CityPool[i]].EnemiesInArea[RandEnemy];
                     if (AppSettings.SettingsGlobal.Instance.EnemyDictionary.ContainsKey(Monster))
                     {
                         if (AppSettings.SettingsGlobal.Instance.EnemyDictionary[Monster].ChanceToMeet <= 15)
@@ -966,49 +960,49 @@ namespace AchievementsSystem
 
                 // The total-distance goal is always created, so every cycle has at least this one
                 // timed goal.
-                AchievementsSystem.Classes.AchievementsPrefs.AchivementClass Ach2 = null;
+                AchievementsSystem.Classes.AchievementsPrefs.AchivementClass DistanceAllAch = null;
                 if (CurrentTmpAchives.ContainsKey(AchievementsSystem.Classes.AchievementsPrefs.AcivementType.DistanceAll))
                 {
-                    Ach2 = CurrentTmpAchives[AchievementsSystem.Classes.AchievementsPrefs.AcivementType.DistanceAll];
+                    DistanceAllAch = CurrentTmpAchives[AchievementsSystem.Classes.AchievementsPrefs.AcivementType.DistanceAll];
                 }
                 else
                 {
-                    Ach2 = new AchievementsSystem.Classes.AchievementsPrefs.AchivementClass();
-                    CurrentTmpAchives.Add(AchievementsSystem.Classes.AchievementsPrefs.AcivementType.DistanceAll, Ach2);
-                    CurrentPrefs.Acivements.Add(Ach2);
+                    DistanceAllAch = new AchievementsSystem.Classes.AchievementsPrefs.AchivementClass();
+                    CurrentTmpAchives.Add(AchievementsSystem.Classes.AchievementsPrefs.AcivementType.DistanceAll, DistanceAllAch);
+                    CurrentPrefs.Acivements.Add(DistanceAllAch);
                 }
-                Ach2.Type = AchievementsSystem.Classes.AchievementsPrefs.AcivementType.DistanceAll;
-                Ach2.Tmp = true;
-                DateTime EndDate2 = System.DateTime.UtcNow.AddMinutes(UnityEngine.Random.Range(60, 181));
-                Ach2.End = EndDate2.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+                DistanceAllAch.Type = AchievementsSystem.Classes.AchievementsPrefs.AcivementType.DistanceAll;
+                DistanceAllAch.Tmp = true;
+                DateTime DistanceAllEndDate = System.DateTime.UtcNow.AddMinutes(UnityEngine.Random.Range(60, 181));
+                DistanceAllAch.End = DistanceAllEndDate.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                 // The lower bound of the roll grows with the number of cities, so more cities give
                 // longer targets. With 1 city the target is 500 to 5500. Range needs the city
                 // count to stay at 11 or below, or the lower bound passes the upper one.
-                Ach2.TmpG = (5 + UnityEngine.Random.Range(CityPool.Count - 1, 11) * 5)*100;
+                DistanceAllAch.TmpG = (5 + UnityEngine.Random.Range(CityPool.Count - 1, 11) * 5)*100;
 
                 // Targets up to 5000 always pay coins: hundreds of target times cities times 200.
                 // Example: 3000 with 1 city gives 30 × 200 = 6000.
-                if (Ach2.TmpG >= 0 && Ach2.TmpG <= 5000)
+                if (DistanceAllAch.TmpG >= 0 && DistanceAllAch.TmpG <= 5000)
                 {
-                    Ach2.rType = AchievementsSystem.Classes.AchievementsPrefs.RewardType.Coins;
-                    Ach2.rValue = (Ach2.TmpG / 100) * ((CityPool.Count * 2) * 100);
+                    DistanceAllAch.rType = AchievementsSystem.Classes.AchievementsPrefs.RewardType.Coins;
+                    DistanceAllAch.rValue = (DistanceAllAch.TmpG / 100) * ((CityPool.Count * 2) * 100);
                 }
                 else
                 {
                     if (UnityEngine.Random.Range(1, 4) == 1)
                     {
-                        Ach2.rType = AchievementsSystem.Classes.AchievementsPrefs.RewardType.Bricks;
-                        Ach2.rValue = 1;
+                        DistanceAllAch.rType = AchievementsSystem.Classes.AchievementsPrefs.RewardType.Bricks;
+                        DistanceAllAch.rValue = 1;
                     }
                     else
                     {
-                        Ach2.rType = AchievementsSystem.Classes.AchievementsPrefs.RewardType.Coins;
-                        Ach2.rValue = (Ach2.TmpG / 100) * ((CityPool.Count * 2) * 100);
+                        DistanceAllAch.rType = AchievementsSystem.Classes.AchievementsPrefs.RewardType.Coins;
+                        DistanceAllAch.rValue = (DistanceAllAch.TmpG / 100) * ((CityPool.Count * 2) * 100);
                     }
                 }
-                Ach2.Value = 0;
-                Ach2.Received = true;
-                Ach2.NotReceived = 0;
+                DistanceAllAch.Value = 0;
+                DistanceAllAch.Received = true;
+                DistanceAllAch.NotReceived = 0;
 
                 // The arena-wins goal also appears half of the time, with a target of 5 to 25 wins
                 // and the same coin scale as the kills goal.

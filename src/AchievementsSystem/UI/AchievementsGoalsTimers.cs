@@ -50,71 +50,69 @@ namespace AchievementsSystem.UI
 		/// </summary>
 		public void LoadData()
 		{
-			GameObject gameObject = Prefab.gameObject;
-			bool flag = false;
-			int num = 0;
+			GameObject prefab = Prefab.gameObject;
+			bool hasTmpGoals = false;
+			int tmpCount = 0;
 			for (int i = 0; i < AchievementsMain.CurrentPrefs.Acivements.Count; i++)
 			{
 				if (!AchievementsMain.CurrentPrefs.Acivements[i].Tmp)
 				{
 					continue;
 				}
-				num++;
-				flag = true;
+				tmpCount++;
+				hasTmpGoals = true;
 				GoalsTimersItem goalsTimersItem = null;
-				// num is the 1-based count of temporary goals seen so far, so row num-1 is reused
-				// while the pool holds enough rows.
-				if (LoadGOs.Count >= num)
+				// tmpCount is the 1-based count of temporary goals seen so far, so row tmpCount-1 is
+				// reused while the pool holds enough rows.
+				if (LoadGOs.Count >= tmpCount)
 				{
-					goalsTimersItem = LoadGOs[num - 1];
+					goalsTimersItem = LoadGOs[tmpCount - 1];
 					goalsTimersItem.gameObject.SetActive(true);
 				}
 				else
 				{
-					GameObject gameObject2 = Object.Instantiate(gameObject, gameObject.transform.position, gameObject.transform.rotation);
-					gameObject2.transform.parent = Content;
-					gameObject2.transform.localScale = Vector3.one;
-					gameObject2.SetActive(true);
-					goalsTimersItem = gameObject2.GetComponent<GoalsTimersItem>();
+					GameObject row = Object.Instantiate(prefab, prefab.transform.position, prefab.transform.rotation);
+					row.transform.parent = Content;
+					row.transform.localScale = Vector3.one;
+					row.SetActive(true);
+					goalsTimersItem = row.GetComponent<GoalsTimersItem>();
 					LoadGOs.Add(goalsTimersItem);
 				}
 				goalsTimersItem.Achievement = AchievementsMain.CurrentPrefs.Acivements[i];
 				if (AchievementsMain.CurrentPrefs.Acivements[i].Type == Classes.AchievementsPrefs.AcivementType.MonsterKill)
 				{
 					string text = TranslationEngine.Instance.Trans["Achive_Timers_mKills"];
-					string text2 = TranslationEngine.Instance.Trans[SettingsGlobal.Instance.EnemyDictionary[AchievementsMain.CurrentPrefs.Acivements[i].ID].Parameters.Name];
-					text = text.Replace("%name%", text2);
+					string enemyName = TranslationEngine.Instance.Trans[SettingsGlobal.Instance.EnemyDictionary[AchievementsMain.CurrentPrefs.Acivements[i].ID].Parameters.Name];
+					text = text.Replace("%name%", enemyName);
 					goalsTimersItem.Label.text = text;
 				}
 				else if (AchievementsMain.CurrentPrefs.Acivements[i].Type == Classes.AchievementsPrefs.AcivementType.Kills)
 				{
-					string text3 = TranslationEngine.Instance.Trans["Achive_Timers_Kills"];
-					goalsTimersItem.Label.text = text3;
+					goalsTimersItem.Label.text = TranslationEngine.Instance.Trans["Achive_Timers_Kills"];
 				}
 				else if (AchievementsMain.CurrentPrefs.Acivements[i].Type == Classes.AchievementsPrefs.AcivementType.DistanceAll)
 				{
-					string text4 = TranslationEngine.Instance.Trans["Achive_Timers_Dist"];
+					string text = TranslationEngine.Instance.Trans["Achive_Timers_Dist"];
 					// TmpG is integer-divided by 100 before rounding, so 12345 shows as 123; the
 					// rounding never changes the value.
-					text4 = text4.Replace("%dist%", Mathf.RoundToInt(AchievementsMain.CurrentPrefs.Acivements[i].TmpG / 100).ToString());
-					goalsTimersItem.Label.text = text4;
+					text = text.Replace("%dist%", Mathf.RoundToInt(AchievementsMain.CurrentPrefs.Acivements[i].TmpG / 100).ToString());
+					goalsTimersItem.Label.text = text;
 				}
 				else if (AchievementsMain.CurrentPrefs.Acivements[i].Type == Classes.AchievementsPrefs.AcivementType.ArenaWins)
 				{
-					string text5 = TranslationEngine.Instance.Trans["Achive_Timers_ArenaWins"];
-					goalsTimersItem.Label.text = text5;
+					goalsTimersItem.Label.text = TranslationEngine.Instance.Trans["Achive_Timers_ArenaWins"];
 				}
 			}
 			// Rows beyond the current temporary count are hidden, not destroyed, so a later call
 			// with more goals can reuse them.
-			if (LoadGOs.Count > num)
+			if (LoadGOs.Count > tmpCount)
 			{
-				for (int j = num; j < LoadGOs.Count; j++)
+				for (int j = tmpCount; j < LoadGOs.Count; j++)
 				{
 					LoadGOs[j].gameObject.SetActive(false);
 				}
 			}
-			if (!flag)
+			if (!hasTmpGoals)
 			{
 				CG.alpha = 0f;
 				CG.interactable = false;

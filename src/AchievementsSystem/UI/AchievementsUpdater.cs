@@ -68,7 +68,7 @@ namespace AchievementsSystem.UI
 				}
 				if (LoadingObject.activeSelf)
 				{
-					LoadingObject.SetActive(value: false);
+					LoadingObject.SetActive(false);
 				}
 			}
 		}
@@ -99,7 +99,7 @@ namespace AchievementsSystem.UI
 			ScrollViewCanvas.alpha = 0f;
 			ScrollViewCanvas.interactable = false;
 			ScrollViewCanvas.blocksRaycasts = false;
-			LoadingObject.SetActive(value: true);
+			LoadingObject.SetActive(true);
 			LoadingTimer = 2f;
 			if (AchievementsMain.CurrentPrefs == null)
 			{
@@ -110,13 +110,13 @@ namespace AchievementsSystem.UI
 			AchievementsMain.GenerateTempAchivements();
 			if (PlayerPrefsLoader.HasKey("TmpAchivesCycle"))
 			{
-				DateTime dateTime = DateTime.ParseExact(PlayerPrefsLoader.GetString("TmpAchivesCycle"), SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+				DateTime cycleStart = DateTime.ParseExact(PlayerPrefsLoader.GetString("TmpAchivesCycle"), SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
 				// Temporary goals run in 4-hour cycles from the stored start; e.g. a start of
 				// 10:00 UTC gives a deadline of 14:00 UTC.
-				DateTime d = dateTime.AddHours(4.0);
-				if (DateTime.Compare(d, DateTime.UtcNow) > 0)
+				DateTime nextCycle = cycleStart.AddHours(4.0);
+				if (DateTime.Compare(nextCycle, DateTime.UtcNow) > 0)
 				{
-					TimeSpan timeSpan = d.Subtract(DateTime.UtcNow);
+					TimeSpan timeSpan = nextCycle.Subtract(DateTime.UtcNow);
 					NewGoalsTimer.text = TranslationEngine.Instance.Trans["UI_Next_NewTmpAchives"] + " ";
 					// Under one minute the label is replaced outright, dropping the translated
 					// prefix set just above.
@@ -130,28 +130,20 @@ namespace AchievementsSystem.UI
 						// whole days; zero hours prints nothing.
 						if (timeSpan.Hours > 1)
 						{
-							Text newGoalsTimer = NewGoalsTimer;
-							string text = newGoalsTimer.text;
-							newGoalsTimer.text = text + timeSpan.Hours + " " + TranslationEngine.Instance.Trans["UI_Hours"] + " : ";
+							NewGoalsTimer.text += timeSpan.Hours + " " + TranslationEngine.Instance.Trans["UI_Hours"] + " : ";
 						}
 						else if (timeSpan.Hours == 1)
 						{
-							Text newGoalsTimer2 = NewGoalsTimer;
-							string text = newGoalsTimer2.text;
-							newGoalsTimer2.text = text + timeSpan.Hours + " " + TranslationEngine.Instance.Trans["UI_Hour"] + " : ";
+							NewGoalsTimer.text += timeSpan.Hours + " " + TranslationEngine.Instance.Trans["UI_Hour"] + " : ";
 						}
 						// Minutes of 0 or 1 both take the singular word.
 						if (timeSpan.Minutes > 1)
 						{
-							Text newGoalsTimer3 = NewGoalsTimer;
-							string text = newGoalsTimer3.text;
-							newGoalsTimer3.text = text + timeSpan.Minutes + " " + TranslationEngine.Instance.Trans["UI_Minutes"];
+							NewGoalsTimer.text += timeSpan.Minutes + " " + TranslationEngine.Instance.Trans["UI_Minutes"];
 						}
 						else
 						{
-							Text newGoalsTimer4 = NewGoalsTimer;
-							string text = newGoalsTimer4.text;
-							newGoalsTimer4.text = text + timeSpan.Minutes + " " + TranslationEngine.Instance.Trans["UI_Minute"];
+							NewGoalsTimer.text += timeSpan.Minutes + " " + TranslationEngine.Instance.Trans["UI_Minute"];
 						}
 					}
 				}
@@ -161,7 +153,7 @@ namespace AchievementsSystem.UI
 			{
 				if (ItemElementsPool[i] != null)
 				{
-					ItemElementsPool[i].gameObject.SetActive(value: false);
+					ItemElementsPool[i].gameObject.SetActive(false);
 					DisableItemElementsPool.Add(ItemElementsPool[i]);
 				}
 			}
@@ -181,17 +173,17 @@ namespace AchievementsSystem.UI
 					achievementsItem = DisableItemElementsPool[0];
 					DisableItemElementsPool.RemoveAt(0);
 				}
-				GameObject gameObject = null;
+				GameObject itemObject = null;
 				if (achievementsItem == null)
 				{
-					gameObject = UnityEngine.Object.Instantiate(ItemPrefab.gameObject, ItemPrefab.transform.position, ItemPrefab.transform.rotation);
-					gameObject.transform.parent = ContentObject;
-					gameObject.transform.localScale = Vector3.one;
-					achievementsItem = gameObject.GetComponent<AchievementsItem>();
+					itemObject = UnityEngine.Object.Instantiate(ItemPrefab.gameObject, ItemPrefab.transform.position, ItemPrefab.transform.rotation);
+					itemObject.transform.parent = ContentObject;
+					itemObject.transform.localScale = Vector3.one;
+					achievementsItem = itemObject.GetComponent<AchievementsItem>();
 				}
 				else
 				{
-					gameObject = achievementsItem.gameObject;
+					itemObject = achievementsItem.gameObject;
 				}
 				if (AchievementsMain.CurrentPrefs.Acivements[j].Type == Classes.AchievementsPrefs.AcivementType.CityAchive)
 				{
@@ -223,13 +215,13 @@ namespace AchievementsSystem.UI
 				// earlier ones.
 				if (AchievementsMain.CurrentPrefs.Acivements[j].Tmp)
 				{
-					gameObject.transform.SetAsFirstSibling();
+					itemObject.transform.SetAsFirstSibling();
 				}
-				gameObject.SetActive(value: true);
+				itemObject.SetActive(true);
 				// Permanent arena-win goals are filled in and pooled but never shown.
 				if (AchievementsMain.CurrentPrefs.Acivements[j].Type == Classes.AchievementsPrefs.AcivementType.ArenaWins && !AchievementsMain.CurrentPrefs.Acivements[j].Tmp)
 				{
-					gameObject.SetActive(value: false);
+					itemObject.SetActive(false);
 				}
 			}
 		}
@@ -299,38 +291,38 @@ namespace AchievementsSystem.UI
 			{
 				Item.RewardImage.sprite = sprite;
 			}
-			int num = 0;
-			int num2 = 0;
-			// Permanent distance goals take the next threshold from DistanceAchives; num is the
+			int stepStart = 0;
+			int target = 0;
+			// Permanent distance goals take the next threshold from DistanceAchives; stepStart is the
 			// previous threshold so the bar shows progress within the current step.
 			if (!Achivement.Tmp)
 			{
 				for (int i = 0; i < AchievementsMain.DistanceAchives.Count; i++)
 				{
-					if (Achivement.Value < AchievementsMain.DistanceAchives[i] && Achivement.Value > num)
+					if (Achivement.Value < AchievementsMain.DistanceAchives[i] && Achivement.Value > stepStart)
 					{
-						num2 = AchievementsMain.DistanceAchives[i];
+						target = AchievementsMain.DistanceAchives[i];
 						break;
 					}
 					// Exactly on a threshold the following one becomes the target, so Value equal
 					// to the last entry reads past the end of the list.
-					if (Achivement.Value == AchievementsMain.DistanceAchives[i] && Achivement.Value > num)
+					if (Achivement.Value == AchievementsMain.DistanceAchives[i] && Achivement.Value > stepStart)
 					{
-						num2 = AchievementsMain.DistanceAchives[i + 1];
+						target = AchievementsMain.DistanceAchives[i + 1];
 						break;
 					}
-					num = AchievementsMain.DistanceAchives[i];
+					stepStart = AchievementsMain.DistanceAchives[i];
 				}
 			}
 			else
 			{
-				num2 = Achivement.TmpG;
+				target = Achivement.TmpG;
 			}
 			// Distances are stored in hundredths; e.g. Value 25000 of target 50000 shows 250/500.
-			Item.FillBarText.text = Mathf.RoundToInt(Achivement.Value / 100) + "/" + Mathf.RoundToInt(num2 / 100);
-			// All integer math: with num 0, num2 50000 and Value 25000 this is 25000/500 = 50,
+			Item.FillBarText.text = Mathf.RoundToInt(Achivement.Value / 100) + "/" + Mathf.RoundToInt(target / 100);
+			// All integer math: with stepStart 0, target 50000 and Value 25000 this is 25000/500 = 50,
 			// giving 0.5; a step under 100 wide divides by zero.
-			Item.FillBar.fillAmount = (float)((Achivement.Value - num) / ((num2 - num) / 100)) / 100f;
+			Item.FillBar.fillAmount = ((Achivement.Value - stepStart) / ((target - stepStart) / 100)) / 100f;
 			if (!Achivement.Received)
 			{
 				Item.FillBarText.text = TranslationEngine.Instance.Trans["UI_GetAchiveReward"];
@@ -371,12 +363,11 @@ namespace AchievementsSystem.UI
 			{
 				Item.RewardImage.sprite = sprite;
 			}
-			float num = 0f;
-			float num2 = 0f;
-			num2 = Achivement.TmpG;
-			Item.FillBarText.text = Mathf.RoundToInt(Achivement.Value / 100) + "/" + Mathf.RoundToInt(num2 / 100f);
-			// Float math with num 0: Value 3000 of TmpG 6000 gives 3000/60/100 = 0.5.
-			Item.FillBar.fillAmount = (Achivement.Value - num) / ((num2 - num) / 100f) / 100f;
+			float stepStart = 0f;
+			float target = Achivement.TmpG;
+			Item.FillBarText.text = Mathf.RoundToInt(Achivement.Value / 100) + "/" + Mathf.RoundToInt(target / 100f);
+			// Float math with stepStart 0: Value 3000 of TmpG 6000 gives 3000/60/100 = 0.5.
+			Item.FillBar.fillAmount = (Achivement.Value - stepStart) / ((target - stepStart) / 100f) / 100f;
 			if (!Achivement.Received)
 			{
 				Item.FillBarText.text = TranslationEngine.Instance.Trans["UI_GetAchiveReward"];
@@ -397,8 +388,7 @@ namespace AchievementsSystem.UI
 			{
 				return;
 			}
-			string text = TranslationEngine.Instance.Trans["Achive_Timers_ArenaWins"];
-			Item.Label.text = text;
+			Item.Label.text = TranslationEngine.Instance.Trans["Achive_Timers_ArenaWins"];
 			Sprite sprite = null;
 			if (Achivement.rType == Classes.AchievementsPrefs.RewardType.Bricks)
 			{
@@ -416,11 +406,10 @@ namespace AchievementsSystem.UI
 			{
 				Item.RewardImage.sprite = sprite;
 			}
-			float num = 0f;
-			float num2 = 0f;
-			num2 = Achivement.TmpG;
-			Item.FillBarText.text = Achivement.Value + "/" + num2;
-			Item.FillBar.fillAmount = (Achivement.Value - num) / ((num2 - num) / 100f) / 100f;
+			float stepStart = 0f;
+			float target = Achivement.TmpG;
+			Item.FillBarText.text = Achivement.Value + "/" + target;
+			Item.FillBar.fillAmount = (Achivement.Value - stepStart) / ((target - stepStart) / 100f) / 100f;
 			if (!Achivement.Received)
 			{
 				Item.FillBarText.text = TranslationEngine.Instance.Trans["UI_GetAchiveReward"];
@@ -453,28 +442,28 @@ namespace AchievementsSystem.UI
 			{
 				Item.RewardImage.sprite = sprite;
 			}
-			float num = 0f;
-			float num2 = 0f;
+			float stepStart = 0f;
+			float target = 0f;
 			if (!Achivement.Tmp)
 			{
 				// Permanent kill goals step by powers of ten: Value 250 gives step 100 to 1000 and
 				// fill (250-100)/9/100 ≈ 0.167.
 				for (int i = 1; i < 15; i++)
 				{
-					num2 = Mathf.Pow(10f, (float)i);
-					if (Achivement.Value < num2)
+					target = Mathf.Pow(10f, i);
+					if (Achivement.Value < target)
 					{
 						break;
 					}
-					num = num2;
+					stepStart = target;
 				}
 			}
 			else
 			{
-				num2 = Achivement.TmpG;
+				target = Achivement.TmpG;
 			}
-			Item.FillBarText.text = Achivement.Value + "/" + num2;
-			Item.FillBar.fillAmount = (Achivement.Value - num) / ((num2 - num) / 100f) / 100f;
+			Item.FillBarText.text = Achivement.Value + "/" + target;
+			Item.FillBar.fillAmount = (Achivement.Value - stepStart) / ((target - stepStart) / 100f) / 100f;
 			if (!Achivement.Received)
 			{
 				Item.FillBarText.text = TranslationEngine.Instance.Trans["UI_GetAchiveReward"];
@@ -507,8 +496,8 @@ namespace AchievementsSystem.UI
 			{
 				Item.RewardImage.sprite = sprite;
 			}
-			float num = 0f;
-			float num2 = 0f;
+			float stepStart = 0f;
+			float target = 0f;
 			if (!Achivement.Tmp)
 			{
 				// The loop has no upper bound: it stops only when a power of AchivementModify
@@ -517,20 +506,20 @@ namespace AchievementsSystem.UI
 				{
 					// Thresholds are powers of the enemy's AchivementModify; with 3 and Value 10
 					// the step is 9 to 27.
-					num2 = Mathf.Pow(SettingsGlobal.Instance.EnemyDictionary[Achivement.ID].AchivementModify, (float)i);
-					if (Achivement.Value < num2)
+					target = Mathf.Pow(SettingsGlobal.Instance.EnemyDictionary[Achivement.ID].AchivementModify, i);
+					if (Achivement.Value < target)
 					{
 						break;
 					}
-					num = num2;
+					stepStart = target;
 				}
 			}
 			else
 			{
-				num2 = Achivement.TmpG;
+				target = Achivement.TmpG;
 			}
-			Item.FillBarText.text = Achivement.Value + "/" + num2;
-			Item.FillBar.fillAmount = (Achivement.Value - num) / ((num2 - num) / 100f) / 100f;
+			Item.FillBarText.text = Achivement.Value + "/" + target;
+			Item.FillBar.fillAmount = (Achivement.Value - stepStart) / ((target - stepStart) / 100f) / 100f;
 			if (!Achivement.Received)
 			{
 				Item.FillBarText.text = TranslationEngine.Instance.Trans["UI_GetAchiveReward"];

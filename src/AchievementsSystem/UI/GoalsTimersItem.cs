@@ -33,7 +33,7 @@ namespace AchievementsSystem.UI {
       }
       timer = 1f;
       if (Achievement.Type == AchievementsPrefs.AcivementType.DistanceAll)
-        Progress.text = Mathf.RoundToInt((float)(Achievement.Value / 100)) + "/" + Mathf.RoundToInt((float)(Achievement.TmpG / 100));
+        Progress.text = Mathf.RoundToInt(Achievement.Value / 100) + "/" + Mathf.RoundToInt(Achievement.TmpG / 100);
       else
         Progress.text = Achievement.Value.ToString() + "/" + Achievement.TmpG.ToString();
       // A goal already met shows the tick even before its end time.
@@ -49,10 +49,9 @@ namespace AchievementsSystem.UI {
         return;
       }
       DateTime EndTime = DateTime.ParseExact(Achievement.End, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
-      int result = DateTime.Compare(EndTime, DateTime.UtcNow);
       // The end time has passed: a goal that was not met is marked failed and its reward flags are
       // cleared each second.
-      if (result < 0) {
+      if (DateTime.Compare(EndTime, DateTime.UtcNow) < 0) {
         if (_TimerText == null)
           _TimerText = TimerText.gameObject;
         if (!_TimerText.activeSelf)

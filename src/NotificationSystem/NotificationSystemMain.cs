@@ -38,8 +38,6 @@ namespace NotificationSystem {
         /// </summary>
         static void SetInCityNotifications() {
 
-            DateTime FirstCheck = DateTime.Now;
-
             int TimeToNotfi = 360;
             int TimeToNotfi2 = 720;
             int TimeToNotfi3 = 1440;
@@ -49,14 +47,14 @@ namespace NotificationSystem {
             // goals are ready, so the reminder comes at once. If the difference is exactly zero,
             // the default of 360 remains.
             if (AppSettings.PlayerPrefsLoader.HasKey("TmpAchivesCycle")) {
-                DateTime LastSpin = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("TmpAchivesCycle"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
-                DateTime CurrentSpin = LastSpin.AddHours(4);
-                TimeSpan CurrentSpinCoolDown = DateTime.UtcNow.Subtract(CurrentSpin);
-                if (CurrentSpinCoolDown.TotalMinutes > 0) {
+                DateTime CycleStart = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("TmpAchivesCycle"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+                DateTime NextCycle = CycleStart.AddHours(4);
+                TimeSpan SinceNextCycle = DateTime.UtcNow.Subtract(NextCycle);
+                if (SinceNextCycle.TotalMinutes > 0) {
                     TimeToNotfi = 0;
-                } else if (CurrentSpinCoolDown.TotalMinutes < 0) {
+                } else if (SinceNextCycle.TotalMinutes < 0) {
                     // Convert.ToInt32 rounds the fractional minutes to the nearest whole number.
-                    TimeToNotfi = Convert.ToInt32(-CurrentSpinCoolDown.TotalMinutes);
+                    TimeToNotfi = Convert.ToInt32(-SinceNextCycle.TotalMinutes);
                 }
             }
 
@@ -115,20 +113,18 @@ namespace NotificationSystem {
         /// </summary>
         static void SetRoadNotifications() {
 
-            DateTime FirstCheck = DateTime.Now;
-
             int TimeToNotfi = 360;
             int TimeToNotfi2 = 720;
             int TimeToNotfi3 = 1440;
 
             if (AppSettings.PlayerPrefsLoader.HasKey("TmpAchivesCycle")) {
-                DateTime LastSpin = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("TmpAchivesCycle"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
-                DateTime CurrentSpin = LastSpin.AddHours(4);
-                TimeSpan CurrentSpinCoolDown = DateTime.UtcNow.Subtract(CurrentSpin);
-                if (CurrentSpinCoolDown.TotalMinutes > 0) {
+                DateTime CycleStart = DateTime.ParseExact(AppSettings.PlayerPrefsLoader.GetString("TmpAchivesCycle"), AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+                DateTime NextCycle = CycleStart.AddHours(4);
+                TimeSpan SinceNextCycle = DateTime.UtcNow.Subtract(NextCycle);
+                if (SinceNextCycle.TotalMinutes > 0) {
                     TimeToNotfi = 0;
-                } else if (CurrentSpinCoolDown.TotalMinutes < 0) {
-                    TimeToNotfi = Convert.ToInt32(-CurrentSpinCoolDown.TotalMinutes);
+                } else if (SinceNextCycle.TotalMinutes < 0) {
+                    TimeToNotfi = Convert.ToInt32(-SinceNextCycle.TotalMinutes);
                 }
             }
 
@@ -204,15 +200,13 @@ namespace NotificationSystem {
 
             TimeSpan time = NextCycle.Subtract(Now);
 
-            // TotalSeconds holds a number of minutes, and it is passed to TimeSpan.FromMinutes
-            // below.
-            double TotalSeconds = time.TotalMinutes;
+            double TotalMinutes = time.TotalMinutes;
 
 
 
             // A cycle started 20 min ago gives 40. One that has already ended (or never started)
             // gives a negative span: the videos are there already, so nothing is announced.
-            if (TotalSeconds < 0) {
+            if (TotalMinutes < 0) {
                 //логика отрицательная
                 return;
             }
@@ -220,9 +214,9 @@ namespace NotificationSystem {
 
 
             // Uses the Event icon instead of Bell, unlike the scene reminders.
-            var notificationParams3 = new NotificationParams {
+            var notificationParams = new NotificationParams {
                 Id = UnityEngine.Random.Range(0, int.MaxValue),
-                Delay = TimeSpan.FromMinutes(TotalSeconds),
+                Delay = TimeSpan.FromMinutes(TotalMinutes),
                 Title = TranslationEngine.Instance.Trans["Notifi_Title#1"],
                 Message = TranslationEngine.Instance.Trans["Notifi_NewBonusVideo#1"],
                 Ticker = Application.productName,
@@ -233,7 +227,7 @@ namespace NotificationSystem {
                 SmallIconColor = new Color(0, 0.5f, 0),
                 LargeIcon = "app_icon"
             };
-            Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(notificationParams3);
+            Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(notificationParams);
         }
 
 

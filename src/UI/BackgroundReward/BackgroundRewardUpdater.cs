@@ -73,10 +73,10 @@ namespace UI.BackgroundReward
                 // The template's text is set first so the clone copies it; the template itself
                 // keeps the last entry's text.
                 ElementPrefab.text = TranslationEngine.Instance.Trans[AppSettings.SettingsGlobal.Instance.EnemyDictionary[Pair.Key].Parameters.Name] + ": " + Pair.Value;
-                GameObject Temp = Instantiate(ElementPrefab.gameObject, ElementPrefab.transform.position, ElementPrefab.transform.rotation);
-                Temp.transform.parent = Content;
-                Temp.transform.localScale = Vector3.one;
-                Temp.SetActive(true);
+                GameObject row = Instantiate(ElementPrefab.gameObject, ElementPrefab.transform.position, ElementPrefab.transform.rotation);
+                row.transform.parent = Content;
+                row.transform.localScale = Vector3.one;
+                row.SetActive(true);
             }
             CoinsText.text = "+" + Coins.ToString();
             Show = true;

@@ -57,8 +57,7 @@ namespace UI.InSceneInfo.CharTopInfo
                     element.Icon = null;
                 else
                 {
-                    Sprite loadedSprite = ResourcesLoader.Loader.Load(icon[i], typeof(Sprite)) as Sprite;
-                    element.Icon = loadedSprite;
+                    element.Icon = ResourcesLoader.Loader.Load(icon[i], typeof(Sprite)) as Sprite;
                 }
                     
                 

@@ -23,7 +23,7 @@ namespace ADS {
     public static ADSUIUpdater UI;
     public static ADSPrefsClass ADSData;
 
-    static RewardedTypesClass RewardedTypes;
+    static RewardedTypesClass CurrentRewardType;
 
     public enum RewardedTypesClass { Money, Speed, noRewarded, CallDelegate, MoneyX2, SpeedX2, RedEmeralds, Coins};
 
@@ -41,14 +41,11 @@ namespace ADS {
     public static void LoadADSData() {
       if (PlayerPrefsLoader.HasKey("ADSData")) {
         ADSData = JsonUtility.FromJson<ADSPrefsClass>(PlayerPrefsLoader.GetString("ADSData"));
-        DateTime CycleEnd = DateTime.UtcNow;
-        DateTime EndTime = DateTime.ParseExact(ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-        DateTime AfterTime = EndTime.AddHours(1);
-        TimeSpan ts = CycleEnd.Subtract(AfterTime);
-        int result = DateTime.Compare(AfterTime, DateTime.UtcNow);
+        DateTime CycleStart = DateTime.ParseExact(ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+        DateTime CycleEnd = CycleStart.AddHours(1);
         // The hourly cycle has passed, so quota and stacked bonuses reset, while StartCycle keeps
         // its old value until the next reward.
-        if (result < 0) {
+        if (DateTime.Compare(CycleEnd, DateTime.UtcNow) < 0) {
           ADSData.ShowsQuota = SettingsGlobal.Instance.AdsRewardedLimit;
           ADSData.MoneyRewards = 0;
           ADSData.SpeedRewards = 0;
@@ -97,18 +94,18 @@ namespace ADS {
         // HandleInterstitialLoaded, so a failed AdMob load leaves it on a multiple and the next
         // call retries.
         if (ADSData.NoRewardCounter % SettingsGlobal.Instance.AdsChance == 0) {
-          RewardedTypes = RewardedTypesClass.noRewarded;
+          CurrentRewardType = RewardedTypesClass.noRewarded;
           if (ADSData.uAdsStartDay == "0") {
             ADSData.uAdsStartDay = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
             ADSData.uAdsView = 0;
             SaveADSData();
           } else {
-            DateTime CycleEnd = DateTime.UtcNow;
-            DateTime EndTime = DateTime.ParseExact(ADSData.uAdsStartDay, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-            TimeSpan tst = CycleEnd.Subtract(EndTime);
+            DateTime Now = DateTime.UtcNow;
+            DateTime DayStart = DateTime.ParseExact(ADSData.uAdsStartDay, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+            TimeSpan Elapsed = Now.Subtract(DayStart);
             // The window resets after 24 hours either way, so a clock moved backwards also starts
             // a new day.
-            if (tst.TotalHours > 24 || tst.TotalHours < -24) {
+            if (Elapsed.TotalHours > 24 || Elapsed.TotalHours < -24) {
               ADSData.uAdsStartDay = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
               ADSData.uAdsView = 0;
               SaveADSData();
@@ -141,7 +138,7 @@ namespace ADS {
     }
 
     public static void ShowAd(RewardedTypesClass Type, Delegate del = null) {
-      RewardedTypes = Type;
+      CurrentRewardType = Type;
       // A null delegate keeps the previous one, so a CallDelegate show without one reruns the last
       // callback.
       if (del != null)
@@ -172,7 +169,7 @@ namespace ADS {
       } else if (result == ShowResult.Skipped) {
         // A skipped rewarded video keeps uAdsErrors set, which blocks further Unity Ads
         // interstitials.
-        if (RewardedTypes == RewardedTypesClass.noRewarded)
+        if (CurrentRewardType == RewardedTypesClass.noRewarded)
           uAdsErrors = 0;
         if (UI != null)
           UI.StopLoadingVideo();
@@ -214,28 +211,28 @@ namespace ADS {
     }
 
     /// <summary>
-    /// Grants the reward for the current RewardedTypes. Pass quota false to neither check nor spend
+    /// Grants the reward for CurrentRewardType. Pass quota false to neither check nor spend
     /// ShowsQuota.
     /// </summary>
     static void RewardedForVideo(bool quota = true) {
-      if (RewardedTypes == RewardedTypesClass.noRewarded)
+      if (CurrentRewardType == RewardedTypesClass.noRewarded)
         return;
-      if (RewardedTypes == RewardedTypesClass.CallDelegate) {
+      if (CurrentRewardType == RewardedTypesClass.CallDelegate) {
         // Delegate rewards skip the quota entirely; AdMobDelegate must be set by an earlier ShowAd
         // call, or this call fails.
         AdMobDelegate();
         return;
       }
-      DateTime EndTime = DateTime.MinValue;
+      DateTime CycleStart = DateTime.MinValue;
       // The default StartCycle marks a cycle that has not started yet, so the first reward opens
       // one at the current time.
       if (ADSData.StartCycle != "0001-01-01 00:00:00") {
-        DateTime CycleEnd = DateTime.UtcNow;
-        EndTime = DateTime.ParseExact(ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-        TimeSpan ts = CycleEnd.Subtract(EndTime);
+        DateTime Now = DateTime.UtcNow;
+        CycleStart = DateTime.ParseExact(ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+        TimeSpan Elapsed = Now.Subtract(CycleStart);
         // After 60 minutes a new cycle starts: the quota is full again and the Money and Speed
         // bonuses are cleared, as in LoadADSData; the daily counts keep their own windows.
-        if (ts.TotalMinutes > 60) {
+        if (Elapsed.TotalMinutes > 60) {
           ADSData.MoneyRewards = 0;
           ADSData.SpeedRewards = 0;
           ADSData.StartCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
@@ -254,13 +251,13 @@ namespace ADS {
         NotificationSystem.NotificationSystemMain.SetNewBonusViewsNotifi();
 
       UI.UpdateShowsCounter();
-      if (RewardedTypes == RewardedTypesClass.Money)
+      if (CurrentRewardType == RewardedTypesClass.Money)
         ADSData.MoneyRewards++;
-      if (RewardedTypes == RewardedTypesClass.Speed)
+      if (CurrentRewardType == RewardedTypesClass.Speed)
         ADSData.SpeedRewards++;
-      if (RewardedTypes == RewardedTypesClass.Coins)
+      if (CurrentRewardType == RewardedTypesClass.Coins)
         Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins += 5000;
-      if (RewardedTypes == RewardedTypesClass.RedEmeralds)
+      if (CurrentRewardType == RewardedTypesClass.RedEmeralds)
         Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Mana += 2;
       SaveADSData();
       UI.OpenADSMenu();
@@ -325,9 +322,9 @@ namespace ADS {
           ADSData.dBonusPerDay = 0;
           SaveADSData();
         } else {
-          DateTime EndTime = DateTime.ParseExact(ADSData.dBonusDayCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-          TimeSpan tst = DateTime.UtcNow.Subtract(EndTime);
-          if (tst.TotalHours > 24 || tst.TotalHours < -24) {
+          DateTime DayStart = DateTime.ParseExact(ADSData.dBonusDayCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+          TimeSpan Elapsed = DateTime.UtcNow.Subtract(DayStart);
+          if (Elapsed.TotalHours > 24 || Elapsed.TotalHours < -24) {
             ADSData.dBonusDayCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
             ADSData.dBonusPerDay = 0;
             SaveADSData();
@@ -338,9 +335,9 @@ namespace ADS {
           ADSData.dBonusPerHour = 0;
           SaveADSData();
         } else {
-          DateTime EndTime = DateTime.ParseExact(ADSData.dBonusHourCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-          TimeSpan tst = DateTime.UtcNow.Subtract(EndTime);
-          if (tst.TotalMinutes > 60 || tst.TotalMinutes < -60) {
+          DateTime HourStart = DateTime.ParseExact(ADSData.dBonusHourCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+          TimeSpan Elapsed = DateTime.UtcNow.Subtract(HourStart);
+          if (Elapsed.TotalMinutes > 60 || Elapsed.TotalMinutes < -60) {
             ADSData.dBonusHourCycle = DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
             ADSData.dBonusPerHour = 0;
             SaveADSData();

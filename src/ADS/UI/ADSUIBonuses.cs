@@ -49,14 +49,11 @@ namespace ADS.UI {
       if (hasFocus) {
         if (ADSMain.ADSData == null)
           return;
-        DateTime CycleEnd = DateTime.UtcNow;
-        DateTime EndTime = DateTime.ParseExact(ADSMain.ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
-        DateTime AfterTime = EndTime.AddHours(1);
-        TimeSpan ts = CycleEnd.Subtract(AfterTime);
-        int result = DateTime.Compare(AfterTime, DateTime.UtcNow);
+        DateTime CycleStart = DateTime.ParseExact(ADSMain.ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+        DateTime CycleEnd = CycleStart.AddHours(1);
         // Same hourly reset as LoadADSData, so bonuses expire while the app was in the background;
         // this assumes StartCycle uses DefaultDateTimeStringFormat.
-        if (result < 0) {
+        if (DateTime.Compare(CycleEnd, DateTime.UtcNow) < 0) {
           ADSMain.ADSData.ShowsQuota = SettingsGlobal.Instance.AdsRewardedLimit;
           ADSMain.ADSData.MoneyRewards = 0;
           ADSMain.ADSData.SpeedRewards = 0;

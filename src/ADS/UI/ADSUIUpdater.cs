@@ -78,17 +78,15 @@ namespace ADS.UI
             // passed. Only then is the quota refilled to AdsRewardedLimit.
             if (ADSMain.ADSData.ShowsQuota <= 0)
             {
-                DateTime DT = DateTime.UtcNow;
                 // StartCycle must match DefaultDateTimeStringFormat exactly, or ParseExact throws.
-                DateTime _SavedDatetime = DateTime.ParseExact(ADSMain.ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-                DateTime _save = _SavedDatetime.AddHours(1);
+                DateTime cycleStart = DateTime.ParseExact(ADSMain.ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+                DateTime cycleEnd = cycleStart.AddHours(1);
                 // The result is negative while the hour is still running. For example, 20 minutes
                 // left gives Hours 0 and Minutes -20.
-                TimeSpan _Time = DT.Subtract(_save);
-                // A negative result means the cycle end is in the past, so the quota can be
+                TimeSpan sinceCycleEnd = DateTime.UtcNow.Subtract(cycleEnd);
+                // A negative comparison means the cycle end is in the past, so the quota can be
                 // refilled.
-                int result = DateTime.Compare(_save, DateTime.UtcNow);
-                if (result < 0)
+                if (DateTime.Compare(cycleEnd, DateTime.UtcNow) < 0)
                 {
                     // Only raises the quota, so a quota already above the limit is kept as it is.
                     if (ADSMain.ADSData.ShowsQuota < SettingsGlobal.Instance.AdsRewardedLimit)
@@ -107,11 +105,11 @@ namespace ADS.UI
                 }
                 else
                 {
-                    var Text = TranslationEngine.Instance.Trans["UI_ADS_Text2"];
-                    // The minutes are negated because _Time counts up toward the cycle end. A span
-                    // of -0:20 shows as "0:20".
-                    Text = Text.Replace("{Time}", _Time.Hours + ":" + -_Time.Minutes);
-                    Description.text = Text;
+                    var waitText = TranslationEngine.Instance.Trans["UI_ADS_Text2"];
+                    // The minutes are negated because sinceCycleEnd counts up toward the cycle end.
+                    // A span of -0:20 shows as "0:20".
+                    waitText = waitText.Replace("{Time}", sinceCycleEnd.Hours + ":" + -sinceCycleEnd.Minutes);
+                    Description.text = waitText;
                 }
             }
             else

@@ -112,11 +112,11 @@ namespace CityShop
             }
 
             //Зачисляем клиенту деньги
-            int ItemCost = Mathf.RoundToInt(AppSettings.SettingsGlobal.Instance.ItemsDictionary[ItemID].ItemCost / 2);
+            int SellPrice = Mathf.RoundToInt(AppSettings.SettingsGlobal.Instance.ItemsDictionary[ItemID].ItemCost / 2);
 
             // Coins are credited before the unit is dropped, and the result is saved only after
             // both steps.
-            CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins += ItemCost;
+            CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins += SellPrice;
 
             //Выбрасываем один предмет из рюкзака
             InventoryMain.DropItem(ItemID, 1);

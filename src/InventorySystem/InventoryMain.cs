@@ -173,8 +173,7 @@ namespace InventorySystem
 
                 // Health is stamina times HealthModify, e.g. 12 stamina with HealthModify 10 gives
                 // 120.
-                int ReallyHealth = TempStamina * AppSettings.SettingsGlobal.Instance.HealthModify;
-                CharactersStorage.Instance.PlayerCharParams.CharParametes.Health = ReallyHealth;
+                CharactersStorage.Instance.PlayerCharParams.CharParametes.Health = TempStamina * AppSettings.SettingsGlobal.Instance.HealthModify;
             }
         }
     }

@@ -131,22 +131,22 @@ namespace CityShop.UI
                 Element.Counter.text = RealCost.ToString();
             }
 
-            GameObject NewTextElement = Element.gameObject;
+            GameObject RowObject = Element.gameObject;
             // A reused row is taken off the front of the disabled pool only after it has been
             // filled.
             if (DisableItemElementsPool.Count == 0)
             {
-                NewTextElement = Instantiate(ItemPrefab.gameObject);
-                NewTextElement.transform.parent = ContentObject;
-                NewTextElement.transform.localScale = Vector3.one;
-                Element = NewTextElement.GetComponent<UIItemElement>();
+                RowObject = Instantiate(ItemPrefab.gameObject);
+                RowObject.transform.parent = ContentObject;
+                RowObject.transform.localScale = Vector3.one;
+                Element = RowObject.GetComponent<UIItemElement>();
             }
             else
             {
                 DisableItemElementsPool.RemoveAt(0);
             }
 
-            NewTextElement.SetActive(true);
+            RowObject.SetActive(true);
 
             // A repeated ID replaces the mapping with the newer row.
             if (!ItemElementsPool.ContainsKey(value.ID))

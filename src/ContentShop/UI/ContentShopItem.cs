@@ -44,7 +44,7 @@ namespace ContentShop.UI
 			// showing empty text.
 			if (!ContentShopMain.Instance.IsInitialized() && SceneManager.GetActiveScene().buildIndex == 1)
 			{
-				((Component)this).gameObject.SetActive(false);
+				gameObject.SetActive(false);
 			}
 			else
 			{
@@ -52,9 +52,9 @@ namespace ContentShop.UI
 				// keep their prefab text.
 				if (ContentShopMain.m_StoreController.products.WithID(IAPID) != null)
 				{
-					if (!((Component)this).gameObject.activeSelf)
+					if (!gameObject.activeSelf)
 					{
-						((Component)this).gameObject.SetActive(true);
+						gameObject.SetActive(true);
 					}
 					Title.text = ContentShopMain.m_StoreController.products.WithID(IAPID).metadata.localizedTitle;
 					Price.text = ContentShopMain.m_StoreController.products.WithID(IAPID).metadata.localizedPriceString;

@@ -8,7 +8,7 @@ namespace TimelapseSystem.Bahaviors
 	public class EventBehaviorMain
 	{
 		/// <summary>
-		/// The road's event states; 0 (Walking) is the start value.
+		/// The road's event states; Walking is the start value.
 		/// </summary>
 		public enum CharacterState
 		{
@@ -23,7 +23,7 @@ namespace TimelapseSystem.Bahaviors
 			CompleteWithAutoContinue = Escape
 		}
 
-		public static CharacterState CurrentCharacterState = 0;
+		public static CharacterState CurrentCharacterState = CharacterState.Walking;
 		private static bool TicTac = true;
 		private static string EnemyString = "true";
 
@@ -152,10 +152,8 @@ namespace TimelapseSystem.Bahaviors
 			}
 			PlayerAnimatorEvents.Run (1);
 
-			var TestSecoond = UnityEngine.Random.Range (1, 101);
+			var EncounterRoll = UnityEngine.Random.Range (1, 101);
 
-
-			int DistanceToCities = Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart;
 
 			int NextPossibleCity = 0;
 
@@ -200,32 +198,32 @@ namespace TimelapseSystem.Bahaviors
 				}
 
 				if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == 1) {
-							// Reaching a town while walking forward only stops the hero if the
-							// town is available. A town with IsAvailable 0 clears NextCity, so the
-							// next step picks the town after it.
-							if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart >= AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart) {
-								if (AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].IsAvailable == 0) {
-									TimelapseUpdater.Instance.NextCity = 0;
-									return CharacterState.Walking;
-								} else {
-									// The hero snaps to the town's exact distance so overshoot
-									// from the step size does not build up. The fader plays the
-									// arrival.
-									Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart = AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart;
-									Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection = 1;
-									FaderMain.Instance.StartFaderIn (2, 0f);
-									return CharacterState.Walking;
-								}
-							}
+					// Reaching a town while walking forward only stops the hero if the
+					// town is available. A town with IsAvailable 0 clears NextCity, so the
+					// next step picks the town after it.
+					if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart >= AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart) {
+						if (AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].IsAvailable == 0) {
+							TimelapseUpdater.Instance.NextCity = 0;
+							return CharacterState.Walking;
+						} else {
+							// The hero snaps to the town's exact distance so overshoot
+							// from the step size does not build up. The fader plays the
+							// arrival.
+							Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart = AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart;
+							Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection = 1;
+							FaderMain.Instance.StartFaderIn (2, 0f);
+							return CharacterState.Walking;
+						}
+					}
 				} else if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == -1) {
-							// Reaching a town while walking back also snaps to it, and turns the
-							// hero to walk forward again.
-							if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart <= AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart) {
-								Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart = AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart;
-								Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection = 1;
-								FaderMain.Instance.StartFaderIn (2, 0f);
-								return CharacterState.Walking;
-							}
+					// Reaching a town while walking back also snaps to it, and turns the
+					// hero to walk forward again.
+					if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart <= AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart) {
+						Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart = AppSettings.SettingsGlobal.Instance.CitiesDictionary [TimelapseUpdater.Instance.NextCity].DistanceFromStart;
+						Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection = 1;
+						FaderMain.Instance.StartFaderIn (2, 0f);
+						return CharacterState.Walking;
+					}
 				}
 
 				// No encounter can happen in the first 3 steps after a fight. Steps 4 and on roll
@@ -233,7 +231,7 @@ namespace TimelapseSystem.Bahaviors
 				// is forced, as long as an enemy can be picked.
 				if (WalkEventsCount > 3) {
 
-					if (TestSecoond <= AppSettings.SettingsGlobal.Instance.ChanceToMeetEnemy || WalkEventsCount >= 5) {
+					if (EncounterRoll <= AppSettings.SettingsGlobal.Instance.ChanceToMeetEnemy || WalkEventsCount >= 5) {
 						EnemyString = SelectEnemyForFight ();
 						if (EnemyString != "false") {
 							if (PlayerAnimatorEvents == null) {
@@ -287,9 +285,9 @@ namespace TimelapseSystem.Bahaviors
 				// and is created on first use.
 				if (TimelapseInfoStorage.Instance) {
 					if (TimelapseInfoStorage.Instance.Storage.ContainsKey ("AllDistance")) {
-						TimelapseInfoStorage.Instance.Storage ["AllDistance"] = (int)TimelapseInfoStorage.Instance.Storage ["AllDistance"] + (int)DistanceSum;
+						TimelapseInfoStorage.Instance.Storage ["AllDistance"] = (int)TimelapseInfoStorage.Instance.Storage ["AllDistance"] + DistanceSum;
 					} else {
-						TimelapseInfoStorage.Instance.Storage.Add ("AllDistance", (int)DistanceSum);
+						TimelapseInfoStorage.Instance.Storage.Add ("AllDistance", DistanceSum);
 					}
 				}
 			} catch {
@@ -337,11 +335,11 @@ namespace TimelapseSystem.Bahaviors
 
 			PlayerAnimatorEvents.Run (0);
 
-			var TestSecoond = UnityEngine.Random.Range (1, 101);
+			var EncounterRoll = UnityEngine.Random.Range (1, 101);
 
 			// The arena uses TextOccuredChance, on a scale from 1 to 100, as its chance to start a
 			// fight with a stored rival.
-			if (TestSecoond <= AppSettings.SettingsGlobal.Instance.TextOccuredChance) {
+			if (EncounterRoll <= AppSettings.SettingsGlobal.Instance.TextOccuredChance) {
 				Debug.Log ("Arena Event Text Occured");
 				EnemyString = SelectArenaEnemyForFight ();
 				if (EnemyString != "false") {
@@ -492,10 +490,10 @@ namespace TimelapseSystem.Bahaviors
 
 				// The random number is matched against the ranges in list order. Leaving
 				// SelectedEnemy at 0 means no enemy, and the method then returns "false".
-				var Test = UnityEngine.Random.Range (1, SelectedEnemyRange);
+				var EnemyRoll = UnityEngine.Random.Range (1, SelectedEnemyRange);
 				for (int i = 0; i < AppSettings.SettingsGlobal.Instance.CitiesDictionary [CurrentCity].EnemiesInArea.Count; i++) {
-					if (Test >= EnemyGraduation [i].x) {
-						if (Test < EnemyGraduation [i].y) {
+					if (EnemyRoll >= EnemyGraduation [i].x) {
+						if (EnemyRoll < EnemyGraduation [i].y) {
 							SelectedEnemy = AppSettings.SettingsGlobal.Instance.CitiesDictionary [CurrentCity].EnemiesInArea [i];
 							break;
 						}
@@ -513,27 +511,27 @@ namespace TimelapseSystem.Bahaviors
 					RareLabel.Instance.Show ();
 					EnemyRunCounter = AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].Parameters.CharParametes.Health / 5000;
 				}
-				GameObject ENC = null;
+				GameObject EnemyObject = null;
 				Characters.Enemy.EnemyUpdater EU = null;
 				// An inactive object from the pool for this prefab is reused when there is one.
 				// Its position and rotation are reset from the prefab asset, and its animator is
 				// reset.
 				if (Characters.Enemy.EnemyMain.EnemyObjectsPool.ContainsKey (AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab) && Characters.Enemy.EnemyMain.EnemyObjectsPool [AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab].Count > 0) {
-					ENC = Characters.Enemy.EnemyMain.EnemyObjectsPool [AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab] [0];
+					EnemyObject = Characters.Enemy.EnemyMain.EnemyObjectsPool [AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab] [0];
 					Characters.Enemy.EnemyMain.EnemyObjectsPool [AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab].RemoveAt (0);
 
-					GameObject ENOEN = ResourcesLoader.Loader.Load ("Enemy/"+AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab, typeof(GameObject)) as GameObject;
-					ENC.transform.position = ENOEN.transform.position;
-					ENC.transform.rotation = ENOEN.transform.rotation;
-					EU = ENC.GetComponent<Characters.Enemy.EnemyUpdater> ();
+					GameObject EnemyPrefabObject = ResourcesLoader.Loader.Load ("Enemy/"+AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab, typeof(GameObject)) as GameObject;
+					EnemyObject.transform.position = EnemyPrefabObject.transform.position;
+					EnemyObject.transform.rotation = EnemyPrefabObject.transform.rotation;
+					EU = EnemyObject.GetComponent<Characters.Enemy.EnemyUpdater> ();
 					EU.AnimatorEventsScript.Reset ();
 				}
 
 
 
-				if (ENC == null) {
-					GameObject ENOEN = ResourcesLoader.Loader.Load ("Enemy/"+AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab, typeof(GameObject)) as GameObject;
-					ENC = GameObject.Instantiate (ENOEN, ENOEN.transform.position, ENOEN.transform.rotation);
+				if (EnemyObject == null) {
+					GameObject EnemyPrefabObject = ResourcesLoader.Loader.Load ("Enemy/"+AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab, typeof(GameObject)) as GameObject;
+					EnemyObject = GameObject.Instantiate (EnemyPrefabObject, EnemyPrefabObject.transform.position, EnemyPrefabObject.transform.rotation);
 				}
 
 				// Active enemies are kept per prefab name, the same key the fight code later
@@ -543,17 +541,17 @@ namespace TimelapseSystem.Bahaviors
 				}
 
 				Characters.Enemy.EnemyMain.EnemyInfoClass EIC = new Characters.Enemy.EnemyMain.EnemyInfoClass ();
-				EIC.Object = ENC;
+				EIC.Object = EnemyObject;
 				EIC.ID = SelectedEnemy;
 				// The JsonUtility round trip gives this fight its own parameters object, so damage
 				// dealt here does not change the shared entry in EnemyDictionary.
-				string JsonEnemyWasUndead = JsonUtility.ToJson (AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].Parameters);
-				EIC.Parameters = JsonUtility.FromJson<Characters.Parameters.ParametersClass> (JsonEnemyWasUndead);
+				string EnemyParametersJson = JsonUtility.ToJson (AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].Parameters);
+				EIC.Parameters = JsonUtility.FromJson<Characters.Parameters.ParametersClass> (EnemyParametersJson);
 				// _ClickerHealth is seeded from ClickerHealth when the fight begins.
 				EIC.Parameters.CharParametes._ClickerHealth = EIC.Parameters.CharParametes.ClickerHealth;
 				Characters.Enemy.EnemyMain.EnemyActiveObjectsPool [AppSettings.SettingsGlobal.Instance.EnemyDictionary [SelectedEnemy].EnemyPrefab].Add (EIC);
 
-				ENC.SetActive (true);
+				EnemyObject.SetActive (true);
 
 				ReturningName = EIC.Parameters.Name;
 
@@ -585,7 +583,7 @@ namespace TimelapseSystem.Bahaviors
 					GameObject PrefabObject = ResourcesLoader.Loader.Load ("Player/" + CharacterRecipe.Gender.ToString () + "Player", typeof(GameObject)) as GameObject;
 
 					Vector3 Pos = new Vector3 (6f, 0.8f, 35.37328f);
-					GameObject ObjectPlayer = GameObject.Instantiate (PrefabObject, Pos, PrefabObject.transform.rotation) as GameObject;
+					GameObject ObjectPlayer = GameObject.Instantiate (PrefabObject, Pos, PrefabObject.transform.rotation);
 					ObjectPlayer.transform.localScale = new Vector3 (-0.8f, 0.8f, 0.8f);
 					Characters.Actions.PlayerCharacterUpdater OS_Script = ObjectPlayer.GetComponent<Characters.Actions.PlayerCharacterUpdater> ();
 					OS_Script.NormalPoint = Pos;
@@ -716,7 +714,7 @@ namespace TimelapseSystem.Bahaviors
 					if (EU == null) {
 						try {
 							if (EnemyInfo != null && EnemyInfo.Object != null) {
-					EU = EnemyInfo.Object.GetComponent<Characters.Enemy.EnemyUpdater> ();
+								EU = EnemyInfo.Object.GetComponent<Characters.Enemy.EnemyUpdater> ();
 							}
 						} catch {
 						}
@@ -902,18 +900,18 @@ namespace TimelapseSystem.Bahaviors
 				}
 				Audio.AudioMain.PlaySound ("Stroke2");
 				BattleSystem.BattleSystemPuncher.DamageInfoClass DIC = null;
-				bool NextTutStepMore50Percent = false;
+				bool TutorialStrike = false;
 				// Enemy strikes that land before the first town are flagged to the punch
 				// calculation as tutorial strikes, but never in the arena.
 				if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.DistanceFromStart < AppSettings.SettingsGlobal.Instance.CitiesDictionary [1].DistanceFromStart && !IsArena) {
-					NextTutStepMore50Percent = true;
+					TutorialStrike = true;
 				}
 				if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Health > 0) {
 					// Tutorial step 4 is triggered once the hero's health is at 50 or below.
 					if (Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Health <= 50) {
 						TutorialSystem.TutorialSystemUpdater.Instance.TutorialStep (4);
 					}
-					DIC = BattleSystem.BattleSystemPuncher.Punch (EnemyInfo.Parameters, Characters.CharactersStorage.Instance.PlayerCharParams, NextTutStepMore50Percent);
+					DIC = BattleSystem.BattleSystemPuncher.Punch (EnemyInfo.Parameters, Characters.CharactersStorage.Instance.PlayerCharParams, TutorialStrike);
 					MessageCharIcon.Add ("UI/Heart_1");
 					if (DIC.Damage != 0) {
 						MessageCharText.Add ("-" + Mathf.RoundToInt (DIC.Damage));

@@ -18,9 +18,8 @@ namespace TimelapseSystem.Bahaviors
 		/// </summary>
 		public static void EventOccured ()
 		{
-			DateTime UtcNow = DateTime.UtcNow;
-			TimeSpan DifferenceMinutes = UtcNow.Subtract(TimelapseMain.LastEventOccured);
-			if (DifferenceMinutes.TotalHours >= 1)
+			TimeSpan TimeAway = DateTime.UtcNow.Subtract(TimelapseMain.LastEventOccured);
+			if (TimeAway.TotalHours >= 1)
 			{
 				// Finds the city whose area holds the hero; the midpoint between neighbouring
 				// cities is the boundary. Example: cities at 100 and 300 give a boundary of 200.
@@ -79,7 +78,7 @@ namespace TimelapseSystem.Bahaviors
 				}
 				// Rounded to whole hours and capped at 6, e.g. 9.6 h becomes 6, giving 18 to 59
 				// monsters.
-				int TotalHoursConvert = Convert.ToInt32(DifferenceMinutes.TotalHours);
+				int TotalHoursConvert = Convert.ToInt32(TimeAway.TotalHours);
 				if (TotalHoursConvert > 6)
 				{
 					TotalHoursConvert = 6;

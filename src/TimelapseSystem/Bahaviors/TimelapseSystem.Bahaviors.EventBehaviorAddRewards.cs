@@ -65,9 +65,9 @@ namespace TimelapseSystem.Bahaviors
 			}
 			if(EnemyInfo.Parameters.CharParametes.Bricks > 0)
 			{
-					Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Bricks += EnemyInfo.Parameters.CharParametes.Bricks;
-					MessageIcon.Add("UI/Bricks_1");
-					MessageText.Add("+" + EnemyInfo.Parameters.CharParametes.Bricks);
+				Characters.CharactersStorage.Instance.PlayerCharParams.CharParametes.Bricks += EnemyInfo.Parameters.CharParametes.Bricks;
+				MessageIcon.Add("UI/Bricks_1");
+				MessageText.Add("+" + EnemyInfo.Parameters.CharParametes.Bricks);
 			}
 			Dictionary<string, object> EventKill = new Dictionary<string, object>();
 			EventKill.Add("MonsterKill","id_"+EnemyInfo.ID);

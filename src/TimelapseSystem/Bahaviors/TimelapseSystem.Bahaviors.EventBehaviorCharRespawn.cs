@@ -15,7 +15,7 @@ namespace TimelapseSystem.Bahaviors
 			PlayerCharacterAnimatorEvents animatorEvents = CharactersStorage.Instance.LocalPlayerObject.
 				GetComponent<PlayerCharacterUpdater>().AnimatorEventsScript;
 
-			EventBehaviorMain.CurrentCharacterState = 0; // смерть и возврат в начало города
+			EventBehaviorMain.CurrentCharacterState = EventBehaviorMain.CharacterState.Walking; // смерть и возврат в начало города
 			// Defaults to city 1 if no available city matches; cities with IsAvailable == 0 are
 			// skipped.
 			int CityID = 1;

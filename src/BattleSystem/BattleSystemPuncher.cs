@@ -219,8 +219,7 @@ namespace BattleSystem
                 // The roll adds that percent of the base, rounded: a base of 250 with a roll of 40
                 // gives 100, for a total of 350.
                 int Modify =  Mathf.RoundToInt(FinalDamage / 100f * DamageGenarator);
-                int Result = FinalDamage + Modify;
-                DamageInfo.Damage = Result;
+                DamageInfo.Damage = FinalDamage + Modify;
                 if (DamageInfo.Damage < 0)
                 {
                     DamageInfo.Damage = 0;

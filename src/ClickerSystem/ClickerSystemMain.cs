@@ -196,7 +196,6 @@ namespace ClickerSystem
                 HitPower -= (HitPower / 100f) * TargetResistance;
             if (TargetResistance < 0)
                 HitPower += (HitPower / 100f) * -TargetResistance;
-            float HeroHitPower = HitPower;
             // Clicker health is zeroed just before the check, so damage is applied on every cast
             // that gets this far.
             enemyInfoClass.Parameters.CharParametes._ClickerHealth = 0f;
@@ -306,7 +305,7 @@ namespace ClickerSystem
             if (CurrentEffect == null)
             {
                 GameObject EffectObj = ResourcesLoader.Loader.Load("Particles/" + ElementEffectName, typeof(GameObject)) as GameObject;
-                CurrentEffect = GameObject.Instantiate(EffectObj,ClickerEffectPointer.position, EffectObj.transform.rotation) as GameObject;
+                CurrentEffect = GameObject.Instantiate(EffectObj,ClickerEffectPointer.position, EffectObj.transform.rotation);
                 if (!ParticleEffectsList.ContainsKey(ElementEffectName))
                     ParticleEffectsList.Add(ElementEffectName, new List<GameObject>());
                 ParticleEffectsList[ElementEffectName].Add(CurrentEffect);

@@ -19,8 +19,8 @@ namespace Environments
 
 		private void Update()
 		{
-			// Bodies only move while the character state is 0 or Strafing.
-			if (EventBehaviorMain.CurrentCharacterState != 0 && EventBehaviorMain.CurrentCharacterState != EventBehaviorMain.CharacterState.Strafing)
+			// Bodies only move while the character state is Walking or Strafing.
+			if (EventBehaviorMain.CurrentCharacterState != EventBehaviorMain.CharacterState.Walking && EventBehaviorMain.CurrentCharacterState != EventBehaviorMain.CharacterState.Strafing)
 			{
 				return;
 			}
@@ -38,7 +38,7 @@ namespace Environments
 					}
 					TempVector = EnemyMain.EnemyDeathObjectsPool[i].transform.position;
 					// Each speed reward adds 5%; for example, speed 10 with 2 rewards gives 11.
-					float speed = SettingsGlobal.Instance.TerrainMovementSpeed + SettingsGlobal.Instance.TerrainMovementSpeed / 100f * (float)(ADSMain.ADSData.SpeedRewards * 5);
+					float speed = SettingsGlobal.Instance.TerrainMovementSpeed + SettingsGlobal.Instance.TerrainMovementSpeed / 100f * (ADSMain.ADSData.SpeedRewards * 5);
 					TempVector.x -= Time.deltaTime * speed;
 					EnemyMain.EnemyDeathObjectsPool[i].transform.position = TempVector;
 					if (TempVector.x <= -10f)

@@ -20,7 +20,7 @@ namespace FatigueSystem
 
 		public static void AddTimer(float value)
 		{
-			if (!(UIElement == null))
+			if (UIElement != null)
 			{
 				UIElement.AddTimer(value);
 			}

@@ -42,7 +42,7 @@ namespace FatigueSystem
 				FSText.text = Mathf.RoundToInt(Timer) + "/" + EndTimer;
 				// This simplifies to Timer / EndTimer; for example, 6 of 15 seconds gives 0.4.
 				Filler.fillAmount = Timer / (EndTimer / 100f) / 100f;
-				if (!(Timer < EndTimer))
+				if (Timer >= EndTimer)
 				{
 					End();
 				}

@@ -41,13 +41,13 @@ namespace Envorinments.Terrain
 		{
 			// Tiles left over from an earlier scene are destroyed before the list is emptied, so
 			// TerrainList.Count == 0 triggers a new first tile.
-			foreach (KeyValuePair<string, List<ListOfActiveTerrain>> Terrain in TerrainList)
+			foreach (KeyValuePair<string, List<ListOfActiveTerrain>> PathTiles in TerrainList)
 			{
-				for (int i = 0; i < Terrain.Value.Count; i++)
+				for (int i = 0; i < PathTiles.Value.Count; i++)
 				{
-					if (Terrain.Value[i].Tr != null)
+					if (PathTiles.Value[i].Tr != null)
 					{
-						UnityEngine.Object.Destroy(Terrain.Value[i].Tr.gameObject);
+						UnityEngine.Object.Destroy(PathTiles.Value[i].Tr.gameObject);
 					}
 				}
 			}
@@ -61,7 +61,7 @@ namespace Envorinments.Terrain
 			{
 				return;
 			}
-			if (TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState != 0 && TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState != TimelapseSystem.Bahaviors.EventBehaviorMain.CharacterState.Strafing)
+			if (TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState != TimelapseSystem.Bahaviors.EventBehaviorMain.CharacterState.Walking && TimelapseSystem.Bahaviors.EventBehaviorMain.CurrentCharacterState != TimelapseSystem.Bahaviors.EventBehaviorMain.CharacterState.Strafing)
 			{
 				return;
 			}
@@ -179,27 +179,27 @@ namespace Envorinments.Terrain
 				LastAddTerrain = TerrainList[terrainPath][TerrainList[terrainPath].Count - 1];
 				return;
 			}
-			foreach (KeyValuePair<string, List<ListOfActiveTerrain>> Terrain in TerrainList)
+			foreach (KeyValuePair<string, List<ListOfActiveTerrain>> PathTiles in TerrainList)
 			{
-				for (int j = 0; j < Terrain.Value.Count; j++)
+				for (int j = 0; j < PathTiles.Value.Count; j++)
 				{
 					// This bonus uses SettingsGlobal.AdBonus while dead enemies use a fixed 5, so
 					// with other values the two can drift apart.
-					float speed = SettingsGlobal.Instance.TerrainMovementSpeed + SettingsGlobal.Instance.TerrainMovementSpeed / 100f * (float)(ADSMain.ADSData.SpeedRewards * SettingsGlobal.Instance.AdBonus);
-					Terrain.Value[j].CurrentOffset.x -= Time.deltaTime * speed;
-					Terrain.Value[j].Tr.position = Terrain.Value[j].CurrentOffset;
+					float speed = SettingsGlobal.Instance.TerrainMovementSpeed + SettingsGlobal.Instance.TerrainMovementSpeed / 100f * (ADSMain.ADSData.SpeedRewards * SettingsGlobal.Instance.AdBonus);
+					PathTiles.Value[j].CurrentOffset.x -= Time.deltaTime * speed;
+					PathTiles.Value[j].Tr.position = PathTiles.Value[j].CurrentOffset;
 					// Tiles past -24.5 are parked by prefab path for reuse.
-					if (Terrain.Value[j].Tr.position.x <= -24.5f)
+					if (PathTiles.Value[j].Tr.position.x <= -24.5f)
 					{
-						if (!DesabledTerrainList.ContainsKey(Terrain.Value[j].Link))
+						if (!DesabledTerrainList.ContainsKey(PathTiles.Value[j].Link))
 						{
-							DesabledTerrainList.Add(Terrain.Value[j].Link, new List<GameObject>());
+							DesabledTerrainList.Add(PathTiles.Value[j].Link, new List<GameObject>());
 						}
-						DesabledTerrainList[Terrain.Value[j].Link].Add(Terrain.Value[j].Tr.gameObject);
-						Terrain.Value[j].Tr.gameObject.SetActive(false);
-						Debug.Log("Add D Terrain " + Terrain.Value[j].Link);
+						DesabledTerrainList[PathTiles.Value[j].Link].Add(PathTiles.Value[j].Tr.gameObject);
+						PathTiles.Value[j].Tr.gameObject.SetActive(false);
+						Debug.Log("Add D Terrain " + PathTiles.Value[j].Link);
 						// Removing while looping skips the next tile for one frame.
-						Terrain.Value.Remove(Terrain.Value[j]);
+						PathTiles.Value.Remove(PathTiles.Value[j]);
 					}
 				}
 			}

@@ -112,32 +112,30 @@ public class ArenaMainSceneScript : MonoBehaviour
         RequestObj.ServerHashCode = AppSettings.PlayerPrefsLoader.GetString("ServerHashCode");
         RequestObj.Wins = ArenaInfo.Wins;
 
-        string tempStringToServerToJson = JsonUtility.ToJson(RequestObj);
-
-        Server.Request.Instance.Json("getarena", tempStringToServerToJson, ArenaInfoResponse);
+        Server.Request.Instance.Json("getarena", JsonUtility.ToJson(RequestObj), ArenaInfoResponse);
     }
 
     public void ArenaInfoResponse(string s)
     {
         if (s != "error")
         {
-            var TempClass = JsonUtility.FromJson<Arena.Classes.ArenaClass>(s);
-            if (TempClass.status == 0)
+            var response = JsonUtility.FromJson<Arena.Classes.ArenaClass>(s);
+            if (response.status == 0)
             {
                 // The fetch time is stamped here so Start can apply the 15-minute rule on the next
                 // visit.
-                TempClass.LastGetInfo = DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+                response.LastGetInfo = DateTime.UtcNow.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                 
                 // The reply holds no rivals: those a search found and stored stay for the fight.
-                TempClass.OpponentsForFight = ArenaInfo.OpponentsForFight;
+                response.OpponentsForFight = ArenaInfo.OpponentsForFight;
                 ArenaInfoOld = ArenaInfo;
-                ArenaInfo = TempClass;
+                ArenaInfo = response;
 
                 // The server gives rotation as seconds from now; it is turned into an absolute UTC
                 // time and the relative field zeroed, so a stored copy stays correct after a
                 // restart. E.g. 3600 becomes now plus one hour.
-                DateTime ItemRemoveLocalTime = DateTime.UtcNow.AddSeconds(ArenaInfo.GroupRotationDate).ToUniversalTime();
-                ArenaInfo.GroupRotationLocalDate = ItemRemoveLocalTime.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+                DateTime rotationTime = DateTime.UtcNow.AddSeconds(ArenaInfo.GroupRotationDate).ToUniversalTime();
+                ArenaInfo.GroupRotationLocalDate = rotationTime.ToString(AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
                 ArenaInfo.GroupRotationDate = 0;
 
                 LoadData();
@@ -159,13 +157,12 @@ public class ArenaMainSceneScript : MonoBehaviour
 
     public void LoadData()
     {
-        Arena.Classes.ArenaClass ArenaStats = ArenaInfo;
-        SeasonLabel.text = TranslationEngine.Instance.Trans["UI_Label_Season"] + " " + HelpersScript.IntToRoman.Convert(ArenaStats.Season);
-        WinsLabel.text = TranslationEngine.Instance.Trans["UI_Label_Wins"] + " " + ArenaStats.Wins;        
+        SeasonLabel.text = TranslationEngine.Instance.Trans["UI_Label_Season"] + " " + HelpersScript.IntToRoman.Convert(ArenaInfo.Season);
+        WinsLabel.text = TranslationEngine.Instance.Trans["UI_Label_Wins"] + " " + ArenaInfo.Wins;        
 
-        Sprite leagueSprite = Loader.Load("LeagueIcons/League_" + ArenaStats.League, typeof(Sprite)) as Sprite;
+        Sprite leagueSprite = Loader.Load("LeagueIcons/League_" + ArenaInfo.League, typeof(Sprite)) as Sprite;
         LeagueImage.sprite = leagueSprite;
-        LeagueNumber.text = HelpersScript.IntToRoman.Convert(ArenaStats.League);
+        LeagueNumber.text = HelpersScript.IntToRoman.Convert(ArenaInfo.League);
 
         // The template row lives inside the list, so it is kept while earlier rows are destroyed.
         for (int i = 0; i < OpponentsContent.childCount; i++)
@@ -182,24 +179,24 @@ public class ArenaMainSceneScript : MonoBehaviour
         IconSlotDictionary.Clear();
         // Each row is set on the template and then cloned, so every field written here carries
         // over to the copy.
-        for (int i = 0; i < ArenaStats.Opponents.Count; i++)
+        for (int i = 0; i < ArenaInfo.Opponents.Count; i++)
         {
             // name
             OpponentsPrefab.Position.text = HelpersScript.IntToRoman.Convert(i + 1);
-            OpponentsPrefab.Name.text = ArenaStats.Opponents[i].Name;
+            OpponentsPrefab.Name.text = ArenaInfo.Opponents[i].Name;
 
             // Only the top three places get a cup; later rows hide the icon by making it
             // transparent, as the template would otherwise keep the last cup.
             if (i < 3)
             {
-                string  returnString = "Cup_Gold";
+                string cupName = "Cup_Gold";
                 if (i == 1)                
-                    returnString = "Cup_Silver";                
+                    cupName = "Cup_Silver";                
 
                 if (i == 2)
-                    returnString = "Cup_Bronze";
+                    cupName = "Cup_Bronze";
 
-                Sprite cupSprite = Loader.Load("UI/" + returnString, typeof(Sprite)) as Sprite;
+                Sprite cupSprite = Loader.Load("UI/" + cupName, typeof(Sprite)) as Sprite;
 
                 OpponentsPrefab.CupIcon.sprite = cupSprite;
                 OpponentsPrefab.CupIcon.color = Color.white;
@@ -209,21 +206,21 @@ public class ArenaMainSceneScript : MonoBehaviour
                 OpponentsPrefab.CupIcon.color = Color.clear;
             }
 
-            var opponentPref = Instantiate(OpponentsPrefab.gameObject) as GameObject;
-            opponentPref.transform.parent = OpponentsContent;
-            opponentPref.transform.localScale = Vector3.one;
+            var opponentRow = Instantiate(OpponentsPrefab.gameObject);
+            opponentRow.transform.parent = OpponentsContent;
+            opponentRow.transform.localScale = Vector3.one;
 
-            var opponentScript = opponentPref.GetComponent<Arena.UI.OpponentElement>();            
+            var opponentScript = opponentRow.GetComponent<Arena.UI.OpponentElement>();            
 
             // google Icon
-            if(ArenaStats.Opponents[i].GPlayID != "None" && ArenaStats.Opponents[i].GPlayID != "0")
+            if(ArenaInfo.Opponents[i].GPlayID != "None" && ArenaInfo.Opponents[i].GPlayID != "0")
             {
-                loadIds.Add(ArenaStats.Opponents[i].GPlayID);
+                loadIds.Add(ArenaInfo.Opponents[i].GPlayID);
                 // Add throws if two opponents share the same Play id.
-                IconSlotDictionary.Add(ArenaStats.Opponents[i].GPlayID, opponentScript.Icon);
+                IconSlotDictionary.Add(ArenaInfo.Opponents[i].GPlayID, opponentScript.Icon);
             }
 
-            opponentPref.SetActive(true);
+            opponentRow.SetActive(true);
         }
         
         // Profile pictures are only requested when signed in to the social platform and at least
@@ -338,13 +335,13 @@ public class ArenaMainSceneScript : MonoBehaviour
         {
             timer = 1f;
 
-            DateTime ItemRemove = DateTime.ParseExact(ArenaInfo.GroupRotationLocalDate, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
-            DateTime ItemRemoveLocal = DateTime.UtcNow.ToUniversalTime();
-            TimeSpan TimeDiff = ItemRemove.Subtract(ItemRemoveLocal);
+            DateTime rotationTime = DateTime.ParseExact(ArenaInfo.GroupRotationLocalDate, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+            DateTime now = DateTime.UtcNow.ToUniversalTime();
+            TimeSpan timeLeft = rotationTime.Subtract(now);
             
             // Once the rotation time has passed the data is fetched again, and again every second
             // until a response moves the rotation time forward.
-            if (DateTime.UtcNow > ItemRemove)
+            if (DateTime.UtcNow > rotationTime)
             {
                 RequestData();
             }
@@ -352,20 +349,20 @@ public class ArenaMainSceneScript : MonoBehaviour
             {
                 // Under a minute shows "<1m"; under a day shows hh:mm:ss; otherwise days and
                 // hours, e.g. 90000 seconds shows "1 days 1 hours".
-                if (TimeDiff.TotalSeconds < 60)
+                if (timeLeft.TotalSeconds < 60)
                 {
                     RotationTimer.text = "<1m";
                 }
                 else
                 {
                     string timeText = string.Empty;                    
-                    if (TimeDiff.TotalHours < 24)
+                    if (timeLeft.TotalHours < 24)
                     {
-                        timeText = string.Format("{0:D2}:{1:D2}:{2:D2}", TimeDiff.Hours, TimeDiff.Minutes, TimeDiff.Seconds, TimeDiff.Milliseconds);
+                        timeText = string.Format("{0:D2}:{1:D2}:{2:D2}", timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds, timeLeft.Milliseconds);
                     }
                     else
                     {
-                        timeText = TimeDiff.Days + " days " + TimeDiff.Hours + " hours";
+                        timeText = timeLeft.Days + " days " + timeLeft.Hours + " hours";
                     }
                     RotationTimer.text = timeText;
                 }                  
@@ -425,9 +422,7 @@ public class ArenaMainSceneScript : MonoBehaviour
             Arena.Classes.ArenaOpponentsRequest RequestObj = new Arena.Classes.ArenaOpponentsRequest();
             RequestObj.ServerHashCode = AppSettings.PlayerPrefsLoader.GetString("ServerHashCode");
 
-            string strJson = JsonUtility.ToJson(RequestObj);
-
-            Server.Request.Instance.Json("getarenaopponent", strJson, SearchingOpponentsResponse);
+            Server.Request.Instance.Json("getarenaopponent", JsonUtility.ToJson(RequestObj), SearchingOpponentsResponse);
         }        
         else
         {
@@ -441,16 +436,16 @@ public class ArenaMainSceneScript : MonoBehaviour
     {
         if (s != "error")
         {
-            var TempClass = JsonUtility.FromJson<Arena.Classes.ArenaOpponentsResponse>(s);
-            if (TempClass.status == 0)
+            var response = JsonUtility.FromJson<Arena.Classes.ArenaOpponentsResponse>(s);
+            if (response.status == 0)
             {
-                if(TempClass.Opponents.Count != 0)
+                if(response.Opponents.Count != 0)
                 {
                     InventorySystem.InventoryMain.DropItem(12, 1);
 
                     // Opponents are stored before leaving, so a repeat search skips the server and
                     // goes straight to battle.
-                    ArenaInfo.OpponentsForFight = TempClass.Opponents;
+                    ArenaInfo.OpponentsForFight = response.Opponents;
 
                     AppSettings.PlayerPrefsLoader.SetString("Arena_Info", JsonUtility.ToJson(ArenaInfo));
                     FaderMain.Instance.StartFaderIn(6);                        

@@ -29,20 +29,20 @@ namespace Arena
             if (PlayerPrefsLoader.HasKey("Arena_Info"))
             {
                 AudioMain.PlayUISound("Win");
-                var _Arena = JsonUtility.FromJson<Classes.ArenaClass>(PlayerPrefsLoader.GetString("Arena_Info"));
-                _Arena.Wins++;
-                PlayerPrefsLoader.SetString("Arena_Info", JsonUtility.ToJson(_Arena));
+                var arenaInfo = JsonUtility.FromJson<Classes.ArenaClass>(PlayerPrefsLoader.GetString("Arena_Info"));
+                arenaInfo.Wins++;
+                PlayerPrefsLoader.SetString("Arena_Info", JsonUtility.ToJson(arenaInfo));
             }
-            var dic = new Dictionary<string, object>();
-            dic.Add("Arena", "Win");
-            am_Stratum.Event("InGame", dic);
+            var eventAttributesParams = new Dictionary<string, object>();
+            eventAttributesParams.Add("Arena", "Win");
+            am_Stratum.Event("InGame", eventAttributesParams);
         }
 
         public static void Lose()
         {
-            var dic = new Dictionary<string, object>();
-            dic.Add("Arena", "Lose");
-            am_Stratum.Event("InGame", dic);
+            var eventAttributesParams = new Dictionary<string, object>();
+            eventAttributesParams.Add("Arena", "Lose");
+            am_Stratum.Event("InGame", eventAttributesParams);
         }
 
         public static void ShowTicketsAds()
@@ -51,10 +51,10 @@ namespace Arena
             // passed since StartTicketCycle.
             if (ADSMain.ADSData.TicketsShowQuota <= 0)
             {
-                DateTime DT = DateTime.UtcNow;
-                DateTime _SavedDatetime = DateTime.ParseExact(ADSMain.ADSData.StartTicketCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-                var _Time = DT.Subtract(_SavedDatetime);
-                if (_Time.TotalMinutes > 15)
+                DateTime now = DateTime.UtcNow;
+                DateTime cycleStart = DateTime.ParseExact(ADSMain.ADSData.StartTicketCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
+                var elapsed = now.Subtract(cycleStart);
+                if (elapsed.TotalMinutes > 15)
                 {
                     ADSMain.ADSData.TicketsShowQuota = SettingsGlobal.Instance.AdsArenaTicketsLimit;
                 }

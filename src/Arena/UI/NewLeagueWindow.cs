@@ -85,8 +85,8 @@ namespace Arena.UI
 
             // The icon path is built from the league number, so a sprite named with that league's
             // number must exist under LeagueIcons.
-            Sprite Raider = ResourcesLoader.Loader.Load("LeagueIcons/League_" + league, typeof(Sprite)) as Sprite;
-            LeagueIcon.sprite = Raider;
+            Sprite leagueSprite = ResourcesLoader.Loader.Load("LeagueIcons/League_" + league, typeof(Sprite)) as Sprite;
+            LeagueIcon.sprite = leagueSprite;
 
 
         }

@@ -50,16 +50,15 @@ namespace ChatSystem
         private static bool FirstLoad = true;
 
         /// <summary>
-        /// The elapsed time is measured in seconds, whatever the variable's name says. The
-        /// request's channel is taken from TranslationEngine's current language.
+        /// The request's channel is taken from TranslationEngine's current language.
         /// </summary>
         public static void GetMessages(string Channel)
         {
-            double Miliseconds = DateTime.UtcNow.Subtract(LastGetRequest).TotalSeconds;
+            double ElapsedSeconds = DateTime.UtcNow.Subtract(LastGetRequest).TotalSeconds;
 
-            if (Miliseconds >= 15)
+            if (ElapsedSeconds >= 15)
             {
-                ChatSystemGetMessageRequest Csmr = new ChatSystemGetMessageRequest
+                ChatSystemGetMessageRequest GetRequest = new ChatSystemGetMessageRequest
                 {
                     Version = Application.version,
                     ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode"),
@@ -70,7 +69,7 @@ namespace ChatSystem
                 // Stamped before the request goes out, so calls in the next 15 seconds are skipped
                 // even while the reply is still pending.
                 LastGetRequest = DateTime.UtcNow;
-                Request.Instance.Json("getchatmessages", JsonUtility.ToJson(Csmr), GetMessageResponse);
+                Request.Instance.Json("getchatmessages", JsonUtility.ToJson(GetRequest), GetMessageResponse);
             }
         }
 
@@ -80,30 +79,30 @@ namespace ChatSystem
             // fetch timing below.
             if (s != "error")
             {
-                ChatSystemGetMessageResponse CSGMR = JsonUtility.FromJson<ChatSystemGetMessageResponse>(s);
-                ChatSystemUpdater.GuildChannel = CSGMR.gCh;
+                ChatSystemGetMessageResponse Response = JsonUtility.FromJson<ChatSystemGetMessageResponse>(s);
+                ChatSystemUpdater.GuildChannel = Response.gCh;
 
                 int NewMessages = 0;
 
-                for (int i = 0; i < CSGMR.Messages.Count; i++)
+                for (int i = 0; i < Response.Messages.Count; i++)
                 {
-                    if (!Messages.ContainsKey(CSGMR.Messages[i].Ch))
+                    if (!Messages.ContainsKey(Response.Messages[i].Ch))
                     {
-                        Messages.Add(CSGMR.Messages[i].Ch, new List<ChatSystemGetMessageResponse.MessageClass>());
+                        Messages.Add(Response.Messages[i].Ch, new List<ChatSystemGetMessageResponse.MessageClass>());
                     }
 
-                    if (!MessagesIDs.ContainsKey(CSGMR.Messages[i].Ch))
+                    if (!MessagesIDs.ContainsKey(Response.Messages[i].Ch))
                     {
-                        MessagesIDs.Add(CSGMR.Messages[i].Ch, new List<int>());
+                        MessagesIDs.Add(Response.Messages[i].Ch, new List<int>());
                     }
 
                     // Messages are appended in reply order, and each channel is created the first
                     // time its Ch value appears. A repeated mID within a channel is ignored and
                     // not counted.
-                    if (!MessagesIDs[CSGMR.Messages[i].Ch].Contains(CSGMR.Messages[i].mID))
+                    if (!MessagesIDs[Response.Messages[i].Ch].Contains(Response.Messages[i].mID))
                     {
-                        Messages[CSGMR.Messages[i].Ch].Add(CSGMR.Messages[i]);
-                        MessagesIDs[CSGMR.Messages[i].Ch].Add(CSGMR.Messages[i].mID);
+                        Messages[Response.Messages[i].Ch].Add(Response.Messages[i]);
+                        MessagesIDs[Response.Messages[i].Ch].Add(Response.Messages[i].mID);
                         NewMessages += 1;
                     }
                 }
@@ -135,7 +134,7 @@ namespace ChatSystem
                     // Only the last message of the reply can spawn a figure. It must come from
                     // another account and carry a recipe and equipment with non-zero skin and
                     // hair.
-                    ChatSystemGetMessageResponse.MessageClass NewMessage = CSGMR.Messages[CSGMR.Messages.Count - 1];
+                    ChatSystemGetMessageResponse.MessageClass NewMessage = Response.Messages[Response.Messages.Count - 1];
                     if (NewMessage.id != CharactersStorage.Instance.PlayerCharParams.AccID && NewMessage.Recp != null && NewMessage.Eq != null && NewMessage.Recp.SkinType != 0 && NewMessage.Recp.Hairs != 0)
                     {
                         ChatSystemChecker.Instance.AddChatCharacterModel(NewMessage.Recp, NewMessage.Eq, NewMessage.Message);
@@ -161,7 +160,7 @@ namespace ChatSystem
         /// </summary>
         public static void SendMessage(string Channel, string Message)
         {
-            ChatSystemSendMessage Csm = new ChatSystemSendMessage
+            ChatSystemSendMessage SendRequest = new ChatSystemSendMessage
             {
                 Version = Application.version,
                 ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode"),
@@ -178,11 +177,11 @@ namespace ChatSystem
                 return;
             }
 
-            Csm.Channel = Channel;
-            Csm.Message = Message;
+            SendRequest.Channel = Channel;
+            SendRequest.Message = Message;
 
-            DateTime Time = DateTime.UtcNow;
-            TimeSpan TimeOffset = Time.Subtract(LastSendRequest);
+            DateTime Now = DateTime.UtcNow;
+            TimeSpan SinceLastSend = Now.Subtract(LastSendRequest);
             // Sending also moves the fetch timing forward, which postpones the next poll by 15
             // seconds; the request's Date was taken before this update.
             LastGetRequest = DateTime.UtcNow;
@@ -190,14 +189,14 @@ namespace ChatSystem
             // Sends at once when more than 5 seconds have passed since LastSendRequest, which then
             // starts over. Otherwise the message is queued for ChatSystemChecker's send loop, which
             // passes it through this method again.
-            if (TimeOffset.TotalSeconds > 5)
+            if (SinceLastSend.TotalSeconds > 5)
             {
-                LastSendRequest = Time;
-                Request.Instance.Json("sendchatmessages", JsonUtility.ToJson(Csm), GetMessageResponse);
+                LastSendRequest = Now;
+                Request.Instance.Json("sendchatmessages", JsonUtility.ToJson(SendRequest), GetMessageResponse);
                 return;
             }
 
-            SendMessagesQuery.Add(Csm);
+            SendMessagesQuery.Add(SendRequest);
         }
 
 
@@ -211,21 +210,20 @@ namespace ChatSystem
 
             if (Text.Contains("@"))
             {
-                int Lol1 = Text.IndexOf("@");
-                string Lol2 = Text.Substring(0, Lol1);
-                string Lol3 = Text.Substring(Lol1 + 1);
+                int AtIndex = Text.IndexOf("@");
+                string BeforeMention = Text.Substring(0, AtIndex);
+                string AfterAt = Text.Substring(AtIndex + 1);
 
-                if (Lol3.Contains("#"))
+                if (AfterAt.Contains("#"))
                 {
-                    int Lol4 = Lol3.IndexOf("#");
-                    string Lol5 = Lol3.Substring(0, Lol4);
-                    string Lol6 = Lol3.Substring(Lol4 + 1);
+                    int HashIndex = AfterAt.IndexOf("#");
+                    string MentionedName = AfterAt.Substring(0, HashIndex);
+                    string AfterHash = AfterAt.Substring(HashIndex + 1);
                     // The id runs up to the first space; with none after it, nothing follows the
                     // colored name.
-                    int Lol7 = Lol6.IndexOf(" ");
-                    string Lol9 = Lol7 < 0 ? string.Empty : Lol6.Substring(Lol7 + 1);
-                    string Lol10 = Lol2 + "<color=#808080>@" + Lol5 + "</color> " + Lol9;
-                    return Lol10;
+                    int SpaceIndex = AfterHash.IndexOf(" ");
+                    string AfterMention = SpaceIndex < 0 ? string.Empty : AfterHash.Substring(SpaceIndex + 1);
+                    return BeforeMention + "<color=#808080>@" + MentionedName + "</color> " + AfterMention;
                 }
 
                 return Text;

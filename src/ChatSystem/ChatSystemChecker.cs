@@ -181,13 +181,13 @@ namespace ChatSystem
                     {
                         for (int i = 0; i < item.Value.Count; i++)
                         {
-                            Transform Lmt = item.Value[i].transform;
+                            Transform Figure = item.Value[i].transform;
                             // A positive x scale means the figure started on the left, so it is
                             // retired once its world x exceeds 8. A mirrored figure is retired
                             // once it goes below -8.
-                            if (Lmt.localScale.x > 0)
+                            if (Figure.localScale.x > 0)
                             {
-                                if (Lmt.position.x > 8)
+                                if (Figure.position.x > 8)
                                 {
                                     // Retiring hides the figure, moves it to the pool for its
                                     // gender and records its index, so it can be removed from the
@@ -210,7 +210,7 @@ namespace ChatSystem
                             }
                             else
                             {
-                                if (Lmt.position.x < -8)
+                                if (Figure.position.x < -8)
                                 {
                                     item.Value[i].SetActive(false);
                                     if (!ChatMsgObjDeactive.ContainsKey(item.Key))
@@ -284,7 +284,7 @@ namespace ChatSystem
 
                 // Resolves "Player/MalePlayer" or "Player/FemalePlayer"; GenderClass.None uses the
                 // male prefab.
-                GameObject GenObj = Loader.Load("Player/" + Gender + "Player", typeof(GameObject)) as GameObject;
+                GameObject PlayerPrefab = Loader.Load("Player/" + Gender + "Player", typeof(GameObject)) as GameObject;
                 GameObject Player = null;
 
                 if (!ChatMsgObjDeactive.ContainsKey(Gender))
@@ -317,12 +317,12 @@ namespace ChatSystem
                 {
                     if (Random.Range(0, 2) == 0)
                     {
-                        Player = Instantiate(GenObj, ChatCharLeftPos, GenObj.transform.rotation);
+                        Player = Instantiate(PlayerPrefab, ChatCharLeftPos, PlayerPrefab.transform.rotation);
                         Player.transform.localScale = ChatCharLeftScale;
                     }
                     else
                     {
-                        Player = Instantiate(GenObj, ChatCharRightPos, GenObj.transform.rotation);
+                        Player = Instantiate(PlayerPrefab, ChatCharRightPos, PlayerPrefab.transform.rotation);
                         Player.transform.localScale = ChatCharRightScale;
                     }
                 }
@@ -334,22 +334,22 @@ namespace ChatSystem
 
                 ChatMsgObjActiv[Gender].Add(Player);
 
-                PlayerCharacterUpdater Pcup = Player.GetComponent<PlayerCharacterUpdater>();
+                PlayerCharacterUpdater FigureUpdater = Player.GetComponent<PlayerCharacterUpdater>();
 
                 // The bubble is created once per figure and kept when the figure is reused. It is
                 // parented under CharTopInfo at unit scale and zero offset, so it moves with
                 // CharTopInfo.
-                if (Pcup.SpeechBubble == null)
+                if (FigureUpdater.SpeechBubble == null)
                 {
                     GameObject SpeechBubbleObj = Loader.Load("SpeechBubble", typeof(GameObject)) as GameObject;
                     GameObject SpeechBubbleInst = Instantiate(SpeechBubbleObj, SpeechBubbleObj.transform.position, SpeechBubbleObj.transform.rotation);
-                    Pcup.SpeechBubble = SpeechBubbleInst.GetComponent<ChatSystemMessageBubble>();
-                    Pcup.SpeechBubble.Trans.parent = Pcup.CharTopInfo.transform;
-                    Pcup.SpeechBubble.Trans.localScale = Vector3.one;
-                    Pcup.SpeechBubble.Trans.localPosition = Vector3.zero;
+                    FigureUpdater.SpeechBubble = SpeechBubbleInst.GetComponent<ChatSystemMessageBubble>();
+                    FigureUpdater.SpeechBubble.Trans.parent = FigureUpdater.CharTopInfo.transform;
+                    FigureUpdater.SpeechBubble.Trans.localScale = Vector3.one;
+                    FigureUpdater.SpeechBubble.Trans.localPosition = Vector3.zero;
                 }
 
-                Pcup.SpeechBubble.MessageText.text = ChatSystemMain.MentionCleaner(Message);
+                FigureUpdater.SpeechBubble.MessageText.text = ChatSystemMain.MentionCleaner(Message);
 
                 // The text's x scale depends on the figure's facing and the local player's
                 // WalkingDirection. A mirrored figure gets -1 for direction 1 and 1 for direction
@@ -359,40 +359,40 @@ namespace ChatSystem
                 {
                     if (CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == 1)
                     {
-                        Pcup.SpeechBubble.MessageText.transform.localScale = new Vector3(-1, 1, 1);
+                        FigureUpdater.SpeechBubble.MessageText.transform.localScale = new Vector3(-1, 1, 1);
                     }
                     else if (CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == -1)
                     {
-                        Pcup.SpeechBubble.MessageText.transform.localScale = new Vector3(1, 1, 1);
+                        FigureUpdater.SpeechBubble.MessageText.transform.localScale = Vector3.one;
                     }
                 }
                 else
                 {
                     if (CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == 1)
                     {
-                        Pcup.SpeechBubble.MessageText.transform.localScale = Vector3.one;
+                        FigureUpdater.SpeechBubble.MessageText.transform.localScale = Vector3.one;
                     }
                     else if (CharactersStorage.Instance.PlayerCharParams.CharParametes.WalkingDirection == -1)
                     {
-                        Pcup.SpeechBubble.MessageText.transform.localScale = new Vector3(-1, 1, 1);
+                        FigureUpdater.SpeechBubble.MessageText.transform.localScale = new Vector3(-1, 1, 1);
                     }
                 }
 
-                Pcup.CurrentCharacterState = PlayerCharacterUpdater.CharacterState.ChatWalking;
-                Pcup.Sorting.sortingOrder = 0;
+                FigureUpdater.CurrentCharacterState = PlayerCharacterUpdater.CharacterState.ChatWalking;
+                FigureUpdater.Sorting.sortingOrder = 0;
 
                 // The look lives on the first child. Its GeneratorUpdater takes the sender's
                 // recipe, and the five equipment slots from the message then overwrite that
                 // recipe's equipment. LoadRecipe then hides the previous sender's parts and shows
                 // this sender's.
-                GeneratorUpdater Tgu = Player.transform.GetChild(0).GetComponent<GeneratorUpdater>();
-                Tgu.Recipe = Recipe;
-                Tgu.Recipe.Equipment.Armour = Equipment.Armour;
-                Tgu.Recipe.Equipment.Gloves = Equipment.Gloves;
-                Tgu.Recipe.Equipment.Helmet = Equipment.Helmet;
-                Tgu.Recipe.Equipment.Shoes = Equipment.Shoes;
-                Tgu.Recipe.Equipment.Weapon = Equipment.Weapon;
-                GeneratorMain.LoadRecipe(Tgu);
+                GeneratorUpdater Body = Player.transform.GetChild(0).GetComponent<GeneratorUpdater>();
+                Body.Recipe = Recipe;
+                Body.Recipe.Equipment.Armour = Equipment.Armour;
+                Body.Recipe.Equipment.Gloves = Equipment.Gloves;
+                Body.Recipe.Equipment.Helmet = Equipment.Helmet;
+                Body.Recipe.Equipment.Shoes = Equipment.Shoes;
+                Body.Recipe.Equipment.Weapon = Equipment.Weapon;
+                GeneratorMain.LoadRecipe(Body);
             }
             catch
             {

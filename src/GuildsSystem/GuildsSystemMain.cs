@@ -79,9 +79,9 @@ namespace GuildsSystem
             // the server again.
             if (DT.Subtract(Last).TotalSeconds >= 15)
             {
-                MainInfoRequest MIR = new MainInfoRequest();
-                MIR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-                Server.Request.Instance.Json("getguild", JsonUtility.ToJson(MIR), GuildInfoResponse);
+                MainInfoRequest request = new MainInfoRequest();
+                request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                Server.Request.Instance.Json("getguild", JsonUtility.ToJson(request), GuildInfoResponse);
                 // The timestamp is written when the request is sent, so a failed or unanswered
                 // request still blocks retries for the cooldown.
                 SystemInfo.LastInfoRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
@@ -98,21 +98,21 @@ namespace GuildsSystem
             {
                 if (SystemInfo == null) LoadSystemInfo();
 
-                GuildSystemInfo.CurrentGuildInfo cg = JsonUtility.FromJson<GuildSystemInfo.CurrentGuildInfo>(s);
+                GuildSystemInfo.CurrentGuildInfo response = JsonUtility.FromJson<GuildSystemInfo.CurrentGuildInfo>(s);
                 // Codes 0 and 3 both replace the cached guild; 3 is treated as a valid guild that
                 // needs actions.
-                if (cg.ResponseCode == 0 || cg.ResponseCode == 3) // Normal or need-actions response
+                if (response.ResponseCode == 0 || response.ResponseCode == 3) // Normal or need-actions response
                 {
-                    SystemInfo.CurrentGuild = cg;
+                    SystemInfo.CurrentGuild = response;
                     SaveSystemInfo();
                     GuildsSystemMain.UIMain.LoadGuildInfo();
                 }
                 else
-                if (cg.ResponseCode == 5) { GuildMembersRequest(true, false); } else
+                if (response.ResponseCode == 5) { GuildMembersRequest(true, false); } else
                 {
                     // Any other code shows the generic error with the code appended, and the
                     // cached guild is left unchanged.
-                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + cg.ResponseCode, null);
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + response.ResponseCode, null);
                 }
             }
             else
@@ -136,10 +136,10 @@ namespace GuildsSystem
             // the find section.
             if (DT.Subtract(Last).TotalSeconds >= 3)
             {
-                FindGuildRequest FGR = new FindGuildRequest();
-                FGR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-                FGR.name = r;
-                Server.Request.Instance.Json("findguild", JsonUtility.ToJson(FGR), FindGuildResponse);
+                FindGuildRequest request = new FindGuildRequest();
+                request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                request.name = r;
+                Server.Request.Instance.Json("findguild", JsonUtility.ToJson(request), FindGuildResponse);
 
                 SystemInfo.LastFindRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -153,14 +153,14 @@ namespace GuildsSystem
         {
             if (s != "error")
             {
-                FindGuildResponse FGR = JsonUtility.FromJson<FindGuildResponse>(s);
-                if (FGR.ResponseCode == 0)
+                FindGuildResponse response = JsonUtility.FromJson<FindGuildResponse>(s);
+                if (response.ResponseCode == 0)
                 {
-                    FindGuildSection.LoadGuild(FGR);
+                    FindGuildSection.LoadGuild(response);
                 }
                 else
                 {
-                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + FGR.ResponseCode, null);
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + response.ResponseCode, null);
                 }
             }
             else
@@ -180,12 +180,12 @@ namespace GuildsSystem
             }
             if (DT.Subtract(Last).TotalSeconds >= 3)
             {
-                GuildsRankingRequest GRR = new GuildsRankingRequest();
-                GRR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                GuildsRankingRequest request = new GuildsRankingRequest();
+                request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
                 // The app version goes with the request.
-                GRR.Version = Application.version;
-                GRR.Page = page;
-                Server.Request.Instance.Json("guildsranking", JsonUtility.ToJson(GRR), GuildsRankingResponse);
+                request.Version = Application.version;
+                request.Page = page;
+                Server.Request.Instance.Json("guildsranking", JsonUtility.ToJson(request), GuildsRankingResponse);
 
                 SystemInfo.LastGuildsRankingRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -201,11 +201,11 @@ namespace GuildsSystem
         {
             if (s != "error")
             {
-                GuildsRankingResponse GRR = JsonUtility.FromJson<GuildsRankingResponse>(s);
+                GuildsRankingResponse response = JsonUtility.FromJson<GuildsRankingResponse>(s);
                 SaveSystemInfo();
-                if (GRR.ResponseCode == 0)
+                if (response.ResponseCode == 0)
                 {
-                    SystemInfo.GuildsRanking = GRR;
+                    SystemInfo.GuildsRanking = response;
                     // The cooldown restarts from the response time rather than the send time.
                     SystemInfo.LastGuildsRankingRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                     // Saved again, so the new ranking is kept too.
@@ -216,7 +216,7 @@ namespace GuildsSystem
                 {
                     // On a server error the ranking list is cleared.
                     GuildsRankingSection.LoadGuild(null);
-                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + GRR.ResponseCode, null);
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + response.ResponseCode, null);
                 }
             }
             else
@@ -242,22 +242,22 @@ namespace GuildsSystem
             }
             if (DT.Subtract(Last).TotalSeconds >= 5 || force)
             {
-                GuildMembersRequest GRR = new GuildMembersRequest();
-                GRR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-                GRR.Version = Application.version;
+                GuildMembersRequest membersRequest = new GuildMembersRequest();
+                membersRequest.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                membersRequest.Version = Application.version;
 
                 if (!request)
                 {
                     // The page number is read from the UI section, so that section must be set
                     // before this call.
-                    GRR.page = GuildMembersSection.page;
-                    Server.Request.Instance.Json("guildmembers", JsonUtility.ToJson(GRR), GuildMembersResponse);
+                    membersRequest.page = GuildMembersSection.page;
+                    Server.Request.Instance.Json("guildmembers", JsonUtility.ToJson(membersRequest), GuildMembersResponse);
                     SystemInfo.LastMembersRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {
-                    GRR.page = MembersRequestSection.page;
-                    Server.Request.Instance.Json("guildmembersrequests", JsonUtility.ToJson(GRR), GuildMembersReqResponse);
+                    membersRequest.page = MembersRequestSection.page;
+                    Server.Request.Instance.Json("guildmembersrequests", JsonUtility.ToJson(membersRequest), GuildMembersReqResponse);
                     SystemInfo.LastMembersReq = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
@@ -273,11 +273,11 @@ namespace GuildsSystem
         {
             if (s != "error")
             {
-                GuildMembersResponse GMR = JsonUtility.FromJson<GuildMembersResponse>(s);
+                GuildMembersResponse response = JsonUtility.FromJson<GuildMembersResponse>(s);
                 SaveSystemInfo();
-                if (GMR.ResponseCode == 0)
+                if (response.ResponseCode == 0)
                 {
-                    SystemInfo.GuildMembers = GMR;
+                    SystemInfo.GuildMembers = response;
                     SystemInfo.LastMembersRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                     // Saved again, so the new member list is kept too.
                     SaveSystemInfo();
@@ -285,7 +285,7 @@ namespace GuildsSystem
                 }
                 else
                 {
-                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + GMR.ResponseCode, null);
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + response.ResponseCode, null);
                 }
             }
             else
@@ -300,16 +300,16 @@ namespace GuildsSystem
             {
                 // Join requests share the member response shape but are never cached; they go
                 // straight to the UI.
-                GuildMembersResponse GMR = JsonUtility.FromJson<GuildMembersResponse>(s);
+                GuildMembersResponse response = JsonUtility.FromJson<GuildMembersResponse>(s);
                 SaveSystemInfo();
-                if (GMR.ResponseCode == 0)
+                if (response.ResponseCode == 0)
                 {
                     SystemInfo.LastMembersReq = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-                    MembersRequestSection.LoadMembers(GMR);
+                    MembersRequestSection.LoadMembers(response);
                 }
                 else
                 {
-                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + GMR.ResponseCode, null);
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + response.ResponseCode, null);
                 }
             }
             else
@@ -331,9 +331,9 @@ namespace GuildsSystem
             }
             if (DT.Subtract(Last).TotalSeconds >= 15)
             {
-                GuildImproveDataRequest GRR = new GuildImproveDataRequest();
-                GRR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-                Server.Request.Instance.Json("guildimprovedata", JsonUtility.ToJson(GRR), ImproveDataResponse);
+                GuildImproveDataRequest request = new GuildImproveDataRequest();
+                request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                Server.Request.Instance.Json("guildimprovedata", JsonUtility.ToJson(request), ImproveDataResponse);
 
                 SystemInfo.LastImproveDataRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -377,11 +377,11 @@ namespace GuildsSystem
             }
             if (DT.Subtract(Last).TotalSeconds >= 15)
             {
-                GuildCoinsSendRequest GCSR = new GuildCoinsSendRequest();
-                GCSR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                GuildCoinsSendRequest request = new GuildCoinsSendRequest();
+                request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
                 // The value given is multiplied by 100 before sending: 5 becomes 500 coins.
-                GCSR.Coins = Coins * 100;
-                Server.Request.Instance.Json("guildsendcoins", JsonUtility.ToJson(GCSR), SendCoinsForGuildResponse);
+                request.Coins = Coins * 100;
+                Server.Request.Instance.Json("guildsendcoins", JsonUtility.ToJson(request), SendCoinsForGuildResponse);
 
                 SystemInfo.LastCoinsGuildSend = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -392,28 +392,28 @@ namespace GuildsSystem
 
             if (s != "error")
             {
-                GuildCoinsSendResponse GMR = JsonUtility.FromJson<GuildCoinsSendResponse>(s);
+                GuildCoinsSendResponse response = JsonUtility.FromJson<GuildCoinsSendResponse>(s);
                 SystemInfo.LastCoinsGuildSend = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 // Refreshing the improve-data timestamp keeps the cached data, updated below, from
                 // being overwritten by a fetch for the next 15 seconds.
                 SystemInfo.LastImproveDataRequest = System.DateTime.UtcNow.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 SaveSystemInfo();
 
-                if (GMR.ResponseCode == 0) // Normal response
+                if (response.ResponseCode == 0) // Normal response
                 {
-                    SystemInfo.GuildImproveData.CurrentCoins = GMR.CurrentCoins;
-                    SystemInfo.GuildImproveData.NextCoins = GMR.NextCoins;
+                    SystemInfo.GuildImproveData.CurrentCoins = response.CurrentCoins;
+                    SystemInfo.GuildImproveData.NextCoins = response.NextCoins;
                     // The player's coins are reduced by the amount the server reports as sent, not
                     // by the amount requested.
-                    CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GMR.SentCoins;
+                    CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= response.SentCoins;
                     // Clamped so the local balance never shows below zero.
                     if (CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins <= 0) CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins = 0;
                     CharactersStorage.SaveLocalCharParameters(false);
                     // A donation can raise the guild level; the guild header is then redrawn with
                     // the new level.
-                    if (GMR.Level != SystemInfo.CurrentGuild.GuildLevel)
+                    if (response.Level != SystemInfo.CurrentGuild.GuildLevel)
                     {
-                        SystemInfo.CurrentGuild.GuildLevel = GMR.Level;
+                        SystemInfo.CurrentGuild.GuildLevel = response.Level;
                         SaveSystemInfo();
                         GuildsSystemMain.UIMain.LoadGuildInfo();
                     }
@@ -421,7 +421,7 @@ namespace GuildsSystem
                 }
                 else
                 {
-                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + GMR.ResponseCode, null);
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + response.ResponseCode, null);
                 }
             }
             else
@@ -441,12 +441,12 @@ namespace GuildsSystem
             }
             if (DT.Subtract(Last).TotalSeconds >= 15)
             {
-                GuildJoinRequest GMR = new GuildJoinRequest();
-                GMR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-                GMR.GuildID = GuildID;
+                GuildJoinRequest request = new GuildJoinRequest();
+                request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                request.GuildID = GuildID;
                 // The join reply is handled as a guild info reply, so the guild the player joins
                 // is cached the same way.
-                Server.Request.Instance.Json("guildjoin", JsonUtility.ToJson(GMR), GuildInfoResponse);
+                Server.Request.Instance.Json("guildjoin", JsonUtility.ToJson(request), GuildInfoResponse);
 
                 SystemInfo.LastJoinGuildRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -464,12 +464,12 @@ namespace GuildsSystem
             }
             if (DT.Subtract(Last).TotalSeconds >= 15)
             {
-                GuildMemberKickRequest GMR = new GuildMemberKickRequest();
-                GMR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-                GMR.Member = MemberID;
-                GMR.Value = Value;
+                GuildMemberKickRequest request = new GuildMemberKickRequest();
+                request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                request.Member = MemberID;
+                request.Value = Value;
                 // The vote reply carries the updated member list.
-                Server.Request.Instance.Json("guildkickvote", JsonUtility.ToJson(GMR), GuildMembersResponse);
+                Server.Request.Instance.Json("guildkickvote", JsonUtility.ToJson(request), GuildMembersResponse);
 
                 SystemInfo.LastMemberKickVoteRequest = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -483,11 +483,11 @@ namespace GuildsSystem
             if (SystemInfo.CurrentGuild.ResponseCode != 0) return;
 
 
-            GuildLeaveRequest GMR = new GuildLeaveRequest();
-            GMR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-            GMR.UserID = CharactersStorage.Instance.PlayerCharParams.AccID;
+            GuildLeaveRequest request = new GuildLeaveRequest();
+            request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+            request.UserID = CharactersStorage.Instance.PlayerCharParams.AccID;
 
-            Server.Request.Instance.Json("guildleave", JsonUtility.ToJson(GMR), GuildInfoResponse);
+            Server.Request.Instance.Json("guildleave", JsonUtility.ToJson(request), GuildInfoResponse);
         }
 
         /// <summary>
@@ -498,11 +498,11 @@ namespace GuildsSystem
             if (SystemInfo == null) LoadSystemInfo();
             if (SystemInfo.CurrentGuild.ResponseCode != 0) return;
 
-            GuildLeaveRequest GMR = new GuildLeaveRequest();
-            GMR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-            GMR.UserID = User;
+            GuildLeaveRequest request = new GuildLeaveRequest();
+            request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+            request.UserID = User;
 
-            Server.Request.Instance.Json("guildleave", JsonUtility.ToJson(GMR), GuildInfoResponse);
+            Server.Request.Instance.Json("guildleave", JsonUtility.ToJson(request), GuildInfoResponse);
 
 
         }
@@ -516,21 +516,18 @@ namespace GuildsSystem
             if (CreateGuildSection.CurrentRecipe == null) return;
             if (CreateGuildSection.NameInput.text.Length < 3) return;
 
-                GuildCreateRequest GCR = new GuildCreateRequest();
-                GCR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+            GuildCreateRequest request = new GuildCreateRequest();
+            request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
 
 
-                // Removes anything shaped like a tag, so Unity rich text markup cannot reach the
-                // guild name or description.
-                string name = Regex.Replace(CreateGuildSection.NameInput.text, "<.*?>", String.Empty);
-            string desc = Regex.Replace(CreateGuildSection.DescInput.text, "<.*?>", String.Empty);
-
-            GCR.name = name;
-                GCR.desc = desc;
-                GCR.logo = CreateGuildSection.CurrentRecipe;
+            // Removes anything shaped like a tag, so Unity rich text markup cannot reach the
+            // guild name or description.
+            request.name = Regex.Replace(CreateGuildSection.NameInput.text, "<.*?>", String.Empty);
+            request.desc = Regex.Replace(CreateGuildSection.DescInput.text, "<.*?>", String.Empty);
+            request.logo = CreateGuildSection.CurrentRecipe;
 
 
-                Server.Request.Instance.Json("guildcreate", JsonUtility.ToJson(GCR), CreateGuildResponse);
+            Server.Request.Instance.Json("guildcreate", JsonUtility.ToJson(request), CreateGuildResponse);
 
 
         }
@@ -541,20 +538,20 @@ namespace GuildsSystem
             {
                 if (SystemInfo == null) LoadSystemInfo();
 
-                GuildSystemInfo.CurrentGuildInfo cg = JsonUtility.FromJson<GuildSystemInfo.CurrentGuildInfo>(s);
-                if (cg.ResponseCode == 0)
+                GuildSystemInfo.CurrentGuildInfo response = JsonUtility.FromJson<GuildSystemInfo.CurrentGuildInfo>(s);
+                if (response.ResponseCode == 0)
                 {
                     // The creation cost is taken locally on success, with no clamp at zero, and saved.
                     CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GuildCreatNew.CreateCost;
                     CharactersStorage.SaveLocalCharParameters(false);
-                    SystemInfo.CurrentGuild = cg;
+                    SystemInfo.CurrentGuild = response;
                     SaveSystemInfo();
                     GuildsSystemMain.UIMain.LoadGuildInfo();
                 }
                 else
-                if (cg.ResponseCode == 3) { CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GuildCreatNew.CreateCost; CharactersStorage.SaveLocalCharParameters(false); SystemInfo.CurrentGuild = cg; SaveSystemInfo(); GuildsSystemMain.UIMain.LoadGuildInfo(); } else
+                if (response.ResponseCode == 3) { CharactersStorage.Instance.PlayerCharParams.CharParametes.Coins -= GuildCreatNew.CreateCost; CharactersStorage.SaveLocalCharParameters(false); SystemInfo.CurrentGuild = response; SaveSystemInfo(); GuildsSystemMain.UIMain.LoadGuildInfo(); } else
                 {
-                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + cg.ResponseCode, null);
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + response.ResponseCode, null);
                 }
             }
             else
@@ -580,28 +577,28 @@ namespace GuildsSystem
                 // updated only after they pass.
                 if (SystemInfo.CurrentGuild.ResponseCode != 0) return;
                 if (SystemInfo.CurrentGuild.Settings == false) return;
-                GuildSaveSettingsRequest GSSR = new GuildSaveSettingsRequest();
-                GSSR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-                GSSR.Version = Application.version;
+                GuildSaveSettingsRequest request = new GuildSaveSettingsRequest();
+                request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                request.Version = Application.version;
                 // Open joining sends 0 and request-only sends 1; with neither toggle on, Join
                 // keeps its default.
                 if(GuildSettingsUI.JoiningOpen.isOn)
                 {
-                    GSSR.Join = 0;
+                    request.Join = 0;
                 }
                 else
                 if (GuildSettingsUI.JoiningRequest.isOn)
-                    {
-                        GSSR.Join = 1;
+                {
+                    request.Join = 1;
                 }
                 string desc = Regex.Replace(GuildSettingsUI.DescInput.text, "<.*?>", String.Empty);
-                GSSR.Desc = desc;
+                request.Desc = desc;
 
                 SystemInfo.LastSaveSettings = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 // The description is updated locally before the server answers and stays even if
                 // the save fails.
                 SystemInfo.CurrentGuild.Desc = desc;
-                Server.Request.Instance.Json("guildsavesettings", JsonUtility.ToJson(GSSR), SaveGuildSettingsResponse);
+                Server.Request.Instance.Json("guildsavesettings", JsonUtility.ToJson(request), SaveGuildSettingsResponse);
             }
         }
 
@@ -613,17 +610,17 @@ namespace GuildsSystem
             {
                 if (SystemInfo == null) LoadSystemInfo();
 
-                GuildSaveSettingsResponse cg = JsonUtility.FromJson<GuildSaveSettingsResponse>(s);
+                GuildSaveSettingsResponse response = JsonUtility.FromJson<GuildSaveSettingsResponse>(s);
 
-                if (cg.ResponseCode == 0)
+                if (response.ResponseCode == 0)
                 {
-                    SystemInfo.CurrentGuild.Joining = cg.Join;
+                    SystemInfo.CurrentGuild.Joining = response.Join;
                     SaveSystemInfo();
                     GuildSettingsUI.LoadUI();
                 }
                 else
                 {
-                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + cg.ResponseCode, null);
+                    SystemMessageUpdater.Instance.ShowMessage(TranslationEngine.Instance.Trans["System_Message_Label#1"], TranslationEngine.Instance.Trans["System_Message_Text#1"] + " Code#" + response.ResponseCode, null);
                 }
             }
             else
@@ -650,13 +647,13 @@ namespace GuildsSystem
             }
             if (DT.Subtract(Last).TotalSeconds >= 15)
             {
-                GuildAcceptMemberRequest GSSR = new GuildAcceptMemberRequest();
-                GSSR.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
-                GSSR.User = User;
-                GSSR.State = state;
+                GuildAcceptMemberRequest request = new GuildAcceptMemberRequest();
+                request.ServerHashCode = PlayerPrefsLoader.GetString("ServerHashCode");
+                request.User = User;
+                request.State = state;
                 SystemInfo.LastSaveSettings = DT.ToString(SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
                 // No callback is passed, so the reply is not processed here.
-                Server.Request.Instance.Json("guildacceptmemberreq", JsonUtility.ToJson(GSSR), null);
+                Server.Request.Instance.Json("guildacceptmemberreq", JsonUtility.ToJson(request), null);
                 return true;
             }
             return false;

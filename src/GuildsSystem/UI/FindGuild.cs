@@ -35,19 +35,19 @@ namespace GuildsSystem.UI{
 			{
 				Timer -= Time.deltaTime;
 			}else{
-				DateTime dtPrefab = DateTime.UtcNow;
+				DateTime now = DateTime.UtcNow;
 				// With no previous search (stored as "0"), the time is set 15 seconds back, so the
 				// elapsed time is exactly 15 and the field stays enabled.
-				DateTime dt = dtPrefab.AddSeconds(-15);
+				DateTime lastRequest = now.AddSeconds(-15);
 				if(GuildsSystemMain.SystemInfo.LastFindRequest != "0")
 				{
-					dt = DateTime.ParseExact(GuildsSystemMain.SystemInfo.LastFindRequest, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+					lastRequest = DateTime.ParseExact(GuildsSystemMain.SystemInfo.LastFindRequest, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
 				}
-				TimeSpan ts = dtPrefab.Subtract(dt);
+				TimeSpan elapsed = now.Subtract(lastRequest);
 				// The search field stays locked for 15 seconds after the last search. Example:
 				// last search 9 s ago gives 9 < 15, so it is locked for up to another 6 s plus one
 				// polling interval.
-				if(ts.TotalSeconds < 15d)
+				if(elapsed.TotalSeconds < 15d)
 				{
 					InputFieldCanvas.interactable = false;
 				}else{
@@ -89,7 +89,7 @@ namespace GuildsSystem.UI{
 						{
 							NewElem = LoadedObjects[i];
 						}else{
-							GameObject newObj = GameObject.Instantiate(Prefab, Prefab.transform.position, Prefab.transform.rotation) as GameObject;
+							GameObject newObj = GameObject.Instantiate(Prefab, Prefab.transform.position, Prefab.transform.rotation);
 							newObj.transform.parent = Content;
 							newObj.transform.localScale = Vector3.one;
 							NewElem = newObj.GetComponent<FindGuildElement>();

@@ -26,7 +26,7 @@ namespace GuildsSystem.UI{
 		/// <summary>
 		/// Index into SavedLogo used when stepping back through earlier logos.
 		/// </summary>
-		int renum = 10;
+		int SavedLogoIndex = 10;
 
 		void Awake()
 		{
@@ -81,25 +81,25 @@ namespace GuildsSystem.UI{
 			}
 			SavedLogo.Add(NewRecipe);
 			// Points at the newest entry, so the next LoadPrevIcon shows the one before it.
-			renum = SavedLogo.Count - 1;
+			SavedLogoIndex = SavedLogo.Count - 1;
 			CurrentRecipe = NewRecipe;
 		}
 
 		public void LoadPrevIcon()
 		{
-			if(SavedLogo.Count > 0 && renum > 0)
+			if(SavedLogo.Count > 0 && SavedLogoIndex > 0)
 			{
 				// Clamps the index to the history size.
-				if(SavedLogo.Count < renum)
+				if(SavedLogo.Count < SavedLogoIndex)
 				{
-					renum = SavedLogo.Count;
+					SavedLogoIndex = SavedLogo.Count;
 				}
-				renum--;
-				IconControlls.FImage.sprite = ResourcesLoader.Loader.Load("GuildLogoElems/f_" + SavedLogo[renum].fs,typeof(Sprite)) as Sprite;
-				IconControlls.BImage.sprite = ResourcesLoader.Loader.Load("GuildLogoElems/b_" + SavedLogo[renum].bs,typeof(Sprite)) as Sprite;
-				IconControlls.FImage.color = SavedLogo[renum].fc;
-				IconControlls.BImage.color = SavedLogo[renum].bc;
-				CurrentRecipe = SavedLogo[renum];
+				SavedLogoIndex--;
+				IconControlls.FImage.sprite = ResourcesLoader.Loader.Load("GuildLogoElems/f_" + SavedLogo[SavedLogoIndex].fs,typeof(Sprite)) as Sprite;
+				IconControlls.BImage.sprite = ResourcesLoader.Loader.Load("GuildLogoElems/b_" + SavedLogo[SavedLogoIndex].bs,typeof(Sprite)) as Sprite;
+				IconControlls.FImage.color = SavedLogo[SavedLogoIndex].fc;
+				IconControlls.BImage.color = SavedLogo[SavedLogoIndex].bc;
+				CurrentRecipe = SavedLogo[SavedLogoIndex];
 			}else{
 				GenerateIcon();
 			}

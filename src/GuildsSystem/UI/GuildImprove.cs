@@ -34,14 +34,14 @@ namespace GuildsSystem.UI{
 			{
 				if(GuildsSystemMain.SystemInfo != null)
 				{
-					DateTime dtPrefab = DateTime.UtcNow;
-					DateTime dt = dtPrefab.AddSeconds(-15);
+					DateTime now = DateTime.UtcNow;
+					DateTime lastSend = now.AddSeconds(-15);
 					if(GuildsSystemMain.SystemInfo.LastCoinsGuildSend != "0")
 					{
-						dt = DateTime.ParseExact(GuildsSystemMain.SystemInfo.LastCoinsGuildSend, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+						lastSend = DateTime.ParseExact(GuildsSystemMain.SystemInfo.LastCoinsGuildSend, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
 					}
-					TimeSpan ts = dtPrefab.Subtract(dt);
-					if(ts.TotalSeconds < 15d)
+					TimeSpan elapsed = now.Subtract(lastSend);
+					if(elapsed.TotalSeconds < 15d)
 					{
 						CoinsInput.interactable = false;
 						SendButton.interactable = false;

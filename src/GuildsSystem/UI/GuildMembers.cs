@@ -35,17 +35,17 @@ namespace GuildsSystem.UI{
 			{
 				Timer -= Time.deltaTime;
 			}else{
-				DateTime dtPrefab = DateTime.UtcNow;
+				DateTime now = DateTime.UtcNow;
 				// With no previous request, the last request time counts as 8 seconds ago, which
 				// already clears the 5-second lock.
-				DateTime dt = dtPrefab.AddSeconds(-8);
+				DateTime lastRequest = now.AddSeconds(-8);
 				if(GuildsSystemMain.SystemInfo.LastMembersRequest != "0")
 				{
-					dt = DateTime.ParseExact(GuildsSystemMain.SystemInfo.LastMembersRequest, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+					lastRequest = DateTime.ParseExact(GuildsSystemMain.SystemInfo.LastMembersRequest, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
 				}
-				TimeSpan ts = dtPrefab.Subtract(dt);
+				TimeSpan elapsed = now.Subtract(lastRequest);
 				// Paging is locked and dimmed for 5 seconds after the last members request.
-				if(ts.TotalSeconds < 5d)
+				if(elapsed.TotalSeconds < 5d)
 				{
 					PaginatorCanvas.alpha = 0.5f;
 					PaginatorCanvas.interactable = false;
@@ -83,7 +83,7 @@ namespace GuildsSystem.UI{
 							// Hidden first, so that showing it again runs OnEnable with this member's vote state.
 							NewElem.gameObject.SetActive(false);
 						}else{
-							GameObject newObj = GameObject.Instantiate(Prefab, Prefab.transform.position, Prefab.transform.rotation) as GameObject;
+							GameObject newObj = GameObject.Instantiate(Prefab, Prefab.transform.position, Prefab.transform.rotation);
 							newObj.transform.parent = Content;
 							newObj.transform.localScale = Vector3.one;
 							NewElem = newObj.GetComponent<GuildMemberElement>();
@@ -97,16 +97,13 @@ namespace GuildsSystem.UI{
 							if(i == 0)
 							{
 								NewElem.PositionImage.color = Color.white;
-								Sprite newSprite = ResourcesLoader.Loader.Load("UI/Cup_Gold",typeof(Sprite)) as Sprite;
-								NewElem.PositionImage.sprite = newSprite;
+								NewElem.PositionImage.sprite = ResourcesLoader.Loader.Load("UI/Cup_Gold",typeof(Sprite)) as Sprite;
 							}else if(i == 1){
 								NewElem.PositionImage.color = Color.white;
-								Sprite newSprite = ResourcesLoader.Loader.Load("UI/Cup_Silver",typeof(Sprite)) as Sprite;
-								NewElem.PositionImage.sprite = newSprite;
+								NewElem.PositionImage.sprite = ResourcesLoader.Loader.Load("UI/Cup_Silver",typeof(Sprite)) as Sprite;
 							}else if(i == 2){
 								NewElem.PositionImage.color = Color.white;
-								Sprite newSprite = ResourcesLoader.Loader.Load("UI/Cup_Bronze",typeof(Sprite)) as Sprite;
-								NewElem.PositionImage.sprite = newSprite;
+								NewElem.PositionImage.sprite = ResourcesLoader.Loader.Load("UI/Cup_Bronze",typeof(Sprite)) as Sprite;
 							}else{
 								NewElem.PositionImage.color = Color.clear;
 							}

@@ -36,16 +36,16 @@ namespace GuildsSystem.UI{
 			{
 				Timer -= Time.deltaTime;
 			}else{
-				DateTime dtPrefab = DateTime.UtcNow;
-				DateTime dt = dtPrefab.AddSeconds(-8);
+				DateTime now = DateTime.UtcNow;
+				DateTime lastRequest = now.AddSeconds(-8);
 				if(GuildsSystemMain.SystemInfo.LastMembersReq != "0")
 				{
-					dt = DateTime.ParseExact(GuildsSystemMain.SystemInfo.LastMembersReq, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
+					lastRequest = DateTime.ParseExact(GuildsSystemMain.SystemInfo.LastMembersReq, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
 				}
-				TimeSpan ts = dtPrefab.Subtract(dt);
+				TimeSpan elapsed = now.Subtract(lastRequest);
 				// Paging is locked for 5 seconds after the last join-request list request. The
 				// unset default of 8 seconds keeps it enabled.
-				if(ts.TotalSeconds < 5d)
+				if(elapsed.TotalSeconds < 5d)
 				{
 					PaginatorCanvas.alpha = 0.5f;
 					PaginatorCanvas.interactable = false;
@@ -80,7 +80,7 @@ namespace GuildsSystem.UI{
 						{
 							NewElem = LoadedObjects[i];
 						}else{
-							GameObject newObj = GameObject.Instantiate(Prefab, Prefab.transform.position, Prefab.transform.rotation) as GameObject;
+							GameObject newObj = GameObject.Instantiate(Prefab, Prefab.transform.position, Prefab.transform.rotation);
 							newObj.transform.parent = Content;
 							newObj.transform.localScale = Vector3.one;
 							NewElem = newObj.GetComponent<GuildMemberElement>();

@@ -95,13 +95,13 @@ namespace GuildsSystem.UI
             {
                 for (int i = 0; i < data.Guilds.Count; i++)
                 {
-                    FindGuildElement ElemTemplate = null;
+                    FindGuildElement Row = null;
 
                     // Row i reuses pooled object i if there is one; otherwise a new row is created
                     // and added to the pool, so pool index always matches guild index.
                     if (LoadedObjects.Count >= i + 1)
                     {
-                        ElemTemplate = LoadedObjects[i];
+                        Row = LoadedObjects[i];
                     }
                     else
                     {
@@ -110,21 +110,21 @@ namespace GuildsSystem.UI
                         // scale change the reparenting caused.
                         NewObj.transform.parent = Content;
                         NewObj.transform.localScale = Vector3.one;
-                        ElemTemplate = NewObj.GetComponent<FindGuildElement>();
-                        LoadedObjects.Add(ElemTemplate);
+                        Row = NewObj.GetComponent<FindGuildElement>();
+                        LoadedObjects.Add(Row);
                     }
 
-                    ElemTemplate.LogoBImage.sprite = ResourcesLoader.Loader.Load("GuildLogoElems/b_" + data.Guilds[i].GuildLogo.bs, typeof(Sprite)) as Sprite;
-                    ElemTemplate.LogoFImage.sprite = ResourcesLoader.Loader.Load("GuildLogoElems/f_" + data.Guilds[i].GuildLogo.fs, typeof(Sprite)) as Sprite;
+                    Row.LogoBImage.sprite = ResourcesLoader.Loader.Load("GuildLogoElems/b_" + data.Guilds[i].GuildLogo.bs, typeof(Sprite)) as Sprite;
+                    Row.LogoFImage.sprite = ResourcesLoader.Loader.Load("GuildLogoElems/f_" + data.Guilds[i].GuildLogo.fs, typeof(Sprite)) as Sprite;
 
-                    ElemTemplate.LogoBImage.color = data.Guilds[i].GuildLogo.bc;
-                    ElemTemplate.LogoFImage.color = data.Guilds[i].GuildLogo.fc;
+                    Row.LogoBImage.color = data.Guilds[i].GuildLogo.bc;
+                    Row.LogoFImage.color = data.Guilds[i].GuildLogo.fc;
 
-                    ElemTemplate.GuildName.text = data.Guilds[i].GuildName;
-                    ElemTemplate.GuildScore.text = HelpersScript.NumToText.NumberToTextConversion(data.Guilds[i].GuildScore);
-                    ElemTemplate.GuildID = data.Guilds[i].GuildID;
+                    Row.GuildName.text = data.Guilds[i].GuildName;
+                    Row.GuildScore.text = HelpersScript.NumToText.NumberToTextConversion(data.Guilds[i].GuildScore);
+                    Row.GuildID = data.Guilds[i].GuildID;
 
-                    ElemTemplate.gameObject.SetActive(true);
+                    Row.gameObject.SetActive(true);
                 }
 
                 // Rows left over from a longer earlier page are hidden, not destroyed.

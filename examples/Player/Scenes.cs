@@ -1,5 +1,5 @@
 // The host example's scenes: for each build index the game's components that the scene holds,
-// with the Inspector values that the jobs need. Null Inspector references are wired by the
+// with the Inspector values that the game needs. Null Inspector references are wired by the
 // engine stand-in. Each scene's parts are in the Scenes.*.cs files beside this one.
 using System;
 using AppSettings;
@@ -37,7 +37,7 @@ namespace Player
             return new GameObject(name).AddComponent<T>();
         }
 
-        // Each scene part is written in its own file; a part not yet written adds nothing.
+        // Each scene part is written in its own Scenes.*.cs file.
         static partial void StartScene();
         static partial void TownCity();
         static partial void TownShop();

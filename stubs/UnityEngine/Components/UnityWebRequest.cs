@@ -12,8 +12,6 @@ namespace UnityEngine.Networking
     {
         public const string kHttpVerbGET = "GET";
 
-        public const string kHttpVerbPOST = "POST";
-
         public enum Result
         {
             InProgress,
@@ -48,14 +46,6 @@ namespace UnityEngine.Networking
             this.method = method;
         }
 
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
-        {
-            this.url = url;
-            this.method = method;
-            this.downloadHandler = downloadHandler;
-            this.uploadHandler = uploadHandler;
-        }
-
         public bool isDone { get; private set; }
 
         public Result result { get; private set; }
@@ -76,21 +66,6 @@ namespace UnityEngine.Networking
         public bool isHttpError
         {
             get { return result == Result.ProtocolError; }
-        }
-
-        public static UnityWebRequest Get(string url)
-        {
-            return new UnityWebRequest(url, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        }
-
-        /// <summary>
-        /// POSTs postData as the body, sent as is, with the form content type.
-        /// </summary>
-        public static UnityWebRequest Post(string url, string postData)
-        {
-            UnityWebRequest request = new UnityWebRequest(url, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
-            request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return request;
         }
 
         public void SetRequestHeader(string name, string value)

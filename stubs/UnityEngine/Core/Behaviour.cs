@@ -26,10 +26,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledValue && (object)gameObject != null && gameObject.activeInHierarchy; }
-        }
     }
 }

@@ -83,8 +83,6 @@ namespace UnityEngine
         {
             GameObject clone = new GameObject(source.objectName);
             clone.activeSelfValue = source.activeSelfValue;
-            clone.tag = source.tag;
-            clone.layer = source.layer;
             map[source] = clone;
             foreach (Component component in source.components)
             {
@@ -126,7 +124,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                field.SetValue(target, CloneValue(field.GetValue(source), field.FieldType, map, 0));
+                field.SetValue(target, CloneValue(field.GetValue(source), map, 0));
             }
         }
 
@@ -134,7 +132,7 @@ namespace UnityEngine
         /// Engine objects: the clone when inside the cloned tree, else the same object. Lists,
         /// arrays and [Serializable] classes: new copies. Values: as they are.
         /// </summary>
-        private static object CloneValue(object value, Type type, Dictionary<Object, Object> map, int nesting)
+        private static object CloneValue(object value, Dictionary<Object, Object> map, int nesting)
         {
             if (value == null)
             {
@@ -158,7 +156,7 @@ namespace UnityEngine
                 Array copy = Array.CreateInstance(element, source.Length);
                 for (int i = 0; i < source.Length; i++)
                 {
-                    copy.SetValue(CloneValue(source.GetValue(i), element, map, nesting + 1), i);
+                    copy.SetValue(CloneValue(source.GetValue(i), map, nesting + 1), i);
                 }
                 return copy;
             }
@@ -168,7 +166,7 @@ namespace UnityEngine
                 IList copy = (IList)Activator.CreateInstance(actual);
                 foreach (object item in source)
                 {
-                    copy.Add(CloneValue(item, element, map, nesting + 1));
+                    copy.Add(CloneValue(item, map, nesting + 1));
                 }
                 return copy;
             }
@@ -179,7 +177,7 @@ namespace UnityEngine
                 {
                     if (SerializedFields.IsSerializableType(field.FieldType, true))
                     {
-                        field.SetValue(copy, CloneValue(field.GetValue(value), field.FieldType, map, nesting + 1));
+                        field.SetValue(copy, CloneValue(field.GetValue(value), map, nesting + 1));
                     }
                 }
                 return copy;

@@ -19,44 +19,14 @@ namespace UnityEngine
             get { return (object)gameObject == null ? null : gameObject.transform; }
         }
 
-        public string tag
-        {
-            get { return gameObject.tag; }
-            set { gameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return gameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        /// <summary>
-        /// Calls the named method (public or private, no arguments) on every MonoBehaviour of this
-        /// GameObject; an error line when none has it.
-        /// </summary>
-        public void SendMessage(string methodName)
-        {
-            gameObject.SendMessage(methodName);
         }
     }
 }

@@ -135,17 +135,6 @@ namespace UnityEngine
             running.RemoveAll(c => c.done);
         }
 
-        internal static void Stop(MonoBehaviour owner, Coroutine coroutine, IEnumerator routine)
-        {
-            foreach (Coroutine c in running)
-            {
-                if (ReferenceEquals(c.owner, owner) && (ReferenceEquals(c, coroutine) || (routine != null && ReferenceEquals(c.routine, routine))))
-                {
-                    Finish(c);
-                }
-            }
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine c in running)

@@ -21,10 +21,6 @@ namespace UnityEngine
         /// </summary>
         internal bool isAsset;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             objectName = name;
@@ -36,10 +32,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; private set; }
-
-        public string tag { get; set; } = "Untagged";
-
-        public int layer { get; set; }
 
         public bool activeSelf
         {
@@ -76,11 +68,6 @@ namespace UnityEngine
             {
                 Lifecycle.ActiveChanged(this, now);
             }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
         }
 
         public T AddComponent<T>() where T : Component
@@ -134,15 +121,6 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>
-        /// This object first, then its children depth first; inactive objects only when asked.
-        /// </summary>
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] found = GetComponentsInChildren<T>(includeInactive);
-            return found.Length > 0 ? found[0] : default(T);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             List<T> result = new List<T>();
@@ -166,32 +144,6 @@ namespace UnityEngine
             foreach (Transform child in go.transform.children)
             {
                 Collect(child.gameObject, includeInactive, result);
-            }
-        }
-
-        /// <summary>
-        /// Calls the named method (public or private, no arguments) on every MonoBehaviour here.
-        /// </summary>
-        public void SendMessage(string methodName)
-        {
-            bool received = false;
-            foreach (Component component in components.ToArray())
-            {
-                MonoBehaviour behaviour = component as MonoBehaviour;
-                if (behaviour == null)
-                {
-                    continue;
-                }
-                MethodInfo method = Lifecycle.FindMethod(behaviour.GetType(), methodName, Type.EmptyTypes);
-                if (method != null)
-                {
-                    received = true;
-                    Lifecycle.Call(behaviour, method, null);
-                }
-            }
-            if (!received)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
         }
     }

@@ -35,7 +35,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A new object of the type (not a MonoBehaviour: use FromJsonOverwrite) with the fields
+        /// A new object of the type (not a MonoBehaviour) with the fields
         /// the JSON names; other fields keep their initial values.
         /// </summary>
         public static object FromJson(string json, Type type)
@@ -49,15 +49,6 @@ namespace UnityEngine
                 return type.IsValueType ? Activator.CreateInstance(type) : null;
             }
             return JsonConvert.DeserializeObject(json, type, settings);
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null)
-            {
-                return;
-            }
-            JsonConvert.PopulateObject(json, objectToOverwrite, settings);
         }
     }
 }

@@ -45,11 +45,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         private static bool IsNull(Object o)
         {
             return (object)o == null || o.engineDestroyed;
@@ -100,11 +95,6 @@ namespace UnityEngine
             return Cloner.Instantiate(original, null, true, position, rotation);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Instantiate((Object)original);
@@ -113,11 +103,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
         }
 
         /// <summary>

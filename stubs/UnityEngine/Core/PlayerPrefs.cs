@@ -84,18 +84,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// Every change is already written; this writes again.
-        /// </summary>
-        public static void Save()
-        {
-            lock (gate)
-            {
-                Values();
-                Write();
-            }
-        }
-
         internal static void ClearCache()
         {
             lock (gate)

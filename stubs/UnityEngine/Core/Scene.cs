@@ -14,13 +14,5 @@ namespace UnityEngine.SceneManagement
         {
             get { return index; }
         }
-
-        /// <summary>
-        /// "Scene" followed by the build index.
-        /// </summary>
-        public string name
-        {
-            get { return "Scene" + index; }
-        }
     }
 }

@@ -20,8 +20,6 @@ public class AppMetrica
         public string Name;
 
         public string Json;
-
-        public bool IsError;
     }
 
     /// <summary>
@@ -70,7 +68,6 @@ public class AppMetrica
         Report report = new Report();
         report.Name = name;
         report.Json = json;
-        report.IsError = isError;
         lock (Reports)
         {
             Reports.Add(report);

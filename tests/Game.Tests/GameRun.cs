@@ -18,14 +18,13 @@ namespace Game.Tests
     {
         public GameServer.Server Server;
         public string Url;
-        public string DataPath;
         readonly List<string> dataPaths = new List<string>();
 
         public GameRun(bool serverUp = true, string minVersion = null)
         {
             Restart();
             AppMetrica.Reports.Clear();
-            DataPath = NewDataPath();
+            NewDataPath();
             int port = FreePort();
             Url = "http://127.0.0.1:" + port + "/";
             if (serverUp)
@@ -120,7 +119,7 @@ namespace Game.Tests
         public void NewDevice()
         {
             Restart();
-            DataPath = NewDataPath();
+            NewDataPath();
         }
 
         /// <summary>

@@ -89,7 +89,7 @@ namespace UnityEngine
                 Type element = SerializedFields.ElementType(type);
                 if (element != null)
                 {
-                    return type.IsArray ? (object)Array.CreateInstance(element, 0) : Activator.CreateInstance(type);
+                    return type.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(type);
                 }
                 if (SerializedFields.IsSerializableClass(type) && !HoldsItself(type))
                 {

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.GameObject (Unity engine): a named node of the hierarchy holding components; its transform is always a RectTransform.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {

@@ -336,8 +336,7 @@ public class ArenaMainSceneScript : MonoBehaviour
             timer = 1f;
 
             DateTime rotationTime = DateTime.ParseExact(ArenaInfo.GroupRotationLocalDate, AppSettings.SettingsGlobal.Instance.DefaultDateTimeStringFormat, CultureInfo.InvariantCulture);
-            DateTime now = DateTime.UtcNow.ToUniversalTime();
-            TimeSpan timeLeft = rotationTime.Subtract(now);
+            TimeSpan timeLeft = rotationTime.Subtract(DateTime.UtcNow.ToUniversalTime());
             
             // Once the rotation time has passed the data is fetched again, and again every second
             // until a response moves the rotation time forward.

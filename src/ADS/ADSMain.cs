@@ -100,9 +100,8 @@ namespace ADS {
             ADSData.uAdsView = 0;
             SaveADSData();
           } else {
-            DateTime Now = DateTime.UtcNow;
             DateTime DayStart = DateTime.ParseExact(ADSData.uAdsStartDay, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-            TimeSpan Elapsed = Now.Subtract(DayStart);
+            TimeSpan Elapsed = DateTime.UtcNow.Subtract(DayStart);
             // The window resets after 24 hours either way, so a clock moved backwards also starts
             // a new day.
             if (Elapsed.TotalHours > 24 || Elapsed.TotalHours < -24) {
@@ -227,9 +226,8 @@ namespace ADS {
       // The default StartCycle marks a cycle that has not started yet, so the first reward opens
       // one at the current time.
       if (ADSData.StartCycle != "0001-01-01 00:00:00") {
-        DateTime Now = DateTime.UtcNow;
         CycleStart = DateTime.ParseExact(ADSData.StartCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-        TimeSpan Elapsed = Now.Subtract(CycleStart);
+        TimeSpan Elapsed = DateTime.UtcNow.Subtract(CycleStart);
         // After 60 minutes a new cycle starts: the quota is full again and the Money and Speed
         // bonuses are cleared, as in LoadADSData; the daily counts keep their own windows.
         if (Elapsed.TotalMinutes > 60) {

@@ -51,9 +51,8 @@ namespace Arena
             // passed since StartTicketCycle.
             if (ADSMain.ADSData.TicketsShowQuota <= 0)
             {
-                DateTime now = DateTime.UtcNow;
                 DateTime cycleStart = DateTime.ParseExact(ADSMain.ADSData.StartTicketCycle, SettingsGlobal.Instance.DefaultDateTimeStringFormat, System.Globalization.CultureInfo.InvariantCulture);
-                var elapsed = now.Subtract(cycleStart);
+                var elapsed = DateTime.UtcNow.Subtract(cycleStart);
                 if (elapsed.TotalMinutes > 15)
                 {
                     ADSMain.ADSData.TicketsShowQuota = SettingsGlobal.Instance.AdsArenaTicketsLimit;
